@@ -1,0 +1,14 @@
+using FirstFloor.XamlSpy.Windows;
+
+namespace App.Views
+{
+    public sealed partial class ContentTemplateSelector : DataTemplateCollectionSelector
+    {
+        /// <summary>
+        /// Templates come entirely from the XAML.
+        /// </summary>
+        public ContentTemplateSelector (  ) {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace FirstFloor.XamlSpy
+{
+    /// <summary>
+    /// A plain holder; XamlWriter reads only MemberName from it.
+    /// </summary>
+    public class Member
+    {
+        public string MemberName
+        {
+            get; set;
+        }
+
+        public object Value
+        {
+            get; set;
+        }
+
+        public _PrimitiveValue DefaultValueSerialized
+        {
+            get; set;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace FirstFloor.XamlSpy
+{
+    internal class PropertyNameComparer : EqualityComparer<MemberDefinition>
+    {
+        /// <summary>
+        /// Equality is by member name alone, so same-named members of different types compare
+        /// equal.
+        /// </summary>
+        public override bool Equals(MemberDefinition x, MemberDefinition y)
+        {
+            // optimization: reference types exact match
+            if (ReferenceEquals(x, y))
+                return true;
+            if (x == null || y == null)
+                return false;
+            // compare property names
+            return x.MemberName == y.MemberName;
+        }
+
+        public override int GetHashCode(MemberDefinition obj)
+        {
+            if (obj == null)
+                throw new ArgumentNullException("obj");
+            // Hashes the same name that Equals compares, keeping the two consistent.
+            return obj.MemberName.GetHashCode();
+        }
+    }
+}

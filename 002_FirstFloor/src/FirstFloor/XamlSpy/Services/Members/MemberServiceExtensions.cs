@@ -1,0 +1,97 @@
+namespace FirstFloor.XamlSpy.Services.Members {
+  using System;
+  using System.Collections.Generic;
+  using System.Linq;
+  using FirstFloor.XamlSpy.Builders;
+  using FirstFloor.XamlSpy.Converters;
+
+  internal static class MemberServiceExtensions {
+    /// <summary>
+    /// Turns members into serialized form, skipping null values without defaults and values equal
+    /// to their default unless includeDefault is set.
+    /// </summary>
+    public static IEnumerable<_Member> GetSerializedMembers(this IMemberService service, _ObjectIdentifier id, object o, bool includeAttached, bool includeDefault = false) {
+      if (service == null) {
+        throw new ArgumentNullException("service");
+      }
+      if (id == null) {
+        throw new ArgumentNullException("id");
+      }
+      if (o == null) {
+        throw new ArgumentNullException("o");
+      }
+      foreach (var member in service.GetMembers(o, includeAttached)) {
+        if (!includeDefault && member.Value == null && member.DefaultValueSerialized == null) {
+          continue;
+        }
+        var m = member.Serialize(id);
+        // ignore values equal to default value
+        if (!includeDefault && member.DefaultValueSerialized != null) {
+          var v = m.Value as _PrimitiveValue;
+          // Only primitive values are compared with the default, by type id and text value.
+          if (v != null && v.TypeId == member.DefaultValueSerialized.TypeId && v.Value == member.DefaultValueSerialized.Value) {
+            continue;
+          }
+        }
+        yield return m;
+      }
+    }
+
+    public static void SetSerializedValue(this IMemberService service, object o, string memberName, string value) {
+      if (service == null) {
+        throw new ArgumentNullException("service");
+      }
+      if (o == null) {
+        throw new ArgumentNullException("o");
+      }
+      if (memberName == null) {
+        throw new ArgumentNullException("memberName");
+      }
+      // try resolve runtime member property type
+      var type = GetMemberTypeDef(service, o, memberName);
+      // set object member value
+      if (service is ObjectMemberService) {
+        IConverter converter;
+        // Object members go through ObjectBuilder, which parses text like XAML, unless the value
+        // is one of the converter's standard values, which are deserialized directly.
+        if (!ServiceProvider.GetService<ConverterService>().TryGetConverter(type.Type, out converter) || converter.StandardValues == null || !converter.StandardValues.Contains(value)) {
+          var object_ = new ObjectBuilder(o.GetType());
+          object_.SetValue(memberName, value);
+          object_.ApplyTo(o);
+          return;
+        }
+      }
+      var objectValue = Deserialize(value, type);
+      service.SetValue(o, memberName, objectValue);
+    }
+
+    private static TypeDefinition GetMemberTypeDef(IMemberService service, object o, string memberName) {
+      TypeDefinition type = null;
+      var typeDef = o.GetTypeDefinition();
+      // Bracketed keys on dynamic services take the collection's item type from the underlying
+      // type definition rather than a declared member.
+      if (service.IsDynamic && service.IsValidMemberKey(memberName)) {
+        // dynamic member, use underlying type
+        type = typeDef.UnderlyingTypeDefinition;
+      }
+      else {
+        var member = typeDef.GetDefinedOrAttachedMemberDefinition(memberName, false);
+        if (member != null) {
+          type = member.MemberTypeDefinition;
+        }
+      }
+      if (type == null) {
+        throw new NotSupportedException(TextFormatter.Format("Could not determine type of member {0}", memberName));
+      }
+      return type;
+    }
+
+    private static object Deserialize(string value, TypeDefinition typeDef) {
+      // A null text value sets the member to null without conversion.
+      if (value == null) {
+        return null;
+      }
+      return ServiceProvider.GetService<ConverterService>().ConvertFromString(value, typeDef, null);
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace FirstFloor.XamlSpy.Xaml {
+    /// <summary>
+    /// Kind of resource dictionary. Generic holds default styles.
+    /// </summary>
+    public enum XamlResourceDictionaryType {
+        Common,
+        Generic,
+        Theme,
+    }
+}

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using FirstFloor.XamlSpy.Services;
+using FirstFloor.XamlSpy.Services.Client;
+
+namespace FirstFloor.XamlSpy.Presentation.Search
+{
+    /// <summary>
+    /// Root node for one search, with one child per attached application.
+    /// </summary>
+    public class SearchNode : IconNode, IRootNode
+    {
+        private string searchTerm;
+
+        public SearchNode(ExplorerViewModel owner) : base(owner)
+        {
+            Icon = owner.GetIcon(Media.IconNames.Magnify);
+            var clientService = ServiceProvider.GetService<ClientService>();
+            // Subscribed for the node's lifetime; the handler is never removed here.
+            clientService.AppDisconnected += AppDisconnected;
+        }
+
+        private void AppDisconnected(object sender, AppDisconnectedEventArgs e)
+        {
+            // Nodes may not be loaded yet, in which case there is nothing to remove.
+            var searchNodes = GetNodes();
+            var appNode =
+                (searchNodes == null
+                     ? null
+                     : searchNodes.OfType<SearchRemoteAppNode>()
+                                 .Where(itemNode => (itemNode.App == e.Item))
+                                 .FirstOrDefault());
+
+            if (appNode != null)
+                RemoveNodes(appNode);
+        }
+
+        public void StartSearch(string searchTerm)
+        {
+            // The term must be stored before RefreshNodes, since LoadNodes passes it to each app
+            // node.
+            this.searchTerm = searchTerm;
+            DisplayName = TextFormatter.Format(Search.Properties.Resources.TextSearchDisplayName, searchTerm);
+            IsExpanded = true;
+            RefreshNodes();
+        }
+
+        #region Display
+
+        static readonly MemberDefinition SearchTextMember =
+            MemberDefinition.Create(
+                Search.Properties.Resources.Search, null, DisplayCategories.General, DisplayOrder.Name, true);
+
+        protected override MemberDictionary LoadMembers()
+        {
+            var members = base.LoadMembers();
+            members.SetValue(SearchTextMember, searchTerm);
+            return members;
+        }
+
+        #endregion
+
+        #region Load nodes stuff
+        protected override IEnumerable<Node> LoadNodes()
+        {
+            var service = Owner.Service;
+            // Lazily yields a node per app attached at load time; apps attached later appear only
+            // after a refresh.
+            foreach (var app in service.AttachedApps)
+            {
+                yield return new SearchRemoteAppNode(Owner, app, searchTerm);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+internal interface IHolderProvider
+{
+    /// <summary>
+    /// Callers get a sequence to walk, and can Reset it to walk again.
+    /// </summary>
+    IIntSequence GetSequence();
+}
