@@ -1,0 +1,13 @@
+// Stand-in for FirstFloor.ModernUI (not available here): holds only what this code base calls,
+// written from its callers.
+using System;
+
+namespace FirstFloor.ModernUI.Windows.Navigation
+{
+    /// <summary>
+    /// Passed to a content page when it is navigated to.
+    /// </summary>
+    public class NavigationEventArgs : EventArgs
+    {
+    }
+}
