@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Xml;
-using FirstFloor.XamlSpy.Management.Packaging;
+using FirstFloor.XamlSpy.Platforms.Packaging;
 using Microsoft.SmartDevice.Connectivity;
 
 namespace WPTool

@@ -4,7 +4,7 @@ using Microsoft.Win32;
 using FirstFloor.XamlSpy.Win32;
 
 namespace FirstFloor.XamlSpy.IO {
-	public class IOUtility {
+	public partial class IOUtility {
 		public static string GetAppDataFolder(string subFolder = null) {
 			// Only relative subfolders are allowed, so the result always stays under the common
 			// application data folder.
@@ -31,16 +31,6 @@ namespace FirstFloor.XamlSpy.IO {
 					return dir;
 			}
 			throw new IOException(ErrorMessages.nb());
-		}
-
-		public static void EnsureParentFolderExists(string filePath) {
-			EnsureFolderExists(Path.GetDirectoryName(filePath));
-		}
-
-		public static void EnsureFolderExists(string folderPath) {
-			if (!Directory.Exists(folderPath)) {
-				Directory.CreateDirectory(folderPath);
-			}
 		}
 
 		public static string GetRelativePath(string basePath, string fullPath) {

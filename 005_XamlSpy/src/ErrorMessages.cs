@@ -1,0 +1,10 @@
+/// <summary>
+/// The assembly's error messages. Members with short, hidden names stand for hidden strings: each
+/// returns an opaque token made from its own name only (README, "Hidden strings"). Partial, so that
+/// each caller's message is added beside the others.
+/// </summary>
+internal static partial class ErrorMessages {
+    internal static string bzv() {
+        return "#bzv";
+    }
+}
