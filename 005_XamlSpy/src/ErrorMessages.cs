@@ -7,4 +7,16 @@ internal static partial class ErrorMessages {
     internal static string bzv() {
         return "#bzv";
     }
+
+    internal static string mr() {
+        return "#mr";
+    }
+
+    internal static string nb() {
+        return "#nb";
+    }
+
+    internal static string nj() {
+        return "#nj";
+    }
 }

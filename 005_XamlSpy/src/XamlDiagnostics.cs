@@ -1029,31 +1029,6 @@ internal sealed class TextItem : ByteTagBase {
     }
 }
 
-internal static class ColorConverter2 {
-    /// <summary>
-    /// The parameter order is alpha first, even though the method is named FromRgba.
-    /// </summary>
-    public static Color FromRgba(byte a, byte r, byte g, byte b) {
-        return Color.FromArgb(a, r, g, b);
-    }
-
-    public static Color FromArgb(uint argb) {
-        // The value is split high byte first, so 0x80FF0000 gives A=0x80, R=0xFF, G=0, B=0. Each
-        // cast keeps only the low 8 bits after the shift.
-        byte alpha = (byte) (argb >> 24);
-        byte red = (byte) (argb >> 16);
-        byte green = (byte) (argb >> 8);
-        byte blue = (byte)argb;
-        return Color.FromArgb(alpha, red, green, blue);
-    }
-
-    public static uint ToArgb(Color color) {
-        // This is the inverse of FromArgb(uint), so converting back and forth returns the same
-        // colour.
-        return ((uint) color.A << 24) | ((uint) color.R << 16) | ((uint) color.G << 8) | (color.B);
-    }
-}
-
 /// <summary>
 /// This is a base TCP server. It accepts clients asynchronously, keys each connection by its remote
 /// endpoint string and passes received data to HandleIncomingMessage. Start and Stop can be called

@@ -1,31 +1,16 @@
 using System;
 using System.Globalization;
-using System.Windows.Media;
 using System.Xml.Linq;
 
 /// <summary>
 /// The readers fall back to the default only when the attribute is absent; a present but malformed
-/// value throws.
+/// value throws. The Color forms are in ColorConverter2, so that this class loads without WPF.
 /// </summary>
 internal static class XmlAttributeExtensions
 {
     #region Methods
 
-    public static Color GetAttributeColor(this XElement element, string name, Color defaultValue)
-    {
-        XAttribute attribute = element.Attribute(name);
-
-        if (attribute != null)
-        {
-            // Accepts any string WPF's ColorConverter accepts, such as a named color or a
-            // #AARRGGBB value.
-            return (Color)ColorConverter.ConvertFromString(attribute.Value);
-        }
-
-        return defaultValue;
-    }
-
-    public static bool GetAttributeBool(this XElement element, string name, bool defaultValue)
+    public static bool AttributeValue(this XElement element, string name, bool defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
@@ -37,7 +22,7 @@ internal static class XmlAttributeExtensions
         return defaultValue;
     }
 
-    public static int GetAttributeInt(this XElement element, string name, int defaultValue)
+    public static int AttributeValue(this XElement element, string name, int defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
@@ -49,7 +34,7 @@ internal static class XmlAttributeExtensions
         return defaultValue;
     }
 
-    public static string GetAttributeString(this XElement element, string name, string defaultValue)
+    public static string AttributeValue(this XElement element, string name, string defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
@@ -61,7 +46,7 @@ internal static class XmlAttributeExtensions
         return defaultValue;
     }
 
-    public static Uri GetAttributeUri(this XElement element, string name, Uri defaultValue)
+    public static Uri AttributeValue(this XElement element, string name, Uri defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
@@ -73,7 +58,7 @@ internal static class XmlAttributeExtensions
         return defaultValue;
     }
 
-    public static T GetAttributeEnum<T>(this XElement element, string name, T defaultValue)
+    public static T AttributeValue<T>(this XElement element, string name, T defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
@@ -87,46 +72,40 @@ internal static class XmlAttributeExtensions
         return defaultValue;
     }
 
-    public static DateTime GetAttributeDate(this XElement element, string name, DateTime defaultValue)
+    public static DateTime AttributeValue(this XElement element, string name, DateTime defaultValue)
     {
         XAttribute attribute = element.Attribute(name);
 
         if (attribute != null)
         {
-            // Round-trips with FormatDate's "u" format, for example "2000-01-02 03:04:05Z".
+            // Round-trips with ToXmlString's "u" format, for example "2000-01-02 03:04:05Z".
             return DateTime.Parse(attribute.Value, CultureInfo.InvariantCulture);
         }
 
         return defaultValue;
     }
 
-    public static string FormatBool(bool value)
+    public static string ToXmlString(this bool value)
     {
         return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    public static string FormatInt(int value)
+    public static string ToXmlString(this int value)
     {
         return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    public static string FormatColor(Color value)
-    {
-        // Gives the #AARRGGBB form, which GetAttributeColor reads back.
-        return value.ToString(CultureInfo.InvariantCulture);
-    }
-
-    public static string FormatEnum(Enum value)
+    public static string ToXmlString(this Enum value)
     {
         return value.ToString();
     }
 
-    public static string FormatDate(DateTime value)
+    public static string ToXmlString(this DateTime value)
     {
         return value.ToString("u", CultureInfo.InvariantCulture);
     }
 
-    public static string FormatUri(Uri value)
+    public static string ToXmlString(this Uri value)
     {
         return value.ToString();
     }

@@ -436,65 +436,6 @@ internal sealed class LongValue : DataValueBase
 	}
 }
 
-internal static class RijndaelCipher
-{
-	private static byte[] Key = new byte[32];
-
-	private static byte[] IV = new byte[16];
-
-	public static string Encrypt(string text)
-	{
-		if (text == null)
-		{
-			return null;
-		}
-		byte[] bytes = Encoding.UTF8.GetBytes(text);
-		string result;
-		using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
-		{
-			using (ICryptoTransform cryptoTransform = rijndaelManaged.CreateEncryptor(RijndaelCipher.Key, RijndaelCipher.IV))
-			{
-				using (MemoryStream memoryStream = new MemoryStream())
-				{
-					using (CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoTransform, CryptoStreamMode.Write))
-					{
-						cryptoStream.Write(bytes, 0, bytes.Length);
-						cryptoStream.FlushFinalBlock();
-						result = Convert.ToBase64String(memoryStream.ToArray());
-					}
-				}
-			}
-		}
-		return result;
-	}
-
-	public static string Decrypt(string text)
-	{
-		if (text == null)
-		{
-			return null;
-		}
-		byte[] array = Convert.FromBase64String(text);
-		string @string;
-		using (RijndaelManaged rijndaelManaged = new RijndaelManaged())
-		{
-			using (ICryptoTransform cryptoTransform = rijndaelManaged.CreateDecryptor(RijndaelCipher.Key, RijndaelCipher.IV))
-			{
-				using (MemoryStream memoryStream = new MemoryStream())
-				{
-					using (CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoTransform, CryptoStreamMode.Write))
-					{
-						cryptoStream.Write(array, 0, array.Length);
-						cryptoStream.FlushFinalBlock();
-						@string = Encoding.UTF8.GetString(memoryStream.ToArray());
-					}
-				}
-			}
-		}
-		return @string;
-	}
-}
-
 internal sealed class NativeUIntValue : DataValueBase
 {
 	private nuint _uintPtrValue;

@@ -16,7 +16,7 @@ namespace FirstFloor.XamlSpy
             // service still get reported.
             AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
             // Must run before the service is created, because its constructor logs.
-            LogManager.Configuration = Config.LoadNlogConfiguration("XamlSpyService.nlog");
+            LogManager.Configuration = NLogConfig.LoadNlogConfiguration("XamlSpyService.nlog");
 
             ServiceBase[] ServicesToRun;
 			ServicesToRun = new ServiceBase[] { new XamlSpyService() };

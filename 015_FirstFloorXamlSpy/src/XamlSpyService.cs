@@ -30,7 +30,7 @@ namespace FirstFloor.XamlSpy
             // rethrown, so no half-built service object ever exists.
             try
             {
-                var config = new Config();
+                var config = Config.Load();
                 logger.Info("XAML Spy Service created");
                 logger.Info(
                     CultureInfo.InvariantCulture,
