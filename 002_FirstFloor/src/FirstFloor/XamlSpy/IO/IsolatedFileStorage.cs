@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using IO = System.IO;
-using IS = System.IO.IsolatedStorage;
 
 namespace FirstFloor.XamlSpy.IO
 {
+  using IO = System.IO;
+  using IS = System.IO.IsolatedStorage;
   /// <summary>
   /// Reads storage info and entries from the per-application or per-site isolated store chosen by
   /// StorageId; it only reads and never writes.

@@ -1,4 +1,3 @@
-using FirstFloor.XamlSpy.UI;
 using FirstFloor.XamlSpy.Services.Log;
 
 namespace FirstFloor.XamlSpy.Networking {

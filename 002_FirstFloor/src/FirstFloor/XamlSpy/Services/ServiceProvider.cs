@@ -49,6 +49,8 @@ namespace FirstFloor.XamlSpy.Services
             RegisterService<VisualTreeService>("visual");
             RegisterService<VisualRpcService>("visual-rpc");
             RegisterService<LogicalTreeService>("logical");
+            RegisterService<XamarinFormsTreeService>("forms");
+            RegisterService<XamarinFormsRpcService>("forms-rpc");
 
             // main service (implements both RPC server and RPC client for now)
             RegisterService<ObjectRpcService>("obj-rpc");

@@ -2,7 +2,6 @@ namespace FirstFloor.XamlSpy.Services.Members {
   using System;
   using System.Collections.Generic;
   using System.Linq;
-  using FirstFloor.XamlSpy.Builders;
   using FirstFloor.XamlSpy.Converters;
 
   internal static class MemberServiceExtensions {
@@ -63,6 +62,33 @@ namespace FirstFloor.XamlSpy.Services.Members {
       }
       var objectValue = Deserialize(value, type);
       service.SetValue(o, memberName, objectValue);
+    }
+
+    /// <summary>
+    /// Serializes a member of the object with the given id: a value with a text form travels as
+    /// that text, an exception as its root cause, any other object as a reference by member path.
+    /// </summary>
+    public static _Member Serialize(this Member member, _ObjectIdentifier id) {
+      return new _Member {
+        MemberName = member.MemberName,
+        Value = SerializeValue(member.Value, id.AddToMemberPath(member.MemberName))
+      };
+    }
+
+    private static _Value SerializeValue(object value, _ObjectIdentifier id) {
+      if (value == null) {
+        return null;
+      }
+      var exception = value as Exception;
+      if (exception != null) {
+        return exception.GetRootCause().Serialize();
+      }
+      _PrimitiveValue primitive;
+      if (ServiceProvider.GetService<ConverterService>().TryConvertToPrimitiveValue(value, out primitive)) {
+        return primitive;
+      }
+      var typeDef = value.GetTypeDefinition();
+      return new _Object { Id = id, TypeId = typeDef.Id, DisplayName = typeDef.Name };
     }
 
     private static TypeDefinition GetMemberTypeDef(IMemberService service, object o, string memberName) {

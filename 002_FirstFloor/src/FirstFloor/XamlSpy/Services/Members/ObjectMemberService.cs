@@ -180,7 +180,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 							assembly => assembly.IsDynamic == false && assembly != xamlspyAssembly && assembly.IsOrHasReference(refAssembly) != false)
 						.SelectMany(assembly => assembly.GetExportedTypesEx(), (assembly, type) => new { assembly, type })
 						.Where(a => IsAttachedPropertyOwnerCandidate(a.type))
-					select a.type);
+					select assembly.type);
 		}
 
 		private static bool IsAttachedPropertyOwnerCandidate(Type type) {

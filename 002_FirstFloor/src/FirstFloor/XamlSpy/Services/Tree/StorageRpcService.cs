@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using FirstFloor.XamlSpy.Data;
 using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Services.Tree {

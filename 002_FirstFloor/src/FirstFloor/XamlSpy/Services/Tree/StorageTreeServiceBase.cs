@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FirstFloor.XamlSpy.Data;
 using FirstFloor.XamlSpy.Extensions;
 using FirstFloor.XamlSpy.IO;
 
@@ -19,6 +18,16 @@ namespace FirstFloor.XamlSpy.Services.Tree {
 			if (o.IsStorage())
 				path = "";
 			return storage.GetEntries(path);
+		}
+
+		/// <summary>
+		/// Entries at the top of a storage are the roots of the tree and have no parent.
+		/// </summary>
+		public override FileSystemEntry GetParent(FileSystemEntry o) {
+			if (o.IsStorage())
+				return null;
+			var path = System.IO.Path.GetDirectoryName(o.Path);
+			return string.IsNullOrEmpty(path) ? null : GetStorage(o.StorageId).GetEntry(path);
 		}
 
 		public override string GetKey(FileSystemEntry o) {

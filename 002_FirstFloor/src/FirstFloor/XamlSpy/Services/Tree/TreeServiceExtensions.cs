@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using FirstFloor.XamlSpy.Services.Tree.XPath;
+using CodePlex.XPathParser;
 
 namespace FirstFloor.XamlSpy.Services.Tree
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using FirstFloor.XamlSpy.Data;
 using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Services.Tree {

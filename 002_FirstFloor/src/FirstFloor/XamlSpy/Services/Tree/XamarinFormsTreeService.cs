@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using FirstFloor.XamlSpy.Framework;
 
 namespace FirstFloor.XamlSpy.Services.Tree {
 	internal class XamarinFormsTreeService : TreeService<object> {

@@ -87,7 +87,7 @@ namespace FirstFloor.XamlSpy.Services.UI {
 		private void OnSelectionSettingsChanged(object sender, System.EventArgs e) {
 			RenderSelectionShape();
 			// Browsing mode follows the Browsing flag; any set bit counts.
-			IsSelecting = (service.SelectionSettings.Options & _SelectionOptions.Browsing) > 0;
+			IsSelecting = (service.SelectionSettings.Options & SelectionOptions.Browsing) > 0;
 		}
 
 		void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
@@ -327,11 +327,11 @@ namespace FirstFloor.XamlSpy.Services.UI {
 				RenderTransform = group
 			};
 
-			if((settings.Options & _SelectionOptions.Stroke) > 0) {
+			if((settings.Options & SelectionOptions.Stroke) > 0) {
 
 				// Inverted draws a thicker 3 pixel stroke with dash 2, gap 1; otherwise 1 pixel
 				// with dash 4, gap 3.
-				if((settings.Options & _SelectionOptions.Inverted) > 0) {
+				if((settings.Options & SelectionOptions.Inverted) > 0) {
 					result.StrokeThickness = 3;
 					result.StrokeDashArray.Add(2);
 					result.StrokeDashArray.Add(1);
@@ -341,7 +341,7 @@ namespace FirstFloor.XamlSpy.Services.UI {
 					result.StrokeDashArray.Add(4);
 					result.StrokeDashArray.Add(3);
 				}
-				if((settings.Options & _SelectionOptions.Animate) > 0) {
+				if((settings.Options & SelectionOptions.Animate) > 0) {
 					var animation = new System.Windows.Media.Animation.DoubleAnimation();
 					System.Windows.Media.Animation.Storyboard.SetTarget(animation, result);
 					System.Windows.Media.Animation.Storyboard.SetTargetProperty(animation, new PropertyPath("StrokeDashOffset"));
@@ -362,7 +362,7 @@ namespace FirstFloor.XamlSpy.Services.UI {
 					result.Triggers.Add(a);
 				}
 			}
-			if((settings.Options & _SelectionOptions.Fill) > 0) {
+			if((settings.Options & SelectionOptions.Fill) > 0) {
 				// Alpha 68 of 255 gives a fill about a quarter opaque in the stroke colour.
 				result.Fill = CreateTransparentBrush(b.Color, 68);
 			}
@@ -460,6 +460,9 @@ namespace FirstFloor.XamlSpy.Services.UI {
 				EventTracker tracker = new EventTracker(this, newValue);
 				newValue.SetValue(EventTrackerProperty, tracker);
 				newValue.SizeChanged += OnRootVisualSizeChanged;
+				// The cues lie over the root, whose coordinates the selection shape is drawn in.
+				cuesPopup.PlacementTarget = newValue;
+				cuesPopup.Placement = PlacementMode.Relative;
 				width = newValue.ActualWidth;
 				height = newValue.ActualHeight;
 			}
@@ -472,7 +475,8 @@ namespace FirstFloor.XamlSpy.Services.UI {
 		}
 
 		private FrameworkElement FindRootVisual() {
-			return null;
+			var application = Application.Current;
+			return application != null ? application.MainWindow : null;
 		}
 
 		private void OnTimerTick(object sender, object e) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CodePlex.XPathParser;
 
 namespace FirstFloor.XamlSpy.Services.Tree.XPath
 {

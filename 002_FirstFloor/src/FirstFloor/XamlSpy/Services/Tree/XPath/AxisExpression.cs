@@ -4,6 +4,8 @@ namespace FirstFloor.XamlSpy.Services.Tree.XPath
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Xml.XPath;
+    using CodePlex.XPathParser;
 
     /// <summary>
     /// One step of a path, such as child::Button or ancestor::*, resolved against the tree exposed

@@ -3,6 +3,8 @@ namespace FirstFloor.XamlSpy.Services.Tree.XPath
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Xml.XPath;
+    using CodePlex.XPathParser;
 
     internal class OperatorExpression : Expression
     {

@@ -3,6 +3,7 @@ namespace FirstFloor.XamlSpy.Services.Tree.XPath
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Xml.XPath;
 
     /// <summary>
     /// A step with a bracketed condition, such as Node[Condition]. The condition becomes an

@@ -2,6 +2,8 @@ namespace FirstFloor.XamlSpy.Services.Tree.XPath
 {
     using System;
     using System.Collections.Generic;
+    using System.Xml.XPath;
+    using CodePlex.XPathParser;
 
     /// <summary>
     /// The parser callback target. Each grammar production maps directly to one expression node,
