@@ -38,8 +38,23 @@ namespace FirstFloor.XamlSpy.Services.Tree
 
         #region Virtual methods
 
+        /// <summary>
+        /// Compares the tree with the copy of it that the last scan kept, and raises Changed with
+        /// the objects added and removed since. The first scan only takes the copy.
+        /// </summary>
         public virtual void ScanForChanges()
         {
+            var changes = new List<_TreeChange>();
+            if (this.shadowTree == null)
+            {
+                this.shadowTree = new ShadowTree<T>();
+                changes = null;
+            }
+
+            this.ScanChildren(this.shadowTree.Root, this.GetRootObjects().ToList(), changes);
+
+            if (changes != null && changes.Count > 0)
+                this.OnChanged(changes);
         }
 
         public virtual string GetDisplayName(T o)
@@ -201,6 +216,37 @@ namespace FirstFloor.XamlSpy.Services.Tree
         #endregion
 
         #region Helper methods
+
+        private ShadowTree<T> shadowTree;
+
+        private void ScanChildren(ShadowTreeNode<T> node, IList<T> children, List<_TreeChange> changes)
+        {
+            var ancestorKeys = (node == this.shadowTree.Root) ? new string[0] :
+                EnumerableHelper.GetEnumerable(node).Concat(node.GetAncestors()).Select(n => this.GetKey(n.Key)).ToArray();
+
+            foreach (var child in node.GetChildren().Where(c => !children.Contains(c.Key)).ToList())
+            {
+                var key = this.GetKey(child.Key);
+                var count = child.Remove();
+                if (changes != null)
+                    changes.Add(new _TreeChange { Type = TreeChangeType.Remove, Key = key, AncestorKeys = ancestorKeys, AffectedCount = count });
+            }
+
+            for (int i = 0; i < children.Count; i++)
+            {
+                var child = node.GetChildren().FirstOrDefault(c => c.Key == children[i]);
+                if (child != null)
+                {
+                    this.ScanChildren(child, this.GetChildren(children[i]).ToList(), changes);
+                    continue;
+                }
+
+                child = node.Add(children[i]);
+                this.ScanChildren(child, this.GetChildren(children[i]).ToList(), null);
+                if (changes != null)
+                    changes.Add(new _TreeChange { Type = TreeChangeType.Add, Key = this.GetKey(children[i]), AncestorKeys = ancestorKeys, NewIndex = i, NewObject = this.Serialize(children[i]), AffectedCount = 1 + child.GetDescendants().Count() });
+            }
+        }
 
         /// <summary>
         /// Pages are zero-based. For page 2 and pageSize 10 it skips 20 items and takes up to 10.

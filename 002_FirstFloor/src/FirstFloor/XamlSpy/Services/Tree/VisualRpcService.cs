@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Automation.Peers;
+using System.Windows.Threading;
 
 namespace FirstFloor.XamlSpy.Services.Tree {
 	/// <summary>
@@ -20,6 +21,10 @@ namespace FirstFloor.XamlSpy.Services.Tree {
 		public void Initialize() {
 			service.SelectedVisualChanged += OnSelectedVisualChanged;
 			service.Changed += OnVisualTreeChanged;
+			// the tree is compared with its last copy each second while an inspector listens for changes
+			var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+			timer.Tick += (sender, e) => { if (ShouldRaiseEvent("Changed")) service.ScanForChanges(); };
+			timer.Start();
 		}
 
 		#endregion
