@@ -130,7 +130,16 @@ namespace FirstFloor.XamlSpy.Networking
 
                 var data = new byte[count];
                 Array.Copy(buffer, data, count);
-                this.OnDataReceived(data);
+                try
+                {
+                    this.OnDataReceived(data);
+                }
+                catch (Exception e)
+                {
+                    // data that can't be read ends the connection
+                    this.CloseSocket(s, e.Message);
+                    return;
+                }
             }
         }
 

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using FirstFloor.XamlSpy.Networking;
 using Xunit;
 
 namespace FirstFloor.XamlSpy.Tests
 {
-    public class RpcSerializerTests
+    public class AgentWireTests
     {
         private static List<object> Parse(RpcSerializer serializer, byte[] data, int chunkSize)
         {
@@ -69,6 +72,56 @@ namespace FirstFloor.XamlSpy.Tests
             Assert.Equal("MainWindow.xaml|3", items[0].SourceInfo);
             Assert.Equal(error.Result, messages[1].Result);
             Assert.Equal(SelectionOptions.Default, ((_AppRegistration)messages[2].Result).SelectionSettings.Options);
+        }
+    
+
+        private class RecordingClient : FirstFloor.XamlSpy.Networking.TcpClient
+        {
+            public readonly List<byte> Received = new List<byte>();
+            public readonly List<string> Closed = new List<string>();
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+
+            protected override void OnDataReceived(byte[] data) { lock (Received) Received.AddRange(data); }
+            protected override void OnClosed(string reason) { Closed.Add(reason); Done.Set(); }
+            public void Send(byte[] data) { SendData(data); }
+        }
+
+        [Fact]
+        public void TcpClientExchangesDataUntilTheRemotePartyCloses()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var client = new RecordingClient();
+                var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                var accepted = listener.AcceptSocketAsync();
+                Assert.True(client.ConnectAsync("localhost:" + port).Wait(5000));
+                Assert.Equal(ConnectionStatus.Connected, client.Status);
+                Assert.Throws<AggregateException>(() => client.ConnectAsync("localhost:" + port).Wait());
+
+                using (var server = accepted.Result)
+                {
+                    client.Send(new byte[] { 1, 2, 3 });
+                    var buffer = new byte[3];
+                    Assert.Equal(3, server.Receive(buffer));
+                    Assert.Equal(new byte[] { 1, 2, 3 }, buffer);
+                    server.Send(new byte[] { 4, 5 });
+                    server.Shutdown(SocketShutdown.Both);
+                }
+
+                Assert.True(client.Done.Wait(5000));
+                Assert.Equal(new byte[] { 4, 5 }, client.Received);
+                Assert.Equal(new[] { "Connection closed by remote party" }, client.Closed);
+                Assert.Equal(ConnectionStatus.Disconnected, client.Status);
+                Assert.Null(client.RemoteEndPoint);
+                client.Close();
+                Assert.Single(client.Closed);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }
