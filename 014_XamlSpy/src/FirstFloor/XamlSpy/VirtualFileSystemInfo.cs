@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using System.Windows;
-using FirstFloor.XamlSpy.Resources;
 
 namespace FirstFloor.XamlSpy
 {

@@ -65,11 +65,11 @@ namespace FirstFloor.XamlSpy.Services {
         /// Yields at most two entries, 3 before 2, and skips null results.
         /// </summary>
         private IEnumerable<VirtualFileSystemInfo> EnumerateFileSystems() {
-            VirtualFileSystemInfo dirInfo = this.GetFileSystemInfo(3);
+            VirtualFileSystemInfo dirInfo = this.CreateVirtualFileSystem(3);
             if ((dirInfo != null)) {
                 yield return dirInfo;
             }
-            dirInfo = this.GetFileSystemInfo(2);
+            dirInfo = this.CreateVirtualFileSystem(2);
             if ((dirInfo != null)) {
                 yield return dirInfo;
             }

@@ -12,7 +12,7 @@ namespace FirstFloor.XamlSpy.Services
   /// <summary>
   /// Gives access to the content of the sandbox storage.
   /// </summary>
-  public class StorageService
+  public partial class StorageService
     : RpcService
   {
     /// <summary>
@@ -602,11 +602,15 @@ namespace FirstFloor.XamlSpy.Services
     private IEnumerable<T> GetFoldersAndFilesRecursively<T>(IsolatedStorageFile fs, string path, string searchFilter, Func<string, bool, T> entryFactory )
       where T : FileSystemEntryInfo
     {
-      // The same filter is applied when listing folders, so with a narrow search pattern folders
-      // that do not match are neither returned nor descended into.
-      foreach (var folder in GetFolders(fs, path, searchFilter))
+      // Every subfolder is descended into, not only the matching ones, so matches below
+      // non-matching folders are still found.
+      var matchingFolders = new HashSet<string>(GetFolders(fs, path, searchFilter));
+      foreach (var folder in GetFolders(fs, path, ServiceConstants.SearchFilter))
       {
-        yield return entryFactory(folder, false);
+        if (matchingFolders.Contains(folder))
+        {
+          yield return entryFactory(folder, false);
+        }
         foreach (var entry in GetFoldersAndFilesRecursively(fs, folder, searchFilter, entryFactory))
         {
           yield return entry;

@@ -1,0 +1,21 @@
+namespace FirstFloor.XamlSpy
+{
+    using System.Runtime.Serialization;
+
+    [DataContract(Name = "sq")]
+    public class SearchQuery
+    {
+        public SearchQuery()
+        {
+        }
+
+        [DataMember(Name = "t")]
+        public string SearchTerm { get; set; }
+
+        [DataMember(Name = "m")]
+        public int MaxResults { get; set; }
+
+        [DataMember(Name = "p")]
+        public string Path { get; set; }
+    }
+}
