@@ -2,6 +2,9 @@ using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Extensions
 {
+    // the storage tree's entry, not the P2P transfer class FirstFloor.XamlSpy.FileSystemEntry
+    using FileSystemEntry = FirstFloor.XamlSpy.IO.FileSystemEntry;
+
     internal static class FileSystemEntryExtensions
     {
         /// <summary>

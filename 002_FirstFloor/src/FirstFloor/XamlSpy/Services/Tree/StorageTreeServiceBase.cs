@@ -5,6 +5,9 @@ using FirstFloor.XamlSpy.Extensions;
 using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Services.Tree {
+	// the storage tree's entry, not the P2P transfer class FirstFloor.XamlSpy.FileSystemEntry
+	using FileSystemEntry = FirstFloor.XamlSpy.IO.FileSystemEntry;
+
 	abstract class StorageTreeServiceBase : TreeService<FileSystemEntry> {
 		/// <summary>
 		/// Keys are the storage id alone for a storage, or id, '?', path for an entry inside it.
