@@ -8,6 +8,18 @@ internal static partial class ErrorMessages {
         return "#bzv";
     }
 
+    internal static string of() {
+        return "#of";
+    }
+
+    internal static string oe() {
+        return "#oe";
+    }
+
+    internal static string ConnectionClosed() {
+        return "#ConnectionClosed";
+    }
+
     internal static string mr() {
         return "#mr";
     }

@@ -18,6 +18,12 @@ namespace FirstFloor.XamlSpy {
             }
         }
 
+        public static string PolicyServerAddressInUse {
+            get {
+                return "Policy server address {0} is already in use";
+            }
+        }
+
         public static string UnknownTokenType {
             get {
                 return "Unknown token type";

@@ -75,7 +75,7 @@ namespace FirstFloor.XamlSpy.Networking
 						task.ContinueWith(t =>
 							{
 								if (t.IsFaulted)
-									responseHandler(CreateErrorResult(t.Exception.InnerMost()), true);
+									responseHandler(CreateErrorResult(t.Exception.GetRootCause()), true);
 								else
 									responseHandler(t.Result, false);
 							});

@@ -11,8 +11,8 @@ namespace FirstFloor.XamlSpy.Services
     /// </summary>
     public class RpcServiceProvider : IRpcServiceProvider
     {
-        // Stores services by name
-        private Dictionary<string, RpcService> services = new Dictionary<string, RpcService>();
+        // Stores services by name; "P2P" and "p2p" are one service
+        private Dictionary<string, RpcService> services = new Dictionary<string, RpcService>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// Registers the specified service.

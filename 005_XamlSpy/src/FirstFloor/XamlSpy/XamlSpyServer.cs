@@ -61,7 +61,7 @@ namespace FirstFloor.XamlSpy {
             m_PolicyServer.Stop();
             m_RpcServer.Stop();
             m_Monitor.Stop();
-            m_P2PService.Shutdown();
+            m_P2PService.RemoveAllClients();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace FirstFloor.XamlSpy.Services
     /// Pairs inspected applications (Target) with inspector windows (Ui); all client and pair state
     /// is guarded by _syncLock.
     /// </summary>
-    public class P2PServerService : RpcService
+    internal class P2PServerService : RpcService
     {
         #region Private Fields
 
@@ -100,9 +100,9 @@ namespace FirstFloor.XamlSpy.Services
                 // The new client is already in _clients, but because its type differs from the
                 // filtered type it is never paired with itself.
                 remoteClients =
-                    client.ClientType == ClientType.Target ?
-                    _clients.Values.Where(c => c.ClientType == ClientType.Ui).ToArray() :
-                    _clients.Values.Where(c => c.ClientType == ClientType.Target).ToArray();
+                    client.ClientType == ClientType.Application ?
+                    _clients.Values.Where(c => c.ClientType == ClientType.Explorer).ToArray() :
+                    _clients.Values.Where(c => c.ClientType == ClientType.Application).ToArray();
             }
 
             _logger.Debug(CultureInfo.InvariantCulture, "Process {0} {1} endpoint is {2}.", client.Name, client.ClientType, client.RemoteEndPoint);
@@ -118,7 +118,7 @@ namespace FirstFloor.XamlSpy.Services
 
             // Highlight settings are read from the configuration on every registration, so changes
             // apply to clients that register later.
-            Config config = Config.Load();
+            Configuration.Config config = Configuration.Config.Load();
             HighlightElement highlight = config.Highlight;
             return new ClientRegistrationInfo
             {
@@ -248,7 +248,7 @@ namespace FirstFloor.XamlSpy.Services
         {
             lock (_syncLock)
             {
-                ClientInfo clientInfo = _clients.Values.FirstOrDefault(c => c.RemoteEndPoint == e.RemoteEndPoint);
+                ClientInfo clientInfo = _clients.Values.FirstOrDefault(c => c.RemoteEndPoint == e.EndPoint);
                 if (clientInfo != null)
                 {
                     _clients.Remove(clientInfo.ClientId);
