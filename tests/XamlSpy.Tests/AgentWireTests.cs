@@ -1,3 +1,4 @@
+extern alias agent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +7,8 @@ using System.Net.Sockets;
 using System.Threading;
 using FirstFloor.XamlSpy.Networking;
 using Xunit;
+using ReceiveState = agent::FirstFloor.XamlSpy.Networking.ReceiveState;
+using RpcSerializer = agent::FirstFloor.XamlSpy.Networking.RpcSerializer;
 
 namespace FirstFloor.XamlSpy.Tests
 {

@@ -1,3 +1,4 @@
+extern alias relay;
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -8,6 +9,10 @@ using FirstFloor.XamlSpy.Configuration;
 using FirstFloor.XamlSpy.Networking;
 using FirstFloor.XamlSpy.Services;
 using Xunit;
+using ReceiveState = relay::FirstFloor.XamlSpy.Networking.ReceiveState;
+using RpcContext = relay::FirstFloor.XamlSpy.Networking.RpcContext;
+using RpcSerializer = relay::FirstFloor.XamlSpy.Networking.RpcSerializer;
+using TcpClient = System.Net.Sockets.TcpClient;
 
 namespace FirstFloor.XamlSpy.Tests
 {

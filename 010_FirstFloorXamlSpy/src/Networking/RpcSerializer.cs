@@ -117,12 +117,13 @@ namespace FirstFloor.XamlSpy.Networking
         /// </summary>
         private static IEnumerable<Type> GetKnownTypes()
         {
-            // Serializable types
+            // Serializable types; the object generation's transfer classes (_App, _Request...), which
+            // share the assembly on the desktop side, are not on this wire and reuse its contract names
             var serializableTypes = typeof(RpcSerializer)
                 .GetTypeInfo()
                 .Assembly
                 .ExportedTypes
-                .Where(t => t.GetTypeInfo().GetCustomAttribute(typeof(DataContractAttribute)) != null);
+                .Where(t => t.GetTypeInfo().GetCustomAttribute(typeof(DataContractAttribute)) != null && !t.Name.StartsWith("_"));
 
             foreach (var t in serializableTypes)
             {
