@@ -1,4 +1,4 @@
-using FirstFloor.XamlSpy.Configuration;
+using FirstFloor.XamlSpy.Services.Config;
 using FirstFloor.XamlSpy.Text;
 using FirstFloor.XamlSpy.Xaml;
 using Microsoft.Build.Framework;
@@ -85,8 +85,12 @@ namespace FirstFloor.XamlSpy.Build.Tasks {
                 var typeResolver = XamlTypeResolver.Create(inputTypes);
                 Log.LogMessage(MessageImportance.Low, "Types loaded, elapsed {0:N0}ms", (DateTime.Now - t1).TotalMilliseconds);
 
+                // The settings come through ConfigService: Configuration.Config holds WPF colors,
+                // which an MSBuild on .NET Core can't load; both read the same config.xml.
+                var config = new ConfigService();
+                config.Load();
                 var settings = new XamlDecoratorSettings() {
-                    Config = Config.Load(),
+                    Config = config,
                     Platform = platform,
                     PlatformIdentifier = PlatformIdentifier,
                     SolutionPath = SolutionPath,

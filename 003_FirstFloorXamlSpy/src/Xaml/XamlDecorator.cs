@@ -36,7 +36,7 @@ namespace FirstFloor.XamlSpy.Xaml {
         /// </summary>
         public void Decorate() {
             // Nothing to decorate.
-            if(settings.XamlMetadataOptions == XamlMetadataOptions.Empty) return;
+            if(settings.XamlMetadataOptions == XamlMetadataOptions.None) return;
 
             string ns = GetPresentationsFoundationNamespace();
 
@@ -184,7 +184,7 @@ namespace FirstFloor.XamlSpy.Xaml {
             if(settings.TypeResolver == null) throw new ArgumentException(ErrorMessages.InvalidXamlResolver());
 
             // Nothing to decorate.
-            if(settings.XamlMetadataOptions == XamlMetadataOptions.Empty) return xaml;
+            if(settings.XamlMetadataOptions == XamlMetadataOptions.None) return xaml;
 
             XamlDecorator decorator = new XamlDecorator(XDocument.Parse(xaml, LoadOptions.PreserveWhitespace | LoadOptions.SetLineInfo), fileName, settings);
             decorator.Decorate();
@@ -205,7 +205,7 @@ namespace FirstFloor.XamlSpy.Xaml {
             if(settings.TypeResolver == null) throw new ArgumentException(ErrorMessages.InvalidXamlResolver());
 
             // Nothing to decorate.
-            if(settings.XamlMetadataOptions == XamlMetadataOptions.Empty) {
+            if(settings.XamlMetadataOptions == XamlMetadataOptions.None) {
                 File.Copy(sourcePath, targetPath, true);
                 return;
             }
@@ -213,6 +213,27 @@ namespace FirstFloor.XamlSpy.Xaml {
             XamlDecorator decorator = new XamlDecorator(XDocument.Load(sourcePath, LoadOptions.PreserveWhitespace | LoadOptions.SetLineInfo), sourcePath, settings);
             decorator.Decorate();
             decorator.Save(targetPath);
+        }
+
+        /// <summary>
+        /// Decorates XAML file with the options and service settings that the settings' Config holds:
+        /// the service always, the line info when the config asks for it.
+        /// </summary>
+        /// <param name="sourcePath">The source path.</param>
+        /// <param name="targetPath">The target path.</param>
+        /// <param name="uri">The page's path in the project.</param>
+        /// <param name="settings">Xaml decorator settings to use; its Config must be set.</param>
+        public static void Decorate(string sourcePath, string targetPath, string uri, XamlDecoratorSettings settings) {
+            if(uri == null) throw new ArgumentNullException("uri");
+            if(settings == null) throw new ArgumentNullException("settings");
+            if(settings.Config == null) throw new ArgumentException(ErrorMessages.ConfigExpected());
+
+            settings.XamlMetadataOptions = XamlMetadataOptions.SetService;
+            if(settings.Config.General.GenerateXamlSourceCodeLineInfo)
+                settings.XamlMetadataOptions |= XamlMetadataOptions.SetLineInfo;
+            settings.XamlSpyServiceSettings = XamlSpyServiceSettings.FromConfig(settings.Config, settings.Platform);
+
+            DecorateFile(sourcePath, targetPath, settings);
         }
     }
 }

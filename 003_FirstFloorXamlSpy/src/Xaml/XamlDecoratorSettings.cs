@@ -1,3 +1,5 @@
+using FirstFloor.XamlSpy.Services.Config;
+
 namespace FirstFloor.XamlSpy.Xaml {
     /// <summary>
     /// Xaml Decorator settings.
@@ -33,5 +35,20 @@ namespace FirstFloor.XamlSpy.Xaml {
         /// </summary>
         /// <value>The xaml resolver to use.</value>
         public XamlTypeResolver TypeResolver { get; set; }
+
+        /// <summary>
+        /// Gets or sets the settings that the four-argument Decorate takes its options from.
+        /// </summary>
+        public ConfigService Config { get; set; }
+
+        /// <summary>
+        /// Gets or sets the project's target platform identifier.
+        /// </summary>
+        public string PlatformIdentifier { get; set; }
+
+        /// <summary>
+        /// Gets or sets the solution path.
+        /// </summary>
+        public string SolutionPath { get; set; }
     }
 }

@@ -47,7 +47,7 @@ namespace FirstFloor.XamlSpy.Xaml {
         }
 
         private void FillXmlnsLinks(AssemblyDefinition assembly) {
-            foreach (var a in assembly.CustomAttributes.Where(a => a.Is<XmlnsDefinitionAttribute>()).Select(a => new { XmlNamespace = (string)a.ConstructorArguments[0].Value, ClrNamespace = (string)a.ConstructorArguments[1].Value }))
+            foreach (var a in assembly.CustomAttributes.Where(a => a.AttributeType.Name == "XmlnsDefinitionAttribute").Select(a => new { XmlNamespace = (string)a.ConstructorArguments[0].Value, ClrNamespace = (string)a.ConstructorArguments[1].Value }))
                 this.FillXmlnsLinks(a.XmlNamespace, a.ClrNamespace);
 
             // Every namespace holding public enums in System.Windows is filed under the key

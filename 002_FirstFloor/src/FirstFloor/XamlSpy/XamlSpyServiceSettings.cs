@@ -6,7 +6,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Provides access to inspector service settings. This class is immutable.
     /// </summary>
-    public class XamlSpyServiceSettings
+    public partial class XamlSpyServiceSettings
     {
         public XamlSpyServiceSettings(string address, int port, string password)
         {
