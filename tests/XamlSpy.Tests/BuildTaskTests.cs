@@ -191,7 +191,7 @@ namespace FirstFloor.XamlSpy.Tests
             config.Load();
             config.Service.Password = "04711";
             config.Selection.SetOption(SelectionOptions.Fill, true);
-            config.Selection.SetOption(SelectionOptions.ThickBorder, false);
+            config.Selection.SetOption(SelectionOptions.Inverted, false);
             bool saved = false;
             config.Saved += (s, e) => saved = true;
 
@@ -205,7 +205,7 @@ namespace FirstFloor.XamlSpy.Tests
             var again = new ConfigService();
             again.Load();
             Assert.Equal("04711", again.Service.Password);
-            Assert.Equal(SelectionOptions.Border | SelectionOptions.Fill, again.Selection.Options);
+            Assert.Equal(SelectionOptions.Stroke | SelectionOptions.Fill, again.Selection.Options);
             Assert.Equal(0xFFFF0000, again.Selection.Color);
         }
 

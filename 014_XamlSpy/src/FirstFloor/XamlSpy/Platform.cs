@@ -13,6 +13,11 @@ namespace FirstFloor.XamlSpy
         XboxOne = 5,
         Android = 6,
         IOS = 7,
-        MacOS = 8
+        MacOS = 8,
+        // The build tasks' names (003, 004): a Windows Store app is a WinRT app; Silverlight 5 and 4
+        // apps get a startup class in place of decorated XAML.
+        WindowsStore = WinRt,
+        Silverlight5 = 9,
+        Silverlight4 = 10
     }
 }

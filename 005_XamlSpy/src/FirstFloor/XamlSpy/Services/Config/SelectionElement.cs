@@ -1,7 +1,7 @@
 namespace FirstFloor.XamlSpy.Services.Config
 {
     /// <summary>
-    /// How the inspected app highlights the selected element; by default a thick red border.
+    /// How the inspected app highlights the selected element; by default SelectionOptions.Default, in red.
     /// </summary>
     public class SelectionElement
     {
