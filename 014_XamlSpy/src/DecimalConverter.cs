@@ -11,7 +11,7 @@ sealed class DecimalConverter : NumberConverterBase<decimal>
     {
     }
 
-    protected override decimal ParseWithStyle(string text, int style)
+    protected override decimal ConvertFromString(string text, int style)
     {
         throw new NotSupportedException();
     }
@@ -19,12 +19,12 @@ sealed class DecimalConverter : NumberConverterBase<decimal>
     /// <summary>
     /// NumberStyles.Float allows a sign, a decimal point and an exponent but no group separators.
     /// </summary>
-    protected override decimal ParseDecimal(string text, NumberFormatInfo format)
+    protected override decimal ParseWithFormat(string text, NumberFormatInfo format)
     {
         return decimal.Parse(text, NumberStyles.Float, format);
     }
 
-    protected override string FormatDecimal(decimal value, NumberFormatInfo format)
+    protected override string FormatWithFormat(decimal value, NumberFormatInfo format)
     {
         return string.Format(format, ResourceStringDecoder.GetString(-1878153573), value);
     }

@@ -42,19 +42,4 @@ internal sealed partial class PopupAdornerHost : IDisposable {
     public IEnumerable<Popup> GetPopups() {
         yield break;
     }
-
-    /// <summary>
-    /// Gets open windows
-    /// </summary>
-    /// <param name="allThreads">When <c>false</c>, only windows of the calling thread are returned</param>
-    public static IEnumerable<Window> EnumerateWindows(bool allThreads) {
-        foreach (var window in FindAll<Window>()) {
-            // Comparing against the dispatcher thread filters windows owned by other UI threads.
-            if (!allThreads && window.Dispatcher.Thread != Thread.CurrentThread) {
-                continue;
-            }
-
-            yield return window;
-        }
-    }
 }

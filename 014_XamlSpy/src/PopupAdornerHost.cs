@@ -11,13 +11,12 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using FirstFloor.XamlSpy;
 using FirstFloor.XamlSpy.UI.Controls;
-using FirstFloor.XamlSpy.XAF;
 
 /// <summary>
 /// Hosts the cue overlay layers for one window, either in a transparent popup or in the window's
 /// adorner layer, and polls on a timer until it can attach to an element.
 /// </summary>
-sealed class PopupAdornerHost : IDisposable
+sealed partial class PopupAdornerHost : IDisposable
 {
     /// <summary>
     /// A fresh id per host is set as the automation id on its popup or adorner, so the host's own

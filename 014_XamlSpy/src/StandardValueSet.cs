@@ -1,10 +1,10 @@
 internal interface StandardValueSet
 {
-    bool IsSupported();
+    string[] HandledTypeNames { get; }
 
-    bool IsExclusive();
+    bool SupportsStandardValuesSet { get; }
 
-    bool TryConvert(object value, out string text);
+    bool TryConvertToString(object value, out string text);
 
-    bool TryConvert(string text, out object value);
+    bool TryConvertFromString(string text, out object value);
 }

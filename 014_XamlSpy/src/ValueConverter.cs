@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -28,6 +29,11 @@ abstract class ValueConverter<T> : StandardValueSet
     {
         get { return true; }
     }
+
+    /// <summary>
+    /// The settings of a value as name/value pairs; none by default.
+    /// </summary>
+    public virtual IEnumerable<KeyValuePair<string, string>> GetDetails(T value) { return Enumerable.Empty<KeyValuePair<string, string>>(); }
 
     public virtual T ConvertFromString(string text) { throw new NotSupportedException(); }
     public virtual string ConvertToString(T value) { throw new NotSupportedException(); }

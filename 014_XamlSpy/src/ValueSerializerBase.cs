@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows;
 using FirstFloor.XamlSpy;
 
@@ -8,13 +9,13 @@ using FirstFloor.XamlSpy;
 /// Base for serializers that list an object's properties as PropertyValue entries and write edited
 /// text back into them.
 /// </summary>
-abstract class ValueSerializerBase : cc
+abstract class ValueSerializerBase : IPropertyValueReader
 {
     protected ValueSerializerBase()
     {
     }
 
-    #region cc interface.
+    #region IPropertyValueReader interface.
 
     public virtual string GetValueText(object obj)
     {
@@ -31,12 +32,44 @@ abstract class ValueSerializerBase : cc
         throw new NotSupportedException();
     }
 
-    public abstract IEnumerable<PropertyValue> GetPropertyValues(ObjectIdentifier id, object value, bool providerOnly);
-    public abstract void SetPropertyValue(object obj, string propertyName, string value);
+    /// <summary>
+    /// The object's own properties; the attached ones only matter to serializers that list them.
+    /// </summary>
+    public virtual IEnumerable<PropertyValue> GetPropertyValues(ObjectIdentifier id, object value, bool providerOnly)
+    {
+        return GetProperties(value, id);
+    }
 
+    public virtual IEnumerable<PropertyValue> GetProperties(object value, ObjectIdentifier id)
+    {
+        throw new NotSupportedException();
+    }
 
+    public virtual void SetPropertyValue(object obj, string propertyName, string value)
+    {
+        throw new NotSupportedException();
+    }
 
-    #endregion cc interface.
+    /// <summary>
+    /// Reads a member by the name it was listed under: "[3]" is the fourth item, "[Key]" the
+    /// resource with that key.
+    /// </summary>
+    public virtual object GetMemberValue(object obj, string member)
+    {
+        int index;
+        string key;
+        if (TryParseBracketedInt(member, out index))
+        {
+            return BindingPropertyReader.GetItems(obj).ElementAt(index);
+        }
+        if (TryUnbracket(member, out key))
+        {
+            return ResourceResolver.GetResources(obj)[key];
+        }
+        throw new NotSupportedException();
+    }
+
+    #endregion IPropertyValueReader interface.
     #region Protected interface.
 
     /// <summary>
@@ -177,13 +210,13 @@ abstract class ValueSerializerBase : cc
 
     protected static string FormatString(string key)
     {
-        // The doubled braces escape the literal ones; key "Title" gives "{is res:Title}".
-        return string.Format(CultureInfo.InvariantCulture, "{{is res:{0}}}", key);
+        // Bracketed, the form TryUnbracket reads back; key "Title" gives "[Title]".
+        return string.Format(CultureInfo.InvariantCulture, "[{0}]", key);
     }
 
     protected static string FormatInt(int index)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{{is res:{0}}}", index);
+        return string.Format(CultureInfo.InvariantCulture, "[{0}]", index);
     }
 
     /// <summary>

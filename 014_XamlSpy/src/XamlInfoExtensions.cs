@@ -31,7 +31,7 @@ internal static partial class XamlInfoExtensions
 		{
 			if (CollectionValueLookup.aqd(itemType.bde(), out StandardValueSet collectionValues))
 			{
-				typeDefinitionInfo.CollectionMemberValues = collectionValues.oj();
+				typeDefinitionInfo.CollectionMemberValues = collectionValues.HandledTypeNames;
 			}
 			if (typeDefinitionInfo.CollectionMemberValues == null && TypeMemberCollector.bfu(itemType.bde()))
 			{

@@ -1,10 +1,19 @@
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
 using System.Xml;
 
 /// <summary>
 /// Reads attribute values from XML content
 /// </summary>
 internal static class XmlAttributeValues {
+
+    /// <summary>
+    /// True inside a XAML designer, where the agent doesn't start.
+    /// </summary>
+    public static bool IsInDesignMode() {
+        return DesignerProperties.GetIsInDesignMode(new DependencyObject());
+    }
 
     /// <summary>
     /// Returns the Source attribute of every ResourceDictionary element

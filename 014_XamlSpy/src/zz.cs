@@ -108,9 +108,9 @@ internal sealed class SelectionOverlay : AdornerBase {
     private IEnumerable<UIElement> GetHitRoots() {
         // Roots are reversed so later entries, taken to be the topmost popups, are tested first;
         // for a Popup the hit test runs on its Child, because the Popup itself has no visual
-        // content in the host tree.
+        // content in the host tree. The roots are the host's element and its popups.
         return (
-            from e in this.ob().EnumerateElements(true)
+            from e in this.ob().GetElements(true)
             select new { E = e, Popup = e as Popup }).Reverse().Select(e => e.Popup == null ? e.E : e.Popup.Child);
     }
 
@@ -350,7 +350,7 @@ internal sealed class SelectionOverlay : AdornerBase {
     /// Returns a solid color with the given opacity.
     /// </summary>
     public static SolidColorBrush CreateBrush(Color color, byte alpha) {
-        return new SolidColorBrush(ColorHelper.nv(alpha, color.R, color.G, color.B));
+        return new SolidColorBrush(Color.FromArgb(alpha, color.R, color.G, color.B));
     }
 
 #region Show
@@ -383,8 +383,8 @@ internal sealed class SelectionOverlay : AdornerBase {
                     text = $"{text}, {name}";
                 }
 
-                if (SourceInfo.jk(filePath, out var fileSpec)) {
-                    text = $"{text}, {fileSpec.jl()}:{fileSpec.bas()}";
+                if (SourceInfo.TryParse(filePath, out var fileSpec)) {
+                    text = $"{text}, {fileSpec.FileName}:{fileSpec.LineNumber}";
                 }
 
                 var textBlock = new TextBlock {

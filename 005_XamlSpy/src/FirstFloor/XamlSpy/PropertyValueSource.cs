@@ -1,11 +1,15 @@
+using System.Runtime.Serialization;
+
 namespace FirstFloor.XamlSpy {
     /// <summary>
-    /// Where a property value shown in the inspector came from.
+    /// Where a property value shown in the inspector came from. A data contract, so that an array of
+    /// sources can be the answer of a call.
     /// </summary>
+    [DataContract(Name = "pvs")]
     public enum PropertyValueSource {
-        Unknown,
-        Inherited,
-        Local,
-        LocalBinding,
+        [EnumMember] Unknown,
+        [EnumMember] Inherited,
+        [EnumMember] Local,
+        [EnumMember] LocalBinding,
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using FirstFloor.XamlSpy.Resources;
 using System.Globalization;
 
 namespace FirstFloor.XamlSpy

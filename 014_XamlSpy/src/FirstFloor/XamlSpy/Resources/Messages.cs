@@ -1,4 +1,4 @@
-namespace FirstFloor.XamlSpy.Resources
+namespace FirstFloor.XamlSpy
 {
   /// <summary>
   /// Messages the agent shows in its overlay.
@@ -7,5 +7,22 @@ namespace FirstFloor.XamlSpy.Resources
   {
     public const string ServiceNoRemoteAddress = "XAML Spy: no address of the XAML Spy service is set.";
     public const string ServiceExceptionOnTcpClientInitialize = "XAML Spy: could not connect to the XAML Spy service ({0}).";
+
+    /// <summary>
+    /// The text of a notice: "premium-ready" when an inspector connected after the service confirmed
+    /// the registration, "premium-downgraded" when it connected without.
+    /// </summary>
+    public static string GetNotice(string notice)
+    {
+      switch (notice)
+      {
+        case "premium-ready":
+          return "XAML Spy is connected.";
+        case "premium-downgraded":
+          return "XAML Spy is connected, but the service did not confirm the registration.";
+        default:
+          return notice;
+      }
+    }
   }
 }

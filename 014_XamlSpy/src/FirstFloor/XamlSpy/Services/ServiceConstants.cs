@@ -23,5 +23,10 @@ namespace FirstFloor.XamlSpy.Services
   internal static class RpcNames
   {
     public const string OnSensorReading = "OnSensorReading";
+
+    /// <summary>
+    /// Takes the agent's client id and the ids of the path from a root object to the element picked.
+    /// </summary>
+    public const string OnElementSelected = "OnElementSelected";
   }
 }

@@ -5,7 +5,7 @@ namespace FirstFloor.XamlSpy.Services {
     using System.Windows;
     using System.Windows.Automation;
     
-    public class UIService : RpcService {
+    public partial class UIService : RpcService {
         
         private IEnumerable<ObjectInfo> SearchImpl(SearchRequestInfo req, DependencyObject root) {
             // When TypeFilter is set, only an exact full type name matches. Otherwise an element

@@ -1,8 +1,3 @@
-using System.Windows.Controls.Primitives;
-using System.Windows;
-using FirstFloor.XamlSpy.Diagnostics;
-using System.Windows.Controls;
-using FirstFloor.XamlSpy.Resources;
 
 namespace FirstFloor.XamlSpy.UI
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using FirstFloor.XamlSpy.Resources;
 using System.Windows;
 using System.Windows.Media;
 

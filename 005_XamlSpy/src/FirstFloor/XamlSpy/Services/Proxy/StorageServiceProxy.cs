@@ -58,7 +58,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntry>("GetFolderOrFileAsync", this.fsInfo.Identifier, path);
+                return InvokeAsync<FileSystemEntry>("GetFolderOrFile", this.fsInfo.Identifier, path);
             }
         }
 
@@ -70,7 +70,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntry[]>("GetFoldersAndFilesAsync", this.fsInfo.Identifier, path);
+                return InvokeAsync<FileSystemEntry[]>("GetFoldersAndFiles", this.fsInfo.Identifier, path);
             }
         }
 
@@ -83,7 +83,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntryInfo[]>("GetAllFoldersAndFilesAsync", this.fsInfo.Identifier, path);
+                return InvokeAsync<FileSystemEntryInfo[]>("GetAllFoldersAndFiles", this.fsInfo.Identifier, path);
 
             }
         }
@@ -96,7 +96,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntry[]>("SearchAsync", this.fsInfo.Identifier, query);
+                return InvokeAsync<FileSystemEntry[]>("Search", this.fsInfo.Identifier, query);
             }
         }
 
@@ -115,7 +115,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
                 while (true)
                 {
                     monitor.ThrowIfCancellationRequested();
-                    FilePage info = await InvokeAsync<FilePage>("ReadFileAsync", fsInfo.Identifier, path, i++, FilePageSize);
+                    FilePage info = await InvokeAsync<FilePage>("ReadFilePage", fsInfo.Identifier, path, i++, FilePageSize);
                     target.Write(info.Data, 0, info.Data.Length);
                     // A page shorter than FilePageSize marks the end of the file. A file that is
                     // an exact multiple of the page size ends with an empty page.
@@ -169,7 +169,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
                     source.Read(buffer, 0, buffer.Length);
                     // The service returns the path actually written; later pages and the final
                     // lookup use it because the collision option may have chosen a different name.
-                    path = await InvokeAsync<string>("WriteFileAsync", this.fsInfo.Identifier, path, buffer, (int)option);
+                    path = await InvokeAsync<string>("WriteFilePage", this.fsInfo.Identifier, path, buffer, (int)option);
                     if (monitor != null && i % 8 == 0)
                     {
                         int l = (i - 1) * FilePageSize + (int)len;
@@ -189,7 +189,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntry>("CreateFolderAsync", this.fsInfo.Identifier, path, (int)option);
+                return InvokeAsync<FileSystemEntry>("CreateFolder", this.fsInfo.Identifier, path, (int)option);
 
             }
         }
@@ -202,7 +202,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<FileSystemEntry>("RenameFolderOrFileAsync", this.fsInfo.Identifier, path, newFileName, (int)option);
+                return InvokeAsync<FileSystemEntry>("RenameFolderOrFile", this.fsInfo.Identifier, path, newFileName, (int)option);
             }
         }
 
@@ -215,7 +215,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             }
             else
             {
-                return InvokeAsync<object>("DeleteFoldersAndFilesAsync", this.fsInfo.Identifier, paths);
+                return InvokeAsync<object>("DeleteFoldersAndFiles", this.fsInfo.Identifier, paths);
             }
         }
 
@@ -231,7 +231,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
             if (client == null)
                 throw new ArgumentNullException("client");
 
-            return client.InvokeAsync<VirtualFileSystemInfo[]>("storage", "GetFileSystems");
+            return client.InvokeAsync<VirtualFileSystemInfo[]>("storage", "GetStorageFileSystems");
         }
     }
 }

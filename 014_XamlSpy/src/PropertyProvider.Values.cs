@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using FirstFloor.XamlSpy;
+
+internal sealed partial class PropertyProvider
+{
+	/// <summary>
+	/// The properties of the object, with the attached properties that apply to it when asked for;
+	/// each value says whether it is set locally, bound, or differs from the default.
+	/// </summary>
+	public override IEnumerable<PropertyValue> GetPropertyValues(ObjectIdentifier id, object target, bool includeAttached)
+	{
+		IEnumerable<MemberInfoEntry> members = TypeMemberCollector.alb(target.GetType(), false);
+		if (includeAttached && target is UIElement)
+		{
+			members = members.Concat(GetProperties());
+		}
+		foreach (MemberInfoEntry member in DistinctByBase.DistinctBy(members, m => m.ym()))
+		{
+			if (!AppliesTo(member, target))
+			{
+				continue;
+			}
+			object value = null;
+			try
+			{
+				value = member.bdb(target);
+			}
+			catch (Exception)
+			{
+			}
+			object localValue = null;
+			DependencyObject dependencyObject = target as DependencyObject;
+			if (dependencyObject != null && member.bcv() != null && !(member.IsAttached() && member.bcw().bde() == typeof(Storyboard) && !(target is Timeline)))
+			{
+				localValue = dependencyObject.ReadLocalValue(member.bcv());
+			}
+			bool hasLocalValue = localValue != null && localValue != DependencyProperty.UnsetValue;
+			PropertyValue result;
+			if (!TryBuildPropertyValue(id, member.ym(), value, member.bda(), hasLocalValue, out result))
+			{
+				continue;
+			}
+			if (member.bcv() != null)
+			{
+				var expression = localValue as BindingExpression;
+				if (expression != null)
+				{
+					result.Source = PropertyValueSource.LocalBinding;
+					result.SourceDescription = "{Binding" + string.Join(",", new BindingPropertyList().GetDetails(expression.ParentBinding).Select(d => string.Format(CultureInfo.InvariantCulture, " {0}={1}", d.Key, d.Value))) + "}";
+				}
+				else if (localValue == DependencyProperty.UnsetValue)
+				{
+					object defaultValue = member.bcv().GetMetadata(dependencyObject).DefaultValue;
+					if (value != null && !value.Equals(defaultValue))
+					{
+						result.Source = PropertyValueSource.Inherited;
+					}
+				}
+				else if (localValue != null)
+				{
+					result.Source = PropertyValueSource.Local;
+				}
+			}
+			yield return result;
+		}
+	}
+
+	/// <summary>
+	/// An attached property applies to the objects its Get method takes.
+	/// </summary>
+	private static bool AppliesTo(MemberInfoEntry member, object target)
+	{
+		if (!member.IsAttached())
+		{
+			return true;
+		}
+		MethodInfo getter = member.bcw().bde().GetMethod("Get" + member.bcv().Name, BindingFlags.Public | BindingFlags.Static);
+		return getter.GetParameters()[0].ParameterType.IsInstanceOfType(target);
+	}
+
+	/// <summary>
+	/// The class types of the loaded assemblies that can declare attached properties.
+	/// </summary>
+	private static IEnumerable<Type> bbv()
+	{
+		Func<AssemblyName, bool> filter = PredicateCache.AssemblyNameFilter ?? (PredicateCache.AssemblyNameFilter = new Func<AssemblyName, bool>(PredicateCache.Instance.qr));
+		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+		{
+			if (assembly.IsDynamic || !filter(assembly.GetName()))
+			{
+				continue;
+			}
+			Type[] types;
+			try
+			{
+				types = assembly.GetExportedTypes();
+			}
+			catch (Exception)
+			{
+				continue;
+			}
+			foreach (Type type in types)
+			{
+				if (type.IsClass && !type.IsGenericType)
+				{
+					yield return type;
+				}
+			}
+		}
+	}
+
+	private sealed partial class PredicateCache
+	{
+		/// <summary>
+		/// The content property, the one XAML fills with an element's content.
+		/// </summary>
+		internal bool qq(MemberInfoEntry member)
+		{
+			var attribute = member.bcw().bde().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
+			return attribute != null && attribute.Name == member.ym();
+		}
+
+		/// <summary>
+		/// Leaves out the base class libraries, which declare no attached properties.
+		/// </summary>
+		internal bool qr(AssemblyName name)
+		{
+			return name.Name != "mscorlib" && !name.Name.StartsWith("System", StringComparison.Ordinal) && !name.Name.StartsWith("Microsoft.", StringComparison.Ordinal);
+		}
+	}
+
+	private sealed partial class PropertyNameFilter
+	{
+		internal bool qs(MemberInfoEntry member)
+		{
+			return member.ym() == PropertyName;
+		}
+	}
+}

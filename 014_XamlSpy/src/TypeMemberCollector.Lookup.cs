@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal static partial class TypeMemberCollector
+{
+    public static IEnumerable<MemberInfoEntry> alb(Type type)
+    {
+        return GetAssemblyMembers(type);
+    }
+
+    public static IEnumerable<MemberInfoEntry> alb(Type type, bool propertiesOnly)
+    {
+        return GetHierarchyMembers(type, propertiesOnly);
+    }
+
+    /// <summary>
+    /// True when values of the given type are also of baseType.
+    /// </summary>
+    public static bool alb(Type baseType, TypeMetadata type)
+    {
+        return baseType.IsAssignableFrom(type.bde());
+    }
+
+    /// <summary>
+    /// The name as C# writes it, without namespace: "List&lt;String&gt;" for a generic type.
+    /// </summary>
+    public static string bfs(Type type)
+    {
+        if (!type.IsGenericType)
+        {
+            return type.Name;
+        }
+        string name = type.Name;
+        int tick = name.IndexOf('`');
+        if (tick != -1)
+        {
+            name = name.Substring(0, tick);
+        }
+        return name + "<" + string.Join(",", type.GetGenericArguments().Select(bfs)) + ">";
+    }
+
+    /// <summary>
+    /// True when an item of the type can be created: a public class with a public parameterless
+    /// constructor.
+    /// </summary>
+    public static bool bfu(Type type)
+    {
+        return type.IsVisible && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructor(Type.EmptyTypes) != null;
+    }
+
+    /// <summary>
+    /// Public types are known; the members of other types are those of their nearest public base.
+    /// </summary>
+    public static bool IsKnownType(Type type)
+    {
+        return type.IsVisible;
+    }
+
+    public static Type GetBaseType(Type type)
+    {
+        return type.BaseType;
+    }
+}
