@@ -64,6 +64,15 @@ internal sealed class MemberInfoEntry
         return property == null;
     }
 
+    /// <summary>
+    /// A property applies to the objects of its type, an attached property to those its Get method
+    /// takes.
+    /// </summary>
+    public bool AppliesTo(object target)
+    {
+        return property != null || getter.GetParameters()[0].ParameterType.IsInstanceOfType(target);
+    }
+
     public string ym()
     {
         return name;

@@ -24,7 +24,7 @@ internal sealed partial class PropertyProvider
 		}
 		foreach (MemberInfoEntry member in DistinctByBase.DistinctBy(members, m => m.ym()))
 		{
-			if (!AppliesTo(member, target))
+			if (!member.AppliesTo(target))
 			{
 				continue;
 			}
@@ -71,19 +71,6 @@ internal sealed partial class PropertyProvider
 			}
 			yield return result;
 		}
-	}
-
-	/// <summary>
-	/// An attached property applies to the objects its Get method takes.
-	/// </summary>
-	private static bool AppliesTo(MemberInfoEntry member, object target)
-	{
-		if (!member.IsAttached())
-		{
-			return true;
-		}
-		MethodInfo getter = member.bcw().bde().GetMethod("Get" + member.bcv().Name, BindingFlags.Public | BindingFlags.Static);
-		return getter.GetParameters()[0].ParameterType.IsInstanceOfType(target);
 	}
 
 	/// <summary>

@@ -26,10 +26,14 @@ namespace FirstFloor.XamlSpy.UI.Controls {
             ApplyTemplate();
             var root = VisualTreeHelper.GetChildrenCount(this) > 0 ? VisualTreeHelper.GetChild(this, 0) as FrameworkElement : null;
             if (root != null) {
-                foreach (object resource in root.Resources.Values) {
-                    var storyboard = resource as Storyboard;
+                foreach (object key in new System.Collections.ArrayList(root.Resources.Keys)) {
+                    var storyboard = root.Resources[key] as Storyboard;
                     if (storyboard == null) {
                         continue;
+                    }
+                    if (storyboard.IsFrozen) {
+                        storyboard = storyboard.Clone();
+                        root.Resources[key] = storyboard;
                     }
                     foreach (Timeline timeline in storyboard.Children) {
                         string name = Storyboard.GetTargetName(timeline);
