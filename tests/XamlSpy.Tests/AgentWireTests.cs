@@ -1,4 +1,3 @@
-extern alias agent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,8 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using FirstFloor.XamlSpy.Networking;
 using Xunit;
-using ReceiveState = agent::FirstFloor.XamlSpy.Networking.ReceiveState;
-using RpcSerializer = agent::FirstFloor.XamlSpy.Networking.RpcSerializer;
+using RpcSerializer = ArrayTypeCatalog;
 
 namespace FirstFloor.XamlSpy.Tests
 {

@@ -9,7 +9,7 @@ using FirstFloor.XamlSpy.Services;
 
 namespace FirstFloor.XamlSpy.Networking
 {
-	class RpcMessageHandler
+	partial class RpcMessageHandler
 	{
 		private IRpcServiceProvider serviceProvider;
 

@@ -8,7 +8,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Provides a set of extension methods for the <see cref="Assembly"/> class.
     /// </summary>
-    internal static class AssemblyExtensions
+    public static partial class AssemblyExtensions
     {
         /// <summary>
         /// Gets a collection of exported types defined in the assembly.

@@ -1,13 +1,25 @@
 using System;
+using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Members;
 
 namespace FirstFloor.XamlSpy
 {
     /// <summary>
-    /// Helpers over any object of the inspected application.
+    /// Helpers over any object of the inspected application, and the member service and type
+    /// definition of its type.
     /// </summary>
     internal static class ObjectExtensions
     {
+        public static TypeDefinition GetTypeDefinition(this Type type)
+        {
+            return TypeDefinition.GetTypeDefinition(type);
+        }
+
+        public static IMemberService GetMemberService(this Type type)
+        {
+            return ServiceProvider.GetService<MemberServiceProvider>().GetMemberService(type);
+        }
+
         public static TypeDefinition GetTypeDefinition(this object o)
         {
             if (o == null)

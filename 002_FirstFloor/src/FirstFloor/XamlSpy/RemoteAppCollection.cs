@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 
 namespace FirstFloor.XamlSpy
 {
-    internal class RemoteAppCollection : ReadOnlyCollection<RemoteApp>
+    public class RemoteAppCollection : ReadOnlyCollection<RemoteApp>
     {
         /// <summary>
         /// Wraps the given list without copying it, so later changes to that list show through.

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using FirstFloor.XamlSpy.Services;
-using FirstFloor.XamlSpy.Services.Members;
 
 namespace FirstFloor.XamlSpy
 {
@@ -162,16 +160,6 @@ namespace FirstFloor.XamlSpy
                 .Where(p => p.GetIndexParameters().Length == 0 && Equals(p.GetValue(null, null), value))
                 .Select(p => p.Name)
                 .FirstOrDefault();
-        }
-
-        public static TypeDefinition GetTypeDefinition(this Type type)
-        {
-            return TypeDefinition.GetTypeDefinition(type);
-        }
-
-        public static IMemberService GetMemberService(this Type type)
-        {
-            return ServiceProvider.GetService<MemberServiceProvider>().GetMemberService(type);
         }
 
         private static T Required<T>(T member, Type type, string name, bool required)

@@ -38,7 +38,7 @@ namespace FirstFloor.XamlSpy
             // A null or unparsable value is ignored. Each valid change calls Connect again with
             // the new settings.
             if (XamlSpyServiceSettings.TryParse(value, out settings))
-                ServiceProvider.GetService<XamlSpyService>().Connect(settings);
+                XamlSpyService.Current.Connect(settings);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace FirstFloor.XamlSpy
     using System.Linq;
     using System.Reflection;
 
-    public static class AssemblyExtensions
+    public static partial class AssemblyExtensions
     {
         [DebuggerNonUserCode]
         public static IEnumerable<Type> GetExportedTypesSafe(this Assembly assembly)

@@ -9,7 +9,7 @@ namespace FirstFloor.XamlSpy.Networking {
 
     internal class RpcClient : TcpClient {
 
-        private RpcSerializer serializer = new RpcSerializer();
+        private ArrayTypeCatalog serializer = new ArrayTypeCatalog();
         private RpcMessageHandler messageHandler = new RpcMessageHandler();
         private ReceiveState receiveState = new ReceiveState();
         private Dictionary<long, Action<_Response>> responseHandlers = new Dictionary<long, Action<_Response>>();

@@ -1,7 +1,7 @@
 using System;
 
 namespace FirstFloor.XamlSpy.Networking {
-    internal class RpcException : Exception {
+    internal partial class RpcException : Exception {
         public RpcException(_Exception error) : base(error != null ? error.Message : null) {
             if (error == null)
                 throw new ArgumentNullException("error");

@@ -8,7 +8,9 @@ using System.Linq;
 
 namespace FirstFloor.XamlSpy.Networking {
 
-    internal class RpcMessageHandler {
+    internal partial class RpcMessageHandler {
+
+        public RpcMessageHandler() { }
 
         private object[] ConstructArguments(MethodInfo method, object[] args, RpcContext context) {
             var firstParamType = method.GetParameters().Select(p => p.ParameterType).FirstOrDefault();

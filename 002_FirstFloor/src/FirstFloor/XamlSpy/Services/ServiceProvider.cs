@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FirstFloor.XamlSpy.Services.Client;
-using FirstFloor.XamlSpy.Services.Members;
-using FirstFloor.XamlSpy.Services.Tree;
-using FirstFloor.XamlSpy.Services.UI;
+using FirstFloor.XamlSpy.Services.Config;
 using FirstFloor.XamlSpy.Services.Log;
 
 namespace FirstFloor.XamlSpy.Services
@@ -23,46 +21,17 @@ namespace FirstFloor.XamlSpy.Services
             services = new Dictionary<Type, Lazy<IService>>();
             namedServices = new Dictionary<string, Type>();
 
-            RegisterService<ConverterService>();
-            RegisterService<XamlSpyService>();
+            // the services of the client, which the desktop and the agent share (the agent
+            // registers its own with AgentServices), and the settings
+            RegisterService<ConfigService>();
             RegisterService<LogService>();
             RegisterService<ClientService>();
-
-            RegisterService<DecoratorService>();
-            RegisterService<DialogService>();
-
-            // services that participate in member services
-
-            RegisterService<MemberServiceProvider>();
-            RegisterService<CollectionMemberService>();
-            RegisterService<DictionaryMemberService>();
-            RegisterService<ObjectMemberService>();
-            RegisterService<ReadOnlyCollectionMemberService>();
-            RegisterService<AutomationPeerMemberService>();
-            RegisterService<StyleMemberService>();
-
-            // tree services
-            RegisterService<AutomationTreeService>("automation");
-            RegisterService<AutomationRpcService>("automation-rpc");
-            RegisterService<StorageTreeService>("storage");
-            RegisterService<StorageRpcService>("storage-rpc");
-            RegisterService<VisualTreeService>("visual");
-            RegisterService<VisualRpcService>("visual-rpc");
-            RegisterService<LogicalTreeService>("logical");
-            RegisterService<XamarinFormsTreeService>("forms");
-            RegisterService<XamarinFormsRpcService>("forms-rpc");
-
-            // main service (implements both RPC server and RPC client for now)
-            RegisterService<ObjectRpcService>("obj-rpc");
             RegisterService<ClientRpcService>("client-rpc");
 
             logger = LogManager.GetLogger("ServiceProvider");
-
-            if (ThreadHelper.HasUIThread)
-                OnInitialized();
         }
 
-        static void OnInitialized()
+        internal static void OnInitialized()
         {
             foreach (var service in services.Where(pair => typeof(IBootstrapService).IsAssignableFromEx(pair.Key)).Select(pair => (IBootstrapService)pair.Value.Value))
             {

@@ -24,7 +24,11 @@ namespace FirstFloor.XamlSpy.Services
 
     public static XamlSpyService Current
     {
-      get { return ServiceProvider.GetService<XamlSpyService>(); }
+      get
+      {
+        AgentServices.Register();
+        return ServiceProvider.GetService<XamlSpyService>();
+      }
     }
 
     public void Connect()

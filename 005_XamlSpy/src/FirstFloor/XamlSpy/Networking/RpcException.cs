@@ -5,7 +5,7 @@ namespace FirstFloor.XamlSpy.Networking {
     /// An RPC call failed: thrown by a service to refuse a call (its message is what the caller
     /// gets), and raised on the caller's side for an error answer.
     /// </summary>
-    internal class RpcException : Exception {
+    internal partial class RpcException : Exception {
         public RpcException(string message) : base(message) {
         }
 

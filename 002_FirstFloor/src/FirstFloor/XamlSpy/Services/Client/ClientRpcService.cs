@@ -108,7 +108,7 @@ namespace FirstFloor.XamlSpy.Services.Client
     /// <summary>
     /// Provides client services that handle interaction with the server.
     /// </summary>
-    class ClientService : IService
+    public class ClientService : IService
     {
         RpcClient rpcClient;
         List<RemoteApp> apps = new List<RemoteApp>();
@@ -332,7 +332,7 @@ namespace FirstFloor.XamlSpy.Services.Client
     }
 
 
-    class AppEventArgs : EventArgs
+    public class AppEventArgs : EventArgs
     {
         public AppEventArgs(RemoteApp app)
         {
@@ -346,7 +346,7 @@ namespace FirstFloor.XamlSpy.Services.Client
         }
     }
 
-    class AppDisconnectedEventArgs : AppEventArgs
+    public class AppDisconnectedEventArgs : AppEventArgs
     {
         public AppDisconnectedEventArgs(RemoteApp app, string reason)
             : base(app)

@@ -14,7 +14,7 @@ namespace FirstFloor.XamlSpy.Services.Config
     /// attributes, so the relay service reads what is saved here; other elements of the file are
     /// kept as they are. Nothing here needs WPF, so an MSBuild on .NET Core can load it.
     /// </summary>
-    public class ConfigService
+    public class ConfigService : IService
     {
         /// <summary>
         /// The name of the Windows service that hosts the relay server (015).
