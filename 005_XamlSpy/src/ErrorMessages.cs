@@ -31,4 +31,28 @@ internal static partial class ErrorMessages {
     internal static string nj() {
         return "#nj";
     }
+
+    internal static string os() {
+        return "#os";
+    }
+
+    internal static string nc() {
+        return "#nc";
+    }
+
+    internal static string GetErrorPrefix() {
+        return "#GetErrorPrefix";
+    }
+
+    internal static string Unsupported_MemberDictionarySetValueSync() {
+        return "#Unsupported_MemberDictionarySetValueSync";
+    }
+
+    internal static string Unsupported_MemberDictionarySetReadOnlyValue() {
+        return "#Unsupported_MemberDictionarySetReadOnlyValue";
+    }
+
+    internal static string Unsupported_MemberDictionaryRemove() {
+        return "#Unsupported_MemberDictionaryRemove";
+    }
 }

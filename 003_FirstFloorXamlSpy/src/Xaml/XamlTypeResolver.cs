@@ -6,6 +6,8 @@ using System.Xml.Linq;
 using Mono.Cecil;
 
 namespace FirstFloor.XamlSpy.Xaml {
+    // Cecil's, not the remote type of FirstFloor.XamlSpy (an alias here wins over the enclosing namespace)
+    using TypeDefinition = Mono.Cecil.TypeDefinition;
 
     /// <summary>
     /// Maps XAML element names to public types of the loaded assemblies, using XmlnsDefinition

@@ -14,7 +14,7 @@ namespace FirstFloor.XamlSpy
     /// </summary>
     internal class ObjectBuilder
     {
-        private readonly TypeDefinition targetTypeDef;
+        private readonly LocalTypeDefinition targetTypeDef;
         /// <summary>
         /// Keyed by property name; the empty key stands for the content property.
         /// </summary>

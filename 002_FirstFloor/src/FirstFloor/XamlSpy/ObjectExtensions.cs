@@ -10,9 +10,9 @@ namespace FirstFloor.XamlSpy
     /// </summary>
     internal static class ObjectExtensions
     {
-        public static TypeDefinition GetTypeDefinition(this Type type)
+        public static LocalTypeDefinition GetTypeDefinition(this Type type)
         {
-            return TypeDefinition.GetTypeDefinition(type);
+            return LocalTypeDefinition.GetTypeDefinition(type);
         }
 
         public static IMemberService GetMemberService(this Type type)
@@ -20,11 +20,11 @@ namespace FirstFloor.XamlSpy
             return ServiceProvider.GetService<MemberServiceProvider>().GetMemberService(type);
         }
 
-        public static TypeDefinition GetTypeDefinition(this object o)
+        public static LocalTypeDefinition GetTypeDefinition(this object o)
         {
             if (o == null)
                 throw new ArgumentNullException("o");
-            return TypeDefinition.GetTypeDefinition(o.GetType());
+            return LocalTypeDefinition.GetTypeDefinition(o.GetType());
         }
 
         public static IMemberService GetMemberService(this object o)

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace FirstFloor.XamlSpy
 {
-    internal class PropertyNameComparer : EqualityComparer<MemberDefinition>
+    internal class PropertyNameComparer : EqualityComparer<LocalMemberDefinition>
     {
         /// <summary>
         /// Equality is by member name alone, so same-named members of different types compare
         /// equal.
         /// </summary>
-        public override bool Equals(MemberDefinition x, MemberDefinition y)
+        public override bool Equals(LocalMemberDefinition x, LocalMemberDefinition y)
         {
             // optimization: reference types exact match
             if (ReferenceEquals(x, y))
@@ -20,7 +20,7 @@ namespace FirstFloor.XamlSpy
             return x.MemberName == y.MemberName;
         }
 
-        public override int GetHashCode(MemberDefinition obj)
+        public override int GetHashCode(LocalMemberDefinition obj)
         {
             if (obj == null)
                 throw new ArgumentNullException("obj");

@@ -6,7 +6,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Provides access to information about a remote application.
     /// </summary>
-    public class RemoteApp
+    public partial class RemoteApp
     {
         #region Fields
 

@@ -54,7 +54,7 @@ namespace FirstFloor.XamlSpy
                 // where it is first used.
                 WriteAttributeString("x", "Name", "http://schemas.microsoft.com/winfx/2006/xaml", name);
             }
-            foreach (Member metadata in o.GetMemberService().GetMembers(o, true))
+            foreach (LocalMember metadata in o.GetMemberService().GetMembers(o, true))
             {
                 var member = metadata.GetTypeDefinition();
                 if (member.IsReadOnly)

@@ -18,7 +18,7 @@ namespace FirstFloor.XamlSpy
 		/// </summary>
 		public async Task<global::System.Collections.ObjectModel.ReadOnlyCollection<string>> GetSupportedPatternsAsync()
 		{
-			return new global::System.Collections.ObjectModel.ReadOnlyCollection<string>(await this.Tree.GetAppService<RemoteAppService>().InvokeAsync<string[]>("v", new object[] { base.Id.Key }));
+			return new global::System.Collections.ObjectModel.ReadOnlyCollection<string>(await this.Tree.GetAppService<RemoteAppService>().InvokeAsync<string[]>("GetSupportedPatterns", new object[] { base.Id.Key }));
 		}
 
 		public void SelectVisual()

@@ -6,6 +6,10 @@ namespace FirstFloor.XamlSpy
 		/// Only code inside this assembly can create these trees, binding each to an app and a
 		/// name.
 		/// </summary>
+		protected DefaultRemoteTree()
+		{
+		}
+
 		internal DefaultRemoteTree(RemoteApp app, string name)
 		{
 			base.App = app;

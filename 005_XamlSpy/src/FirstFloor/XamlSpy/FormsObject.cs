@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using FirstFloor.XamlSpy.Services;
 using System.Windows.Media.Imaging;
 
 namespace FirstFloor.XamlSpy {
@@ -10,11 +11,11 @@ namespace FirstFloor.XamlSpy {
 		internal FormsObject(FormsTree owner, _TreeObject precreated) : base(owner, precreated) { }
 
 		public void SelectVisual() {
-			Tree.GetAppService<ds>().InvokeOneWay(ResourceStrings.aci(-775515495), Id.Key);
+			Tree.GetAppService<FormsTreeService>().InvokeOneWay(ResourceStrings.aci(-775515495), Id.Key);
 		}
 
 		public async Task<VisualObject> GetVisualAsync() {
-			_TreeObject obj = await Tree.GetAppService<ds>().InvokeAsync<_TreeObject>(ResourceStrings.aci(-775515415), Id.Key);
+			_TreeObject obj = await Tree.GetAppService<FormsTreeService>().InvokeAsync<_TreeObject>(ResourceStrings.aci(-775515415), Id.Key);
 			// A null reply means the remote side found no visual for this object, and null is
 			// passed on instead of creating an object.
 			return obj == null ? null : await Tree.GetAppService<VisualTree>().Factory.CreateObjectAsync(obj);

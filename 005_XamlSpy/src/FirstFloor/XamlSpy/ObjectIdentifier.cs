@@ -8,7 +8,7 @@ namespace FirstFloor.XamlSpy
     /// property path (null for the dependency object itself).
     /// </summary>
     [DataContract(Name = "oid")]
-    public class ObjectIdentifier
+    public partial class ObjectIdentifier
     {
         public ObjectIdentifier()
         {

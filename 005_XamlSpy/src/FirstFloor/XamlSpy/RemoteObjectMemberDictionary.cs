@@ -9,7 +9,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Represents a proxy RemoteObject's member dictionary.
     /// </summary>
-    public class RemoteObjectMemberDictionary : MemberDictionary
+    public partial class RemoteObjectMemberDictionary : MemberDictionary
     {
         private int depth;
         private bool includeAttachedProperties;

@@ -3,12 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Serialization;
 using FirstFloor.XamlSpy.Services;
-using FirstFloor.XamlSpy.ViewModels;
-
-
-
-
-using FirstFloor.XamlSpy.Internal;
 
 namespace FirstFloor.XamlSpy
 {

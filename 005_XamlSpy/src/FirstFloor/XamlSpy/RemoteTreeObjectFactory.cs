@@ -15,7 +15,7 @@ namespace FirstFloor.XamlSpy
                 // A null item gives default(T) and makes no service call.
                 return default(T);
             }
-            await _service.GetAsync(new int[] { o.TypeId });
+            await _service.LoadTypeDefinitionsAsync(new int[] { o.TypeId });
             return _createObject(o);
         }
 
@@ -32,7 +32,7 @@ namespace FirstFloor.XamlSpy
             // Type ids for every item of the page are fetched in one call, and the wrapping only
             // starts after it completes, because wrapping an item may need its type already
             // loaded.
-            await _service.GetAsync(from o in page.Items select o.TypeId);
+            await _service.LoadTypeDefinitionsAsync(from o in page.Items select o.TypeId);
             return new ReadOnlyCollectionPage<T>(
                 page.Items.Select(o => _createObject(o)), page.Page, page.PageSize, page.TotalCount, page.ParentKey);
         }
@@ -45,7 +45,7 @@ namespace FirstFloor.XamlSpy
             }
             // Type ids from all pages go out in a single request. A null page or a null Items in
             // the array throws here, before any page is built.
-            await _service.GetAsync(from page in pages from o in page.Items select o.TypeId);
+            await _service.LoadTypeDefinitionsAsync(from page in pages from o in page.Items select o.TypeId);
             ReadOnlyCollectionPage<T>[] collections = new ReadOnlyCollectionPage<T>[pages.Length];
             for (int i = 0; i < pages.Length; i++)
             {

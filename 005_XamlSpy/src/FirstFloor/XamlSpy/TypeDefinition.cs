@@ -42,7 +42,7 @@ namespace FirstFloor.XamlSpy
                 // Only the first base type id is followed, so the chain seen here is a single line
                 // of ancestors; the result is cached once non-null, and a type with no base ids
                 // returns null every time without calling the proxy.
-                if (_baseTypeDef == null && _model.BaseTypeIds.HasItems())
+                if (_baseTypeDef == null && ArrayHelper.HasItems(_model.BaseTypeIds))
                 {
                     var proxy = this.App.GetAppService<ObjectServiceProxy>();
                     _baseTypeDef = proxy.GetTypeDefinition(_model.BaseTypeIds.First());
@@ -82,22 +82,22 @@ namespace FirstFloor.XamlSpy
         {
             // Each flag test masks one bit of Features, so any combination of the four can be set
             // at once.
-            get { return (_model.Features & _TypeDefinitionFeatures.IsDynamic) > 0; }
+            get { return (_model.Features & TypeDefinitionFeatures.IsDynamic) > 0; }
         }
 
         public bool IsNullable
         {
-            get { return (_model.Features & _TypeDefinitionFeatures.IsNullable) > 0; }
+            get { return (_model.Features & TypeDefinitionFeatures.IsNullable) > 0; }
         }
 
         public bool IsPrimitive
         {
-            get { return (_model.Features & _TypeDefinitionFeatures.IsPrimitive) > 0; }
+            get { return (_model.Features & TypeDefinitionFeatures.IsPrimitive) > 0; }
         }
 
         public bool IsVisual
         {
-            get { return (_model.Features & _TypeDefinitionFeatures.IsVisual) > 0; }
+            get { return (_model.Features & TypeDefinitionFeatures.IsVisual) > 0; }
         }
 
         public string[] StandardValues

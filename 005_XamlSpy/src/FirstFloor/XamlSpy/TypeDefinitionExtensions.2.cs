@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 namespace FirstFloor.XamlSpy {
-	public static class TypeDefinitionExtensions {
+	public static partial class TypeDefinitionExtensions {
 		/// <summary>
 		/// Enumerates base types of a specified type, excluding the type itself.
 		/// </summary>

@@ -8,7 +8,7 @@ namespace FirstFloor.XamlSpy
     /// Walks the base type chain lazily; each step may trigger a remote lookup the first time it is
     /// read.
     /// </summary>
-    public static class TypeDefinitionExtensions
+    public static partial class TypeDefinitionExtensions
     {
         /// <summary>
         /// Yields the nearest base first, then its bases recursively; a type with no base yields
@@ -50,6 +50,14 @@ namespace FirstFloor.XamlSpy
             // Matches on FullName ("Namespace:Name"), so the string passed in must use the colon
             // form, and the type itself counts as a match.
             return typeDef.GetBaseTypeDefinitionsAndSelf().Any(i => i.FullName == fullTypeName);
+        }
+
+        /// <summary>
+        /// Yields the id of the type, then the ids of its base types, nearest first.
+        /// </summary>
+        internal static IEnumerable<int> GetBaseTypeIdsAndSelf(this _TypeDefinition typeDef)
+        {
+            return new[] { typeDef.Id }.Concat(typeDef.BaseTypeIds ?? new int[0]);
         }
     }
 }

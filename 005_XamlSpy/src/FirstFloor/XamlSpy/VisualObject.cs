@@ -41,7 +41,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         public async Task<BitmapSource> RenderToBitmapAsync(double maxWidth, double maxHeight)
         {
-            _Bitmap bmp = await this.Tree.GetAppService<VisualTreeService>().InvokeAsync<_Bitmap>("RenderTreeObjectToBitmap", this.Id.Key, maxWidth, maxHeight);
+            _Bitmap bmp = await this.Tree.GetAppService<VisualTreeService>().InvokeAsync<_Bitmap>("RenderToBitmap", this.Id.Key, maxWidth, maxHeight);
             if (bmp != null)
             {
                 int stride = bmp.PixelWidth * 4;

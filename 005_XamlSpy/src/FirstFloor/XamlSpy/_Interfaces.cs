@@ -139,6 +139,13 @@ namespace FirstFloor.XamlSpy {
 }
 namespace FirstFloor.XamlSpy.Automation {
 	/// <summary>
+	/// Provides access to controls that expand to show and collapse to hide their content.
+	/// </summary>
+	public interface IExpandCollapseProvider {
+		Task CollapseAsync();
+		Task ExpandAsync();
+	}
+	/// <summary>
 	/// Provides access to controls that can be invoked.
 	/// </summary>
 	public interface IInvokeProvider {
@@ -155,6 +162,8 @@ namespace FirstFloor.XamlSpy.Automation {
 	/// Provides access to controls that contain text.
 	/// </summary>
 	public interface ITextProvider {
+		Task<Value> GetSelectionAsync();
+		Task<Value> GetVisibleRangesAsync();
 		Task<Value> RangeFromPointAsync( System.Windows.Point screenLocation );
 	}
 	/// <summary>
@@ -175,7 +184,7 @@ namespace FirstFloor.XamlSpy.Services {
 	/// <summary>
 	/// Describes services of well-known names.
 	/// </summary>
-	public static class ServiceNames {
+	public static partial class ServiceNames {
 		public const string Automation = "automation";
 		public const string AutomationRpc = "automation-rpc";
 		public const string AutomationProvider = "automation-provider";
@@ -252,7 +261,7 @@ namespace FirstFloor.XamlSpy {
 	/// <summary>
 	/// Represents a collection of members of an object.
 	/// </summary>
-	public class RemoteObjectMemberDictionary : MemberDictionary {
+	public partial class RemoteObjectMemberDictionary : MemberDictionary {
 		/// <summary>
 		/// Enumerates members whose keys have not been seen yet.
 		/// </summary>

@@ -43,7 +43,7 @@ namespace FirstFloor.XamlSpy.Services
                 ServiceProvider.RegisterService<AutomationRpcService>("automation-rpc");
                 ServiceProvider.RegisterService<StorageTreeService>("storage");
                 ServiceProvider.RegisterService<StorageRpcService>("storage-rpc");
-                ServiceProvider.RegisterService<VisualTreeService>("visual");
+                ServiceProvider.RegisterService<Tree.VisualTreeService>("visual");
                 ServiceProvider.RegisterService<VisualRpcService>("visual-rpc");
                 ServiceProvider.RegisterService<LogicalTreeService>("logical");
                 ServiceProvider.RegisterService<XamarinFormsTreeService>("forms");

@@ -182,7 +182,7 @@ namespace FirstFloor.XamlSpy.Services
       if (this.TryConvertToString(value, settings, out textValue))
       {
         // The type id is taken from the runtime type of the value, not from any declared type.
-        TypeDefinition typeDef = value.GetTypeDefinition();
+        LocalTypeDefinition typeDef = value.GetTypeDefinition();
         result = new _PrimitiveValue() { TypeId = typeDef.Id, Value = textValue };
         return true;
       }
@@ -195,7 +195,7 @@ namespace FirstFloor.XamlSpy.Services
       return (T)this.ConvertFromString(value, typeof(T).GetTypeDefinition(), settings);
     }
 
-    public object ConvertFromString(string value, TypeDefinition typeDef, Settings settings = null)
+    public object ConvertFromString(string value, LocalTypeDefinition typeDef, Settings settings = null)
     {
       object result;
       if (this.TryConvertFromString(value, typeDef, settings, out result))
@@ -208,7 +208,7 @@ namespace FirstFloor.XamlSpy.Services
       }
     }
 
-    public bool TryConvertFromString(string value, TypeDefinition typeDef, out object result)
+    public bool TryConvertFromString(string value, LocalTypeDefinition typeDef, out object result)
     {
       return this.TryConvertFromString(value, typeDef, null, out result);
     }
@@ -229,7 +229,7 @@ namespace FirstFloor.XamlSpy.Services
       }
     }
 
-    public bool TryConvertFromString(string value, TypeDefinition typeDef, Settings settings, out object result)
+    public bool TryConvertFromString(string value, LocalTypeDefinition typeDef, Settings settings, out object result)
     {
       if (typeDef == null)
       {

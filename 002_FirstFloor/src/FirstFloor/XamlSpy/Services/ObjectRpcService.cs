@@ -85,7 +85,7 @@ namespace FirstFloor.XamlSpy.Services
                 throw new ArgumentNullException("typeIds");
 
             logger.Trace("Retrieving {0} type definitions", typeIds.Length);
-            return typeIds.Select(id => TypeDefinition.GetTypeDefinition(id).Serialize()).ToArray();
+            return typeIds.Select(id => LocalTypeDefinition.GetTypeDefinition(id).Serialize()).ToArray();
         }
 
         [Obfuscation(Feature = "renaming")]
@@ -95,7 +95,7 @@ namespace FirstFloor.XamlSpy.Services
                 throw new ArgumentNullException("typeIds");
 
             logger.Trace("Retrieving declared member definitions for {0} type definitions", typeIds.Length);
-            return typeIds.Select(id => new { id, typeDef = TypeDefinition.GetTypeDefinition(id) })
+            return typeIds.Select(id => new { id, typeDef = LocalTypeDefinition.GetTypeDefinition(id) })
                 .SelectMany(a => a.typeDef.DeclaredMemberDefinitions, (a, member) => new { a, member })
                 .Where(a => !a.member.IsAttached && !a.member.IsHidden)
                 .Select(a => a.member.Serialize()).ToArray();

@@ -77,7 +77,7 @@ namespace FirstFloor.XamlSpy.Services
         }
         else
         {
-          var visualTreeService = ServiceProvider.GetService<VisualTreeService>();
+          var visualTreeService = ServiceProvider.GetService<Tree.VisualTreeService>();
 
           ThreadHelper.BeginUIInvoke(delegate
           {

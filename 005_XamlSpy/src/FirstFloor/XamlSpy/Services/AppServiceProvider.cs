@@ -24,15 +24,17 @@ using NLog;
 		internal AppServiceProvider(RemoteApp app) {
 			this.app = app;
 
-			RegisterAppService<RemoteAppService>("$appInformation");
+			// each under the name of the app's service it calls, the trees under their schemes
+			RegisterAppService<RemoteAppService>(ServiceNames.AutomationRpc);
 			RegisterAppService<DiagnosticsInformationService>("$diagnosticsInformation");
-			RegisterAppService<ObjectServiceProxy>("$objectService");
+			RegisterAppService<ObjectServiceProxy>(ServiceNames.ObjectRpc);
 			RegisterAppService<ServiceClient>("$resourceProcessor");
-			RegisterAppService<VisualTreeService>("wpfApplicationInformation");
-			RegisterAppService<AutomationTree>("automationTree");
-			RegisterAppService<FormsTree>("formsTree");
-			RegisterAppService<StorageTree>("storageTree");
-			RegisterAppService<VisualTree>("visualTree");
+			RegisterAppService<VisualTreeService>(ServiceNames.VisualRpc);
+			RegisterAppService<FormsTreeService>(ServiceNames.FormsRpc);
+			RegisterAppService<AutomationTree>(ServiceNames.Automation);
+			RegisterAppService<FormsTree>(ServiceNames.Forms);
+			RegisterAppService<StorageTree>(ServiceNames.Storage);
+			RegisterAppService<VisualTree>(ServiceNames.Visual);
 		}
 
 		public T GetAppService<T>() where T : IAppService {

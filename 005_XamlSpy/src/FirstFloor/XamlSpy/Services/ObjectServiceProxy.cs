@@ -34,26 +34,26 @@ namespace FirstFloor.XamlSpy.Services {
         }
 
         internal Task<string[]> GetRemoteTypeNames() {
-            return InvokeAsync<string[]>("InspectResourceKeys", new object[0]);
+            return InvokeAsync<string[]>("GetTreeSchemes", new object[0]);
         }
 
         internal async Task<ReadOnlyCollectionPage<T>> GetCollectionPage<T>(RemoteTree<T> tree, string prefix, int index, int count) where T : IRemoteTreeObject {
             ValidatePagingParameters(index, count);
 
-            var page = await InvokeAsync<_TreeObjectCollectionPage>("InspectRootElementCollection", new object[] { tree.Name, prefix, index, count });
+            var page = await InvokeAsync<_TreeObjectCollectionPage>("GetChildren", new object[] { tree.Name, prefix, index, count });
             return await tree.Factory.CreateCollectionAsync(page);
         }
         internal async Task<ReadOnlyCollectionPage<T>[]> GetCollectionPages<T>(RemoteTree<T> tree, string[] expressions, int index, int count) where T : IRemoteTreeObject {
             ValidatePagingParameters(index, count);
 
-            var page = await InvokeAsync<_TreeObjectCollectionPage[]>("InspectRelativeElementCollections", new object[] { tree.Name, expressions, index, count });
+            var page = await InvokeAsync<_TreeObjectCollectionPage[]>("GetMultipleChildren", new object[] { tree.Name, expressions, index, count });
             return await tree.Factory.CreateCollectionsAsync(page);
         }
 
         internal async Task<ReadOnlyCollectionPage<T>> GetRelatedCollectionPage<T>(RemoteTree<T> tree, string expression, int index, int count) where T : IRemoteTreeObject {
             ValidatePagingParameters(index, count);
 
-            var page = await InvokeAsync<_TreeObjectCollectionPage>("InspectRelativeElementCollection", new object[] { tree.Name, expression, index, count });
+            var page = await InvokeAsync<_TreeObjectCollectionPage>("GetDescendants", new object[] { tree.Name, expression, index, count });
             return await tree.Factory.CreateCollectionAsync(page);
         }
 
@@ -70,18 +70,18 @@ namespace FirstFloor.XamlSpy.Services {
             var useRegex = searchSettings.UseRegex;
 
             // The target expects the arguments in this order, with the flags last.
-            var page = await InvokeAsync<_TreeObjectCollectionPage>("SearchElementCollection", new object[] { tree.Name, prefix, pattern, index, count, matchCase, matchWholeWord, useRegex, targets });
+            var page = await InvokeAsync<_TreeObjectCollectionPage>("Search", new object[] { tree.Name, prefix, pattern, index, count, matchCase, matchWholeWord, useRegex, targets });
             return await tree.Factory.CreateCollectionAsync(page);
         }
         internal async Task<ReadOnlyCollectionPage<T>> GetChildCollectionPage<T>(RemoteTree<T> tree, string prefix, int index, int count) where T : IRemoteTreeObject {
             ValidatePagingParameters(index, count);
 
-            var page = await InvokeAsync<_TreeObjectCollectionPage>("InspectLogicalElementCollection", new object[] { tree.Name, prefix, index, count });
+            var page = await InvokeAsync<_TreeObjectCollectionPage>("GetAncestors", new object[] { tree.Name, prefix, index, count });
             return await tree.Factory.CreateCollectionAsync(page);
         }
 
         internal async Task<string> GetObjectValue<T>(RemoteTree<T> tree, string prefix) where T : IRemoteTreeObject {
-            return await InvokeAsync<string>("InspectLogicalObjectType", new object[] { tree.Name, prefix });
+            return await InvokeAsync<string>("GetXPathExpression", new object[] { tree.Name, prefix });
         }
         internal async Task<string> GetObjectValueChecked<T>(RemoteTree<T> tree, string prefix) where T : IRemoteTreeObject {
             // This operation needs a client at version 3.0.1 or later and is checked before the
@@ -93,12 +93,12 @@ namespace FirstFloor.XamlSpy.Services {
         internal async Task<ReadOnlyCollectionPage<T>> GetFilteredCollectionPage<T>(RemoteTree<T> tree, string prefix, string member, int index, int count) where T : IRemoteTreeObject {
             ValidatePagingParameters(index, count);
 
-            var page = await InvokeAsync<_TreeObjectCollectionPage>("InspectValueCollection", new object[] { tree.Name, prefix, member, index, count });
+            var page = await InvokeAsync<_TreeObjectCollectionPage>("XPathSelectObjects", new object[] { tree.Name, prefix, member, index, count });
             return await tree.Factory.CreateCollectionAsync(page);
         }
 
         internal async Task<T> GetObject<T>(RemoteTree<T> tree, string prefix, string objectToHighlight) where T : IRemoteTreeObject {
-            var obj = await InvokeAsync<_TreeObject>("InspectRootElement", new object[] { tree.Name, prefix, objectToHighlight });
+            var obj = await InvokeAsync<_TreeObject>("XPathSelectObject", new object[] { tree.Name, prefix, objectToHighlight });
             return await tree.Factory.CreateObjectAsync(obj);
         }
 
@@ -137,7 +137,7 @@ namespace FirstFloor.XamlSpy.Services {
             return new MemberDefinitionCollection(type.GetBaseTypeDefinitionsAndSelf()
                 .Select(t => t.Id)
                 .Select(GetExtendedPair)
-                .SelectMany(p => p.Value, (p, m) => m)
+                .SelectMany(p => p.Second(), (p, m) => m)
                 .ToList());
         }
 
@@ -151,7 +151,7 @@ namespace FirstFloor.XamlSpy.Services {
             // The global definitions are fetched once and then cached. The field is set only after
             // loading finishes, so a failed call leaves it null and the next call tries again.
             if (attachedDefinitions == null) {
-                var definitions = await InvokeAsync<_MemberDefinition[]>("InspectGlobalObjectMemberDefinitions", new object[] { });
+                var definitions = await InvokeAsync<_MemberDefinition[]>("GetAttachedMemberDefinitions", new object[] { });
                 await LoadMemberDefinitionsAsync(definitions);
 
                 var dict = new Dictionary<string, MemberDefinition>();
@@ -168,27 +168,27 @@ namespace FirstFloor.XamlSpy.Services {
         internal async Task LoadMembers(RemoteObjectMemberDictionary members) {
             // The owner id and the attached-property flag are sent with every member query, so
             // results always honor the dictionary's own setting.
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504685), new object[] { members.Owner.Id.bcl(), members.IncludeAttachedProperties });
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504685), new object[] { members.Owner.Id.Serialize(), members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
         internal async Task LoadMembersInScope(RemoteObjectMemberDictionary members, string scope, string filter) {
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504672), new object[] { members.Owner.Id.bcl(), scope, filter, members.IncludeAttachedProperties });
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504672), new object[] { members.Owner.Id.Serialize(), scope, filter, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
         internal async Task LoadMembersByFilter(RemoteObjectMemberDictionary members, string filter) {
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775506954), new object[] { members.Owner.Id.bcl(), filter, members.IncludeAttachedProperties });
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775506954), new object[] { members.Owner.Id.Serialize(), filter, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
         internal async Task LoadMembersNamed(RemoteObjectMemberDictionary members, string name) {
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504704), new object[] { members.Owner.Id.bcl(), name, members.IncludeAttachedProperties });
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504704), new object[] { members.Owner.Id.Serialize(), name, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
         internal async Task<Value> InvokeMember(RemoteObject obj, string memberName, object[] parameters) {
-            var result = await InvokeAsync<_Value>(ResourceStrings.aci(-775504819), new object[] { obj.Id.bcl(), memberName, parameters });
+            var result = await InvokeAsync<_Value>(ResourceStrings.aci(-775504819), new object[] { obj.Id.Serialize(), memberName, parameters });
             // A null remote result is passed on as null rather than being wrapped.
             if (result != null) {
                 return CreateValue(result, null);
@@ -245,7 +245,7 @@ namespace FirstFloor.XamlSpy.Services {
                 foreach (var typeId in ids) {
                     extendedDefinitions[typeId] = MemberDefinitionCollection.Empty();
                 }
-                foreach (var group in definitions.GroupBy(v => v.DeclaringType)) {
+                foreach (var group in definitions.GroupBy(v => v.DeclaringTypeId)) {
                     extendedDefinitions[group.Key] = new MemberDefinitionCollection(group.Select(CreateRemoteObjectMemberDefinition).ToArray());
                 }
             }
@@ -256,7 +256,7 @@ namespace FirstFloor.XamlSpy.Services {
             // makes no remote call.
             var def = ids.Distinct().Where(this.ExceptTypeDefined).ToArray();
             if (def.Length > 0) {
-                var typeDefinitions = await InvokeAsync<_TypeDefinition[]>("InspectTypeDefinitions", new object[] { def });
+                var typeDefinitions = await InvokeAsync<_TypeDefinition[]>("GetTypeDefinitions", new object[] { def });
                 foreach (var entry in typeDefinitions) {
                     this.typeDefinitions[entry.Id] = new TypeDefinition(App, entry);
                 }
@@ -288,9 +288,8 @@ namespace FirstFloor.XamlSpy.Services {
         private async Task LoadMemberDefinitionsAsync(IEnumerable<_MemberDefinition> definitions) {
             // Union removes repeated ids, so each type is requested once even when many members
             // share a declaring type.
-            var ids = definitions.Select(v => v.DeclaringType).Union(
-                  definitions.Select(v => v.DeclaringDependencyPropertyType)).Union(
-                  definitions.Where(v => v.DependencyPropertyId.HasValue).Select(v => v.DependencyPropertyId.Value));
+            var ids = definitions.Select(v => v.DeclaringTypeId).Union(
+                  definitions.Select(v => v.MemberTypeId));
             await LoadTypeDefinitionsAsync(ids);
         }
 

@@ -19,13 +19,13 @@ namespace FirstFloor.XamlSpy.Services.Members {
 		public override bool IsReadOnly {
 			get { return baseService.IsReadOnly; }
 		}
-		public override IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef) {
+		public override IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef) {
 			return baseService.GetDeclaredMemberDefinitions(typeDef);
 		}
 		public override bool TryGetValue(object o, string name, out object value) {
 			return baseService.TryGetValue(o, name, out value);
 		}
-		public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+		public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
 			return baseService.GetMembers(o, includeAttached);
 		}
 		public override void SetValue(object o, string name, object value) {

@@ -18,7 +18,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
       get { return true; }
     }
 
-    public override IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef) {
+    public override IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef) {
       if (typeDef == null) {
         throw new ArgumentNullException("typeDef");
       }
@@ -30,7 +30,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
       foreach (var member in typeDef.Type.GetDeclaredPublicInstanceMethods()) {
         string name;
         if (TryGetMemberName(member, out name)) {
-          yield return MemberDefinition.CreateMemberDefinition(name, member.ReturnType.GetTypeDefinition(), typeDef);
+          yield return LocalMemberDefinition.CreateMemberDefinition(name, member.ReturnType.GetTypeDefinition(), typeDef);
         }
       }
     }
@@ -50,7 +50,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
       return false;
     }
 
-    public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+    public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
       foreach (var member in base.GetMembers(o, includeAttached)) {
         yield return member;
       }
@@ -67,7 +67,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
           catch (Exception ex) {
             memberValue = ex;
           }
-          yield return new Member {
+          yield return new LocalMember {
             MemberName = name,
             Value = memberValue
           };

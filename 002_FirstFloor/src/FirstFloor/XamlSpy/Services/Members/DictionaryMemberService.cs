@@ -62,11 +62,11 @@ namespace FirstFloor.XamlSpy.Services.Members {
       }
     }
 
-    public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+    public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
       // synthesize members
       var rd = o as ResourceDictionary;
       if (rd != null) {
-        yield return new Member {
+        yield return new LocalMember {
           MemberName = MergedDictionariesMember,
           Value = rd.MergedDictionaries
         };
@@ -104,7 +104,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
         if (!converter.TryConvertToString(itemKey, out memberName)) {
           memberName = itemKey.ToString();
         }
-        yield return new Member {
+        yield return new LocalMember {
           MemberName = CreateMemberKey(memberName),
           Value = itemValue
         };

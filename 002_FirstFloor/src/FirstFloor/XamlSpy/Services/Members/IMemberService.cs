@@ -9,11 +9,11 @@ namespace FirstFloor.XamlSpy.Services.Members
     {
         bool IsDynamic { get; }
         bool IsReadOnly { get; }
-        IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef);
+        IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef);
         bool TryGetValue(object o, string name, out object value);
         void SetValue(object o, string name, object value);
         void ClearValue(object o, string name);
-        IEnumerable<Member> GetMembers(object o, bool includeAttached);
+        IEnumerable<LocalMember> GetMembers(object o, bool includeAttached);
         void Remove(object o, string name);
         bool IsValidMemberKey(string value);
     }

@@ -15,7 +15,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 
     public abstract bool IsReadOnly { get; }
 
-    public virtual IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef) {
+    public virtual IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef) {
       if (typeDef == null) {
         throw new ArgumentNullException("typeDef");
       }
@@ -32,7 +32,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
       throw new NotSupportedException();
     }
 
-    public abstract IEnumerable<Member> GetMembers(object o, bool includeAttached);
+    public abstract IEnumerable<LocalMember> GetMembers(object o, bool includeAttached);
 
     public virtual void Remove(object o, string name) {
       throw new NotSupportedException();

@@ -68,7 +68,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
     /// Serializes a member of the object with the given id: a value with a text form travels as
     /// that text, an exception as its root cause, any other object as a reference by member path.
     /// </summary>
-    public static _Member Serialize(this Member member, _ObjectIdentifier id) {
+    public static _Member Serialize(this LocalMember member, _ObjectIdentifier id) {
       return new _Member {
         MemberName = member.MemberName,
         Value = SerializeValue(member.Value, id.AddToMemberPath(member.MemberName))
@@ -91,8 +91,8 @@ namespace FirstFloor.XamlSpy.Services.Members {
       return new _Object { Id = id, TypeId = typeDef.Id, DisplayName = typeDef.Name };
     }
 
-    private static TypeDefinition GetMemberTypeDef(IMemberService service, object o, string memberName) {
-      TypeDefinition type = null;
+    private static LocalTypeDefinition GetMemberTypeDef(IMemberService service, object o, string memberName) {
+      LocalTypeDefinition type = null;
       var typeDef = o.GetTypeDefinition();
       // Bracketed keys on dynamic services take the collection's item type from the underlying
       // type definition rather than a declared member.
@@ -112,7 +112,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
       return type;
     }
 
-    private static object Deserialize(string value, TypeDefinition typeDef) {
+    private static object Deserialize(string value, LocalTypeDefinition typeDef) {
       // A null text value sets the member to null without conversion.
       if (value == null) {
         return null;

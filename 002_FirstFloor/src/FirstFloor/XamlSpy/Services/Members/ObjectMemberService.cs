@@ -34,7 +34,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 
 		#endregion
 
-		public override IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef) {
+		public override IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef) {
 			if (typeDef == null) {
 				throw new ArgumentNullException("typeDef");
 			}
@@ -44,13 +44,13 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			var properties = from property in
 								type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
 							where property.GetIndexParameters().Any() == false
-							select MemberDefinition.CreateMemberDefinition(property, false);
+							select LocalMemberDefinition.CreateMemberDefinition(property, false);
 
 			// Every public static DependencyProperty field is offered as a possible attached
 			// property; definitions the factory returns as null are dropped at the end.
 			var attachedProperties = from field in type.GetFields(BindingFlags.Public | BindingFlags.Static)
 								where field.FieldType == typeof(DependencyProperty)
-								select MemberDefinition.CreateAttachedMemberDefinition(field);
+								select LocalMemberDefinition.CreateAttachedMemberDefinition(field);
 
 			properties = properties.Concat(attachedProperties);
 			return properties.Where(p => p != null);
@@ -59,7 +59,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 		#region Get*Value
 
 		public override bool TryGetValue(object o, string name, out object value) {
-			MemberDefinition memberDef;
+			LocalMemberDefinition memberDef;
 			// The name may refer to a declared or an attached member; a member the object cannot
 			// read reports false instead of throwing.
 			if (o.GetTypeDefinition().TryGetDefinedOrAttachedMemberDefinition(name, out memberDef)
@@ -72,16 +72,16 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			return false;
 		}
 
-		public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+		public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
 			// Attached definitions are taken from the global cache instead, so the type's own
 			// attached entries are left out here to avoid listing them twice.
-			IEnumerable<MemberDefinition> memberDefs = o.GetTypeDefinition().MemberDefinitions.Where(p => !p.IsAttached);
+			IEnumerable<LocalMemberDefinition> memberDefs = o.GetTypeDefinition().MemberDefinitions.Where(p => !p.IsAttached);
 			if (includeAttached) {
 				memberDefs = memberDefs.Concat(GetAttachedMemberDefinitions());
 			}
 			memberDefs = memberDefs.Where(member => !member.IsHidden && CanReadFrom(o, member));
 
-			foreach (MemberDefinition memberDef in memberDefs) {
+			foreach (LocalMemberDefinition memberDef in memberDefs) {
 				//adding the result of GetValue call directly might throw exceptions!
 				object value;
 				// One failing getter must not end the whole listing, so the exception itself is
@@ -92,7 +92,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 					value = e;
 				}
 
-				Member member = new Member {
+				LocalMember member = new LocalMember {
 					MemberName = memberDef.MemberName,
 					Value = value
 				};
@@ -108,7 +108,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 		#region Set*Value
 
 		public override void SetValue(object o, string name, object value) {
-			MemberDefinition memberDef = o.GetTypeDefinition().GetDefinedOrAttachedMemberDefinition(name, false);
+			LocalMemberDefinition memberDef = o.GetTypeDefinition().GetDefinedOrAttachedMemberDefinition(name, false);
 			SetValue(o, memberDef, value);
 		}
 
@@ -116,7 +116,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			// Clearing only works on dependency properties, so the object must be a
 			// DependencyObject.
 			DependencyObject d = o.Cast<DependencyObject>();
-			MemberDefinition memberDef = o.GetTypeDefinition().GetDefinedOrAttachedMemberDefinition(name, true);
+			LocalMemberDefinition memberDef = o.GetTypeDefinition().GetDefinedOrAttachedMemberDefinition(name, true);
 			d.ClearValue(memberDef.DependencyProperty);
 		}
 
@@ -126,9 +126,9 @@ namespace FirstFloor.XamlSpy.Services.Members {
 
 		#region AttachedMemberDefinitions
 
-		private Dictionary<string, MemberDefinition> attachedMemberDefs;
+		private Dictionary<string, LocalMemberDefinition> attachedMemberDefs;
 
-		private Dictionary<string, MemberDefinition> AttachedMemberDefinitions {
+		private Dictionary<string, LocalMemberDefinition> AttachedMemberDefinitions {
 			get {
 				// Built on first use and then kept; scanning every loaded assembly is slow, which
 				// is why the time taken is logged.
@@ -150,12 +150,12 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			}
 		}
 
-		public IEnumerable<MemberDefinition> GetAttachedMemberDefinitions() {
+		public IEnumerable<LocalMemberDefinition> GetAttachedMemberDefinitions() {
 			return AttachedMemberDefinitions.Values;
 		}
 
-		public MemberDefinition GetAttachedMemberDefinition(string memberName) {
-			MemberDefinition memberDef;
+		public LocalMemberDefinition GetAttachedMemberDefinition(string memberName) {
+			LocalMemberDefinition memberDef;
 			if (AttachedMemberDefinitions.TryGetValue(memberName, out memberDef)) {
 				return memberDef;
 			}
@@ -197,7 +197,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 
 		#region Helpers
 
-		private static bool CanReadFrom(object o, MemberDefinition memberDef) {
+		private static bool CanReadFrom(object o, LocalMemberDefinition memberDef) {
 			if (o == null) {
 				throw new ArgumentNullException("o");
 			}
@@ -214,7 +214,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 				}
 			}
 
-			TypeDefinition declaringTypeDef = memberDef.DeclaringTypeDefinition;
+			LocalTypeDefinition declaringTypeDef = memberDef.DeclaringTypeDefinition;
 			// Attached properties apply to their target type, not to the type that declares them.
 			if (memberDef.IsAttached) {
 				declaringTypeDef = memberDef.AttachedTargetTypeDefinition;
@@ -223,7 +223,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			return declaringTypeDef.Type.IsAssignableFromEx(o.GetType());
 		}
 
-		private static object GetValue(object target, MemberDefinition memberDef) {
+		private static object GetValue(object target, LocalMemberDefinition memberDef) {
 			if (target == null) {
 				throw new ArgumentNullException("target");
 			}
@@ -238,7 +238,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 				// Workaround for the issue of FrameworkElement.Resources: 
 				// dot-net tries to initialize it anyway, which has
 				// unpleasant side effects
-				if (memberDef.MemberName == "Resources" && memberDef.DeclaringTypeDefinition == TypeDefinition.GetTypeDefinition(typeof (FrameworkElement))) {
+				if (memberDef.MemberName == "Resources" && memberDef.DeclaringTypeDefinition == LocalTypeDefinition.GetTypeDefinition(typeof (FrameworkElement))) {
 					ResourceDictionary dictionary = ((FrameworkElement) target).Resources;
 					if (dictionary.Count == 0 && dictionary.MergedDictionaries.Count == 0) {
 						return null;
@@ -255,7 +255,7 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			}
 		}
 
-		private static void SetValue(object target, MemberDefinition memberDef, object value) {
+		private static void SetValue(object target, LocalMemberDefinition memberDef, object value) {
 			if (target == null) {
 				throw new ArgumentNullException("target");
 			}

@@ -47,13 +47,13 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			return false;
 		}
 
-		public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+		public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
 			IEnumerable enumerable = o.Cast<IEnumerable>();
 
 			int count = 0;
 			foreach (object value in enumerable) {
 				string key = CreateMemberKey(count);
-				yield return new Member { MemberName = key, Value = value };
+				yield return new LocalMember { MemberName = key, Value = value };
 
 				// Listing stops after MaxDynamicMemberCount items so very large collections do not
 				// flood the inspector; a setting of zero or less never matches and lists

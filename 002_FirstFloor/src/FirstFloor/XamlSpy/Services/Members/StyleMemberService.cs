@@ -61,10 +61,10 @@ namespace FirstFloor.XamlSpy.Services.Members {
 				return false;
 			}
 
-			TypeDefinition typeDef = o.GetTypeDefinition();
+			LocalTypeDefinition typeDef = o.GetTypeDefinition();
 			// Looked up on the type of the given object; the matching setter is then found by its
 			// dependency property.
-			MemberDefinition property = typeDef.GetDefinedOrAttachedMemberDefinition(memberName, true);
+			LocalMemberDefinition property = typeDef.GetDefinedOrAttachedMemberDefinition(memberName, true);
 
 			Setter setter = (from s in style.Setters.OfType<Setter>()
 							 where s.Property == property.DependencyProperty
@@ -77,31 +77,31 @@ namespace FirstFloor.XamlSpy.Services.Members {
 			return false;
 		}
 
-		public override IEnumerable<MemberDefinition> GetDeclaredMemberDefinitions(TypeDefinition typeDef) {
+		public override IEnumerable<LocalMemberDefinition> GetDeclaredMemberDefinitions(LocalTypeDefinition typeDef) {
 			return ServiceProvider.GetService<ObjectMemberService>().GetDeclaredMemberDefinitions(typeDef);
 		}
 
-		public override IEnumerable<Member> GetMembers(object o, bool includeAttached) {
+		public override IEnumerable<LocalMember> GetMembers(object o, bool includeAttached) {
 			Style style = o.Cast<Style>();
-			yield return new Member { MemberName = BasedOnMember, Value = style.BasedOn };
-			yield return new Member { MemberName = TargetTypeMember, Value = style.TargetType };
-			yield return new Member { MemberName = IsSealedMember, Value = style.IsSealed };
-			yield return new Member { MemberName = KeyMember, Value = LookupStyleKey(style) };
+			yield return new LocalMember { MemberName = BasedOnMember, Value = style.BasedOn };
+			yield return new LocalMember { MemberName = TargetTypeMember, Value = style.TargetType };
+			yield return new LocalMember { MemberName = IsSealedMember, Value = style.IsSealed };
+			yield return new LocalMember { MemberName = KeyMember, Value = LookupStyleKey(style) };
 			if (style.TargetType != null) {
-				TypeDefinition typeDefinition = style.TargetType.GetTypeDefinition();
+				LocalTypeDefinition typeDefinition = style.TargetType.GetTypeDefinition();
 				ObjectMemberService objectMemberService = ServiceProvider.GetService<ObjectMemberService>();
 
 				// Setters may target attached properties, so the global attached definitions are
 				// searched as well as those of the target type.
-				IEnumerable<MemberDefinition> members = typeDefinition.MemberDefinitions.Concat(objectMemberService.GetAttachedMemberDefinitions());
+				IEnumerable<LocalMemberDefinition> members = typeDefinition.MemberDefinitions.Concat(objectMemberService.GetAttachedMemberDefinitions());
 				foreach (Setter setter in style.Setters.OfType<Setter>()) {
-					MemberDefinition member = members.FirstOrDefault(m => m.DependencyProperty == setter.Property);
+					LocalMemberDefinition member = members.FirstOrDefault(m => m.DependencyProperty == setter.Property);
 					// Setters whose property is not known for the target type are silently left
 					// out.
 					if (member == null) {
 						continue;
 					}
-					yield return new Member { MemberName = CreateMemberKey(member.MemberName), Value = setter.Value };
+					yield return new LocalMember { MemberName = CreateMemberKey(member.MemberName), Value = setter.Value };
 				}
 			}
 		}

@@ -12,14 +12,14 @@ namespace FirstFloor.XamlSpy
     /// dependency property behind it, if any), an attached property such as Grid.Row, or a named
     /// value that a member service computes.
     /// </summary>
-    public class MemberDefinition
+    public class LocalMemberDefinition
     {
         private const string PropertySuffix = "Property";
 
         private _PrimitiveValue defaultValue;
         private bool defaultValueResolved;
 
-        private MemberDefinition()
+        private LocalMemberDefinition()
         {
         }
 
@@ -29,14 +29,14 @@ namespace FirstFloor.XamlSpy
 
         public string Description { get; private set; }
 
-        public TypeDefinition DeclaringTypeDefinition { get; private set; }
+        public LocalTypeDefinition DeclaringTypeDefinition { get; private set; }
 
-        public TypeDefinition MemberTypeDefinition { get; private set; }
+        public LocalTypeDefinition MemberTypeDefinition { get; private set; }
 
         /// <summary>
         /// Gets the type of the objects an attached member applies to; null for other members.
         /// </summary>
-        public TypeDefinition AttachedTargetTypeDefinition { get; private set; }
+        public LocalTypeDefinition AttachedTargetTypeDefinition { get; private set; }
 
         public PropertyInfo PropertyInfo { get; private set; }
 
@@ -101,7 +101,7 @@ namespace FirstFloor.XamlSpy
         /// Creates the definition of a CLR property; the dependency property is the public static
         /// field named after it with the Property suffix.
         /// </summary>
-        public static MemberDefinition CreateMemberDefinition(PropertyInfo propertyInfo, bool isHidden)
+        public static LocalMemberDefinition CreateMemberDefinition(PropertyInfo propertyInfo, bool isHidden)
         {
             if (propertyInfo == null)
                 throw new ArgumentNullException("propertyInfo");
@@ -111,7 +111,7 @@ namespace FirstFloor.XamlSpy
             var category = (CategoryAttribute)Attribute.GetCustomAttribute(propertyInfo, typeof(CategoryAttribute));
             var description = (DescriptionAttribute)Attribute.GetCustomAttribute(propertyInfo, typeof(DescriptionAttribute));
 
-            return new MemberDefinition
+            return new LocalMemberDefinition
             {
                 MemberName = propertyInfo.Name,
                 Category = category != null ? category.Category : null,
@@ -131,7 +131,7 @@ namespace FirstFloor.XamlSpy
         /// Creates the definition of an attached property, e.g. Grid.Row from Grid.RowProperty;
         /// null when the owner has no static Get accessor for it (a plain dependency property).
         /// </summary>
-        public static MemberDefinition CreateAttachedMemberDefinition(FieldInfo field)
+        public static LocalMemberDefinition CreateAttachedMemberDefinition(FieldInfo field)
         {
             if (field == null)
                 throw new ArgumentNullException("field");
@@ -148,7 +148,7 @@ namespace FirstFloor.XamlSpy
                 .FirstOrDefault(m => m.Name == "Set" + name && m.GetParameters().Length == 2);
             var dp = (DependencyProperty)field.GetValue(null);
 
-            return new MemberDefinition
+            return new LocalMemberDefinition
             {
                 MemberName = field.DeclaringType.Name + "." + name,
                 DeclaringTypeDefinition = field.DeclaringType.GetTypeDefinition(),
@@ -163,12 +163,12 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Creates the definition of a read-only value that a member service computes itself.
         /// </summary>
-        public static MemberDefinition CreateMemberDefinition(string memberName, TypeDefinition memberTypeDef, TypeDefinition declaringTypeDef)
+        public static LocalMemberDefinition CreateMemberDefinition(string memberName, LocalTypeDefinition memberTypeDef, LocalTypeDefinition declaringTypeDef)
         {
             if (memberName == null)
                 throw new ArgumentNullException("memberName");
 
-            return new MemberDefinition
+            return new LocalMemberDefinition
             {
                 MemberName = memberName,
                 MemberTypeDefinition = memberTypeDef,

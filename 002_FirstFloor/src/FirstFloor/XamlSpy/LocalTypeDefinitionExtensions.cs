@@ -10,7 +10,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Implements helper methods for <see cref="TypeDefinition"/> class.
     /// </summary>
-    static class TypeDefinitionExtensions
+    static class LocalTypeDefinitionExtensions
     {
         /// <summary>
         /// Cache from a clr-namespace string to the XML namespace chosen for it, shared by all
@@ -25,7 +25,7 @@ namespace FirstFloor.XamlSpy
         /// <param name="typeDef">Object to operate on. Cannot be null.</param>
         /// <param name="feature">Feature to check.</param>
         /// <returns>True if the specified feature is found; otherwise false.</returns>
-        public static bool HasFeature(this TypeDefinition typeDef, TypeDefinitionFeatures feature)
+        public static bool HasFeature(this LocalTypeDefinition typeDef, TypeDefinitionFeatures feature)
         {
             if (typeDef == null)
             {
@@ -44,9 +44,9 @@ namespace FirstFloor.XamlSpy
         /// <param name="memberName">Member name to search for.</param>
         /// <param name="requiresDependencyProperty">True to require that a dependency property is attached to the specified member; otherwise false.</param>
         /// <returns>Member definition instance; otherwise exception is thrown.</returns>
-        public static MemberDefinition GetDefinedOrAttachedMemberDefinition(this TypeDefinition typeDef, string memberName, bool requiresDependencyProperty = false)
+        public static LocalMemberDefinition GetDefinedOrAttachedMemberDefinition(this LocalTypeDefinition typeDef, string memberName, bool requiresDependencyProperty = false)
         {
-            MemberDefinition memberDef;
+            LocalMemberDefinition memberDef;
             if (!typeDef.TryGetDefinedOrAttachedMemberDefinition(memberName, out memberDef))
             {
                 // A missing member and a member that exists but does not apply to this type both
@@ -70,7 +70,7 @@ namespace FirstFloor.XamlSpy
         /// <param name="memberName">Member name to search for.</param>
         /// <param name="memberDef">Member definition, or null if member is not found.</param>
         /// <returns>True if the member definition is found; otherwise false.</returns>
-        public static bool TryGetDefinedOrAttachedMemberDefinition(this TypeDefinition typeDef, string memberName, out MemberDefinition memberDef)
+        public static bool TryGetDefinedOrAttachedMemberDefinition(this LocalTypeDefinition typeDef, string memberName, out LocalMemberDefinition memberDef)
         {
             if (typeDef == null)
             {
@@ -98,7 +98,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="typeDef">Type definition.</param>
         /// <returns>Collection of base type definitions.</returns>
-        public static IEnumerable<TypeDefinition> GetBaseTypeDefinitions(this TypeDefinition typeDef)
+        public static IEnumerable<LocalTypeDefinition> GetBaseTypeDefinitions(this LocalTypeDefinition typeDef)
         {
             if (typeDef == null)
             {
@@ -120,7 +120,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="typeDef">Type definition instance to convert.</param>
         /// <returns>Serializable data contract.</returns>
-        public static _TypeDefinition Serialize(this TypeDefinition typeDef)
+        public static _TypeDefinition Serialize(this LocalTypeDefinition typeDef)
         {
             if (typeDef == null)
             {
@@ -150,7 +150,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="typeDef">Object to operate on. Cannot be null.</param>
         /// <returns>XML namespace.</returns>
-        public static string GetXmlns(this TypeDefinition typeDef)
+        public static string GetXmlns(this LocalTypeDefinition typeDef)
         {
             if (typeDef == null)
             {

@@ -13,14 +13,14 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// Provides metadata about a type.
     /// </summary>
-    public class TypeDefinition
+    public class LocalTypeDefinition
     {
         /// <summary>
         /// Two process-wide caches plus an id counter. Each Type gets exactly one definition and
         /// one id. The caches are never cleared and are not synchronized.
         /// </summary>
-        private static Dictionary<Type, TypeDefinition> typeDefCache = new Dictionary<Type, TypeDefinition>();
-        private static Dictionary<int, TypeDefinition> idTypeDefMap = new Dictionary<int, TypeDefinition>();
+        private static Dictionary<Type, LocalTypeDefinition> typeDefCache = new Dictionary<Type, LocalTypeDefinition>();
+        private static Dictionary<int, LocalTypeDefinition> idTypeDefMap = new Dictionary<int, LocalTypeDefinition>();
         private static int typeIdSeed = 1;
 
         private string name;
@@ -28,12 +28,12 @@ namespace FirstFloor.XamlSpy
         private string fullName;
         private Type type;
         private Type underlyingType;
-        private TypeDefinition underlyingTypeDef;
-        private TypeDefinition baseTypeDef;
-        private Dictionary<string, MemberDefinition> declaredMemberDefs;
-        private Dictionary<string, MemberDefinition> memberDefs;
+        private LocalTypeDefinition underlyingTypeDef;
+        private LocalTypeDefinition baseTypeDef;
+        private Dictionary<string, LocalMemberDefinition> declaredMemberDefs;
+        private Dictionary<string, LocalMemberDefinition> memberDefs;
 
-        private TypeDefinition(Type type)
+        private LocalTypeDefinition(Type type)
         {
             this.type = type;
             // Ids start at 1 and increase by one for each new definition. They are valid only
@@ -183,7 +183,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets base type definition.
         /// </summary>
-        public TypeDefinition BaseTypeDefinition
+        public LocalTypeDefinition BaseTypeDefinition
         {
             get
             {
@@ -204,7 +204,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets underlying type definition.
         /// </summary>
-        public TypeDefinition UnderlyingTypeDefinition
+        public LocalTypeDefinition UnderlyingTypeDefinition
         {
             get
             {
@@ -251,7 +251,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets declared member definitions.
         /// </summary>
-        public IEnumerable<MemberDefinition> DeclaredMemberDefinitions
+        public IEnumerable<LocalMemberDefinition> DeclaredMemberDefinitions
         {
             get { return this.DeclaredMemberDictionary.Values; }
         }
@@ -259,7 +259,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets member definitions, including inherited members.
         /// </summary>
-        public IEnumerable<MemberDefinition> MemberDefinitions
+        public IEnumerable<LocalMemberDefinition> MemberDefinitions
         {
             get { return this.MemberDictionary.Values; }
         }
@@ -269,9 +269,9 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="memberName">Member name.</param>
         /// <returns>Declared member definition instance.</returns>
-        public MemberDefinition GetDeclaredMemberDefinition(string memberName)
+        public LocalMemberDefinition GetDeclaredMemberDefinition(string memberName)
         {
-            MemberDefinition definition;
+            LocalMemberDefinition definition;
             if (this.DeclaredMemberDictionary.TryGetValue(memberName, out definition))
             {
                 return definition;
@@ -284,9 +284,9 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="memberName">Member name.</param>
         /// <returns>Member definition instance.</returns>
-        public MemberDefinition GetMemberDefinition(string memberName)
+        public LocalMemberDefinition GetMemberDefinition(string memberName)
         {
-            MemberDefinition definition;
+            LocalMemberDefinition definition;
             if (this.MemberDictionary.TryGetValue(memberName, out definition))
             {
                 return definition;
@@ -297,7 +297,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets dictionary of declared member definitions.
         /// </summary>
-        private Dictionary<string, MemberDefinition> DeclaredMemberDictionary
+        private Dictionary<string, LocalMemberDefinition> DeclaredMemberDictionary
         {
             get
             {
@@ -315,19 +315,19 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets dictionary of member definitions, including inherited members.
         /// </summary>
-        private Dictionary<string, MemberDefinition> MemberDictionary
+        private Dictionary<string, LocalMemberDefinition> MemberDictionary
         {
             get
             {
                 if (this.memberDefs == null)
                 {
-                    Dictionary<string, MemberDefinition> dictionary = new Dictionary<string, MemberDefinition>();
+                    Dictionary<string, LocalMemberDefinition> dictionary = new Dictionary<string, LocalMemberDefinition>();
                     // The walk runs from this type toward the root, and the first name found is
                     // kept. A member declared on a derived type therefore hides a base member with
                     // the same name.
-                    for (TypeDefinition typeDef = this; typeDef != null; typeDef = typeDef.BaseTypeDefinition)
+                    for (LocalTypeDefinition typeDef = this; typeDef != null; typeDef = typeDef.BaseTypeDefinition)
                     {
-                        foreach (MemberDefinition memberDef in typeDef.DeclaredMemberDefinitions)
+                        foreach (LocalMemberDefinition memberDef in typeDef.DeclaredMemberDefinitions)
                         {
                             if (!dictionary.ContainsKey(memberDef.MemberName))
                             {
@@ -349,7 +349,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="memberDef">Member definition instance whose metadata is being retrieved.</param>
         /// <returns>Property metadata, or null if not available.</returns>
-        public PropertyMetadata GetMetadata(MemberDefinition memberDef)
+        public PropertyMetadata GetMetadata(LocalMemberDefinition memberDef)
         {
             if (memberDef == null)
             {
@@ -399,14 +399,14 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="type">Type.</param>
         /// <returns>Type definition.</returns>
-        public static TypeDefinition GetTypeDefinition(Type type)
+        public static LocalTypeDefinition GetTypeDefinition(Type type)
         {
-            TypeDefinition typeDef;
+            LocalTypeDefinition typeDef;
             if (!typeDefCache.TryGetValue(type, out typeDef))
             {
                 // The definition is built before it is stored, so a constructor that asks for its
                 // own type would create a second definition with a different id.
-                typeDef = new TypeDefinition(type);
+                typeDef = new LocalTypeDefinition(type);
                 typeDefCache[type] = typeDef;
                 idTypeDefMap[typeDef.Id] = typeDef;
             }
@@ -418,9 +418,9 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         /// <param name="typeId">Type id.</param>
         /// <returns>Type definition.</returns>
-        public static TypeDefinition GetTypeDefinition(int typeId)
+        public static LocalTypeDefinition GetTypeDefinition(int typeId)
         {
-            TypeDefinition typeDef;
+            LocalTypeDefinition typeDef;
             if (!idTypeDefMap.TryGetValue(typeId, out typeDef))
             {
                 throw new InvalidOperationException(TextFormatter.Format("Type id {0} does not exist", typeId));

@@ -3,7 +3,7 @@ namespace FirstFloor.XamlSpy
     /// <summary>
     /// A plain holder; XamlWriter reads only MemberName from it.
     /// </summary>
-    public class Member
+    public class LocalMember
     {
         public string MemberName
         {

@@ -1,0 +1,24 @@
+namespace FirstFloor.XamlSpy.Services
+{
+    /// <summary>
+    /// The app's automation tree service ("automation-rpc"): patterns, and the visual of an
+    /// automation object.
+    /// </summary>
+    public class RemoteAppService : ServiceProxy
+    {
+    }
+
+    /// <summary>
+    /// The app's Xamarin.Forms tree service ("forms-rpc"): the visual of a forms object.
+    /// </summary>
+    public class FormsTreeService : ServiceProxy
+    {
+    }
+
+    /// <summary>
+    /// The app's diagnostics information; no call of the desktop uses it.
+    /// </summary>
+    public class DiagnosticsInformationService : ServiceProxy
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace FirstFloor.XamlSpy
+{
+    /// <summary>
+    /// The storage tree of a remote app (its folders and files).
+    /// </summary>
+    public class StorageTree : DefaultRemoteTree
+    {
+        public StorageTree()
+        {
+        }
+    }
+}

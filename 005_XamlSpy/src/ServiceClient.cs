@@ -1,0 +1,8 @@
+using FirstFloor.XamlSpy.Services;
+
+internal sealed class ServiceClient : ServiceProxy
+{
+	public ServiceClient()
+	{
+	}
+}
