@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy;
+using FirstFloor.XamlSpy.Networking;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Config;
 using FirstFloor.XamlSpy.Services.Server;
@@ -12,7 +13,7 @@ using NLog;
 /// <summary>
 /// Implements application registration service.
 /// </summary>
-internal sealed class AppRegistrationService : NamedService, IAppRegistrar
+internal sealed class AppRegistrationService : NamedService, IRpcService
 {
     /// <summary>
     /// Defines applications by their identifier.
@@ -117,8 +118,8 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
         }
 
         var server = ServiceProvider.GetService<ServerService>();
-        server.CreateEndPoint().CallAsync(sender.EndPoint, "AppLocator", "Register", new object[] { target.AppId });
-        server.CreateEndPoint().CallAsync(target.EndPoint, "AppLocator", "Register", new object[] { sender.AppId });
+        server.CreateEndPoint().CallAsync(sender.EndPoint, ServiceNames.ClientRpc, "RequestConnect", new object[] { target.AppId });
+        server.CreateEndPoint().CallAsync(target.EndPoint, ServiceNames.ClientRpc, "RequestConnect", new object[] { sender.AppId });
     }
     #endregion
 
@@ -133,7 +134,7 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
     /// <returns>
     /// Non null result if successfully registered.
     /// </returns>
-    public _AppRegistration Register(CallContext endPoint, _App app, string password)
+    public _AppRegistration Register(RpcContext endPoint, _App app, string password)
     {
         if (endPoint == null)
         {
@@ -154,8 +155,8 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
         // check for valid xamlspy user agent version
         ValidateApp(app);
 
-        app.EndPoint = endPoint.GetEndPoint();
-        app.IsRemoteDevice = endPoint.IsRemoteDevice();
+        app.EndPoint = endPoint.RemoteEndPoint;
+        app.IsRemoteDevice = endPoint.IsRemoteDevice;
 
         Log.Debug(CultureInfo.InvariantCulture, "Registering new app {0}", app);
         _App[] apps;
@@ -177,12 +178,12 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
 
         return new _AppRegistration
         {
-            EndPoint = endPoint.GetEndPoint(),
-            IsRemoteDevice = endPoint.IsRemoteDevice(),
+            EndPoint = endPoint.RemoteEndPoint,
+            IsRemoteDevice = endPoint.IsRemoteDevice,
             SelectionSettings = new _SelectionSettings
             {
                 Options = config.Selection.Options,
-                Color = ColorConverter2.ToArgb(config.Selection.Color)
+                Color = config.Selection.Color
             }
         };
     }
@@ -193,9 +194,9 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
     /// <param name="endPoint">The end point.</param>
     /// <param name="appId">The app identifier.</param>
     /// <exception cref="System.InvalidOperationException"></exception>
-    public void RegisterP2P(CallContext endPoint, Guid appId)
+    public void RegisterP2P(RpcContext endPoint, Guid appId)
     {
-        Log.Trace("Received P2P reconnect request from {0} {1}", endPoint.GetEndPoint(), appId);
+        Log.Trace("Received P2P reconnect request from {0} {1}", endPoint.RemoteEndPoint, appId);
         lock (_activeSync)
         {
             // Matching the initiator comes first, so if the same id is both first and second in
@@ -205,7 +206,7 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
             // initiator wins!
             if (request != null)
             {
-                request.FirstName(endPoint.GetEndPoint());
+                request.FirstName(endPoint.RemoteEndPoint);
             }
             else
             {
@@ -213,17 +214,17 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
 
                 if (request == null)
                 {
-                    throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ErrorMessages.ReconnectFailureMessage(), endPoint.GetEndPoint()));
+                    throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ErrorMessages.ReconnectFailureMessage(), endPoint.RemoteEndPoint));
                 }
 
                 // override the target
-                request.SecondName(endPoint.GetEndPoint());
+                request.SecondName(endPoint.RemoteEndPoint);
             }
 
             var server = ServiceProvider.GetService<ServerService>();
 
             // Throws if the endpoint is already reserved, which leaves the pair request pending.
-            server.CreateEndPoint().ReserveName(endPoint.GetEndPoint());
+            server.CreateEndPoint().ReserveName(endPoint.RemoteEndPoint);
 
             // Pairing happens only once both sides have reported back; the first caller only
             // records its name.
@@ -249,8 +250,8 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
 
                     // notify clients on new connection status
                     Task<object[]> task = Task.WhenAll<object>(
-                                server.CreateEndPoint().CallAsync<object>(request.FirstApp().EndPoint, "AppLocator", "Attach", new object[] { request.SecondApp() }),
-                                server.CreateEndPoint().CallAsync<object>(request.SecondApp().EndPoint, "AppLocator", "Attach", new object[] { request.FirstApp() })
+                                server.CreateEndPoint().CallAsync<object>(request.FirstApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnecting", new object[] { request.SecondApp() }),
+                                server.CreateEndPoint().CallAsync<object>(request.SecondApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnecting", new object[] { request.FirstApp() })
                         );
 
                     // Checked right away without awaiting, so it only catches faults already
@@ -261,8 +262,8 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
                     }
                     else
                     {
-                        server.CreateEndPoint().CallAsync(request.FirstApp().EndPoint, "AppLocator", "AssignConnectionStatus", new object[] { request.SecondApp().AppId });
-                        server.CreateEndPoint().CallAsync(request.SecondApp().EndPoint, "AppLocator", "AssignConnectionStatus", new object[] { request.FirstApp().AppId });
+                        server.CreateEndPoint().CallAsync(request.FirstApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnected", new object[] { request.SecondApp().AppId });
+                        server.CreateEndPoint().CallAsync(request.SecondApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnected", new object[] { request.FirstApp().AppId });
                     }
                 }
                 else
@@ -283,8 +284,8 @@ internal sealed class AppRegistrationService : NamedService, IAppRegistrar
 
         Log.Warn(CultureInfo.InvariantCulture, "Failed to route P2P message {0}->{1} => {2}", request.FirstName(), request.SecondName(), msg);
 
-        server.CreateEndPoint().CallAsync(request.FirstApp().EndPoint, "AppLocator", "NotifyP2PConnectionFailure", new object[] { request.SecondApp(), msg });
-        server.CreateEndPoint().CallAsync(request.SecondApp().EndPoint, "AppLocator", "NotifyP2PConnectionFailure", new object[] { request.FirstApp(), msg });
+        server.CreateEndPoint().CallAsync(request.FirstApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnectFailed", new object[] { request.SecondApp().AppId, msg });
+        server.CreateEndPoint().CallAsync(request.SecondApp().EndPoint, ServiceNames.ClientRpc, "OnAppConnectFailed", new object[] { request.FirstApp().AppId, msg });
     }
 
     internal void BroadcastToApps(Func<_App, bool> predicate, string contract, string method, object[] args)

@@ -55,4 +55,32 @@ internal static partial class ErrorMessages {
     internal static string Unsupported_MemberDictionaryRemove() {
         return "#Unsupported_MemberDictionaryRemove";
     }
+
+    internal static string XamlSpyVersionMismatchMessage() {
+        return "#XamlSpyVersionMismatchMessage";
+    }
+
+    internal static string AccessIsDeniedToDebugService() {
+        return "#AccessIsDeniedToDebugService";
+    }
+
+    internal static string ReconnectFailureMessage() {
+        return "#ReconnectFailureMessage";
+    }
+
+    internal static string WaveClosedMessage() {
+        return "#WaveClosedMessage";
+    }
+
+    internal static string WaveAlreadyRegisteredExceptionMessage() {
+        return "#WaveAlreadyRegisteredExceptionMessage";
+    }
+
+    internal static string WaveNotFoundExceptionMessage() {
+        return "#WaveNotFoundExceptionMessage";
+    }
+
+    internal static string WaveAlreadyMappedExceptionMessage() {
+        return "#WaveAlreadyMappedExceptionMessage";
+    }
 }

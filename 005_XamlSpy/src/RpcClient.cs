@@ -4,7 +4,10 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy;
+using FirstFloor.XamlSpy.Networking;
 using NLog;
+
+namespace FirstFloor.XamlSpy.Services.Server;
 
 /// <summary>
 /// Sends requests to connected end points and forwards messages between paired end points.
@@ -21,7 +24,7 @@ internal sealed partial class RpcClient : TcpServer
     /// Per-endpoint buffer kept between reads so a message split across several receives can be
     /// reassembled by the serializer.
     /// </summary>
-    private readonly Dictionary<string, ResultBuffer> _waveHandlers = new Dictionary<string, ResultBuffer>();
+    private readonly Dictionary<string, ReceiveState> _waveHandlers = new Dictionary<string, ReceiveState>();
     /// <summary>
     /// Callbacks keyed by request id; an entry is removed exactly once, when its response arrives
     /// or on disconnect.
@@ -39,7 +42,7 @@ internal sealed partial class RpcClient : TcpServer
     private readonly object _lock = new object();
     private readonly ArrayTypeCatalog _serializer;
     private static readonly Logger Log = LogManager.GetCurrentClassLogger();
-    private readonly ResponseCompleter _endPointProvider;
+    private readonly RpcMessageHandler _endPointProvider;
     
 
     #region Constructors
@@ -61,7 +64,7 @@ internal sealed partial class RpcClient : TcpServer
     {
         _serializer = new ArrayTypeCatalog();
 
-        _endPointProvider = new ResponseCompleter();
+        _endPointProvider = new RpcMessageHandler();
 
         SetName(typeof(RpcClient).FullName);
     }
@@ -161,7 +164,7 @@ internal sealed partial class RpcClient : TcpServer
     /// </param>
     protected override void HandleIncomingMessage(string endPoint, bool flow, byte[] data)
     {
-        ResultBuffer handler = null;
+        ReceiveState handler = null;
         string name;
 
         lock (_lock)
@@ -170,7 +173,7 @@ internal sealed partial class RpcClient : TcpServer
             // created; a null name (reserved but unpaired) still falls through to deserialization.
             if (!_waves.TryGetValue(endPoint, out name) && !_waveHandlers.TryGetValue(endPoint, out handler))
             {
-                handler = new ResultBuffer();
+                handler = new ReceiveState();
                 _waveHandlers.Add(endPoint, handler);
             }
         }
@@ -197,7 +200,7 @@ internal sealed partial class RpcClient : TcpServer
         else
         {
             // deserialize and dispatch the message
-            _serializer.Deserialize(data, handler, (value, id) =>
+            _serializer.ParseMessages(data, handler, (value, id) =>
             {
                 var request = value as _Request;
                 if (request != null)
@@ -284,7 +287,7 @@ internal sealed partial class RpcClient : TcpServer
         lock (_lock)
         {
             // Registered before sending so a fast response cannot arrive ahead of its callback.
-            _activeRequests.Add(packet.RequestId, value => ResponseCompleter.CompleteTask(taskCompletionSource, value));
+            _activeRequests.Add(packet.RequestId, value => RpcMessageHandler.ProcessResponse(taskCompletionSource, value));
         }
 
         SendRequest(endPoint, packet);
@@ -315,7 +318,7 @@ internal sealed partial class RpcClient : TcpServer
 
     private void SendRequest(string endPoint, _Request request)
     {
-        var data = _serializer.Serialize(request);
+        var data = _serializer.SerializeWithLengthPrefix(request);
         Log.Debug("Sending request to {0}: {1}, {2}, {3}, size={4}", endPoint, request.RequestId, request.ServiceName, request.MethodName, data.Length);
 
         Send(endPoint, data);
@@ -379,7 +382,7 @@ internal sealed partial class RpcClient : TcpServer
     {
         Log.Debug("Performing action on {0}: {1}, {2}, {3}, {4}", endPoint, request.RequestId, request.ServiceName, request.MethodName, timestamp);
 
-        _endPointProvider.Dispatch(request, new CallContext(endPoint, oneWay), result => OnRequestProcessed(endPoint, request, result));
+        _endPointProvider.ProcessRequest(request, new RpcContext(endPoint, oneWay), result => OnRequestProcessed(endPoint, request, result));
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FirstFloor.XamlSpy.Services.Client;
 using FirstFloor.XamlSpy.Services.Config;
+using FirstFloor.XamlSpy.Services.Server;
 using FirstFloor.XamlSpy.Services.Log;
 
 namespace FirstFloor.XamlSpy.Services
@@ -22,11 +23,14 @@ namespace FirstFloor.XamlSpy.Services
             namedServices = new Dictionary<string, Type>();
 
             // the services of the client, which the desktop and the agent share (the agent
-            // registers its own with AgentServices), and the settings
+            // registers its own with AgentServices), the settings, and the registration server
             RegisterService<ConfigService>();
             RegisterService<LogService>();
             RegisterService<ClientService>();
             RegisterService<ClientRpcService>("client-rpc");
+            RegisterService<EventRpcService>("event-rpc");
+            RegisterService<ServerService>();
+            RegisterService<AppRegistrationService>("server-rpc");
 
             logger = LogManager.GetLogger("ServiceProvider");
         }
