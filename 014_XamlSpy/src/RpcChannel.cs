@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Networking;
 using FirstFloor.XamlSpy.Services;
+using TcpClient = System.Net.Sockets.TcpClient;
 
 /// <summary>
 /// One TCP connection of the P2P wire, used both ways: it sends requests and waits for their
