@@ -1,11 +1,6 @@
 using System.Linq;
 using System.Windows;
 using FirstFloor.XamlSpy.ComponentModel;
-using FirstFloor.XamlSpy.Markup;
-using FirstFloor.XamlSpy.Metadata;
-using FirstFloor.XamlSpy.Presentation.Apps;
-using FirstFloor.XamlSpy.Presentation.Collections;
-using FirstFloor.XamlSpy.Presentation.Services;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Xaml;
 

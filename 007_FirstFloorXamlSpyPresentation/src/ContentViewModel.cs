@@ -1,6 +1,5 @@
 using System;
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.XamlSpy.Reflection;
 
 namespace FirstFloor.XamlSpy.Presentation
 {

@@ -16,13 +16,13 @@ namespace FirstFloor.XamlSpy.Presentation
         Node[] nodes;
 
         static readonly MemberDefinition PlatformMember =
-            MemberDefinition.Create("Platform", null, DisplayCategories.General, DisplayOrder.Platform, true);
+            MemberDefinition.Create("Platform", null, DisplayCategories.General, null, true);
 
         static readonly MemberDefinition EndPointMember =
-            MemberDefinition.Create("End Point", null, DisplayCategories.Connection, DisplayOrder.EndPoint, true);
+            MemberDefinition.Create("End Point", null, DisplayCategories.Connection, null, true);
 
         static readonly MemberDefinition IsRemoteDeviceMember =
-            MemberDefinition.Create("Remote Device", null, DisplayCategories.Connection, DisplayOrder.IsRemoteDevice, true);
+            MemberDefinition.Create("Remote Device", null, DisplayCategories.Connection, null, true);
 
         public RemoteAppNode(ITreeViewModel owner, RemoteApp app)
             : base(owner)
@@ -51,13 +51,13 @@ namespace FirstFloor.XamlSpy.Presentation
             // added to the app afterwards are not picked up.
             if (nodes == null)
             {
-                var factory = Owner.NodeFactory;
+                var factory = ((ITreeViewModel)Owner).NodeFactory;
                 var trees = await App.GetTreesAsync();
                 // LINQ orderby is a stable sort, so trees sharing a position keep the order
                 // GetTreesAsync returned them in.
                 nodes = (from tree in trees
                          orderby GetSortPosition(tree.Name)
-                         select (Node)factory.CreateRemoteTreeNode(tree)).ToArray();
+                         select factory.CreateNode(tree)).ToArray();
             }
             return nodes;
         }
@@ -70,16 +70,10 @@ namespace FirstFloor.XamlSpy.Presentation
         {
             switch (name)
             {
-                case AutomationServer.ServiceName:
+                case ServiceNames.Automation:
                     return 0;
-                case SilverlightServer.ServiceName:
-                    return 1;
-                case VisualServer.ServiceName:
+                case ServiceNames.Visual:
                     return 2;
-                case WpfServer.ServiceName:
-                    return 3;
-                case SystemWindowsFormsServer.ServiceName:
-                    return 4;
                 default:
                     // Unknown tree names all sort after every known service.
                     return Int32.MaxValue;

@@ -18,30 +18,15 @@ namespace FirstFloor.XamlSpy.Presentation
         {
             this.tree = tree;
 
-            if (tree.Name == AutomationServer.ServiceName)
+            if (tree.Name == ServiceNames.Automation)
             {
                 DisplayName = Framework.Automation;
                 Icon = owner.GetIcon(Media.IconNames.UIAutomation);
             }
-            else if (tree.Name == WpfServer.ServiceName)
-            {
-                DisplayName = Framework.Wpf;
-                Icon = owner.GetIcon(Media.IconNames.WPF);
-            }
-            else if (tree.Name == VisualServer.ServiceName)
+            else if (tree.Name == ServiceNames.Visual)
             {
                 DisplayName = Framework.VisualTree;
                 Icon = owner.GetIcon(Media.IconNames.VisualTree);
-            }
-            else if (tree.Name == SystemWindowsFormsServer.ServiceName)
-            {
-                DisplayName = Framework.WindowsForms;
-                Icon = owner.GetIcon(Media.IconNames.WindowsForms);
-            }
-            else if (tree.Name == SilverlightServer.ServiceName)
-            {
-                DisplayName = Framework.Silverlight;
-                Icon = owner.GetIcon(Media.IconNames.Silverlight);
             }
             else
             {
@@ -54,7 +39,7 @@ namespace FirstFloor.XamlSpy.Presentation
         protected async override Task<Node[]> LoadNodesAsync()
         {
             // VisualTreeNode is exempt from this check and always loads its roots.
-            if (Client.Configuration.ShowNotAttachedApps && this as VisualTreeNode == null)
+            if (((ExplorerViewModel)Owner).Config.Explorer.ShowAllApps && this as VisualTreeNode == null)
             {
                 return new Node[] { new ErrorNode(Strings.NeedToAttachToApp) };
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FirstFloor.XamlSpy.Text;
 
 namespace FirstFloor.XamlSpy.Presentation
 {

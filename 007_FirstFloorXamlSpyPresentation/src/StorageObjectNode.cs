@@ -14,7 +14,7 @@ namespace FirstFloor.XamlSpy.Presentation
         : RemoteTreeObjectNode
     {
         private static readonly MemberDefinition LocalCommandDefinition =
-            MemberDefinition.Create("LocalCommand", null, Strings.Description_LocalCommand, Strings.Category_ObjectVisual, true, null);
+            MemberDefinition.Create("LocalCommand", null, Strings.Category_ObjectVisual, Strings.Description_LocalCommand, true, null);
 
         private string commandName;
         private readonly ImageSource icon;

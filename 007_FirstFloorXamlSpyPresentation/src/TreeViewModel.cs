@@ -1,6 +1,5 @@
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.XamlSpy.Contracts;
-using FirstFloor.XamlSpy.HostServices;
+using FirstFloor.XamlSpy.ApplicationServices;
 using FirstFloor.XamlSpy.Presentation.Media;
 using FirstFloor.XamlSpy.Win32;
 using System;

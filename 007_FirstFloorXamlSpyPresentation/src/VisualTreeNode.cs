@@ -70,17 +70,17 @@ namespace FirstFloor.XamlSpy.Presentation {
 				} else {
 					var visualObjects = await this.visualTree.GetMultipleChildrenAsync(unloadedKeys, 0, 100);
 					if (visualObjects != null) {
-						var nodeFactory = Owner.NodeFactory;
+						var nodeFactory = ((ITreeViewModel)Owner).NodeFactory;
 						for (var i = 0; i < visualObjects.Length; i++) {
-							var newNodes = visualObjects[i].Select(tvo => nodeFactory.Create(tvo)).ToArray();
+							var newNodes = visualObjects[i].Select(tvo => nodeFactory.CreateNode(tvo)).ToArray();
 							// Each level's children are replaced wholesale by the fetched set
 							// before moving one step deeper.
 							nearestLoadedNode.ClearNodes();
 							nearestLoadedNode.AddNodes(newNodes);
 							if (i < visualObjects.Length - 1) {
-								var nextKey = visualObjects[i + 1].Id.Key;
-								// The next level is reached through the child whose key matches
-								// the next fetched object. If no child matches, the walk stops at
+								var nextKey = unloadedKeys[i + 1];
+								// The next level is reached through the child whose key is the
+								// next unloaded key. If no child matches, the walk stops at
 								// line 74 and null is selected.
 								nearestLoadedNode = newNodes.OfType<VisualObjectNode>().FirstOrDefault(tvo => tvo.Object.Id.Key == nextKey);
 							}
@@ -114,11 +114,11 @@ namespace FirstFloor.XamlSpy.Presentation {
 
 		private async void OnChanged(object sender, RemoteTreeChangedEventArgs e) {
 			RemoteTreeObjectNodeCache nodeCache;
-			if (this.GetNodes() != null && Owner.TryGetNodeCache(((AppService) visualTree).App.AppId, out nodeCache)) {
+			if (this.GetNodes() != null && ((ITreeViewModel)Owner).TryGetNodeCache(((AppService) visualTree).App.AppId, out nodeCache)) {
 				var treeName = ((NamedService) visualTree).Name;
 				foreach (var change in e.Changes) {
 					RemoteTreeObjectNode changedNode;
-					if (change.Type == TreeChangeType.Updated) {
+					if (change.Type == TreeChangeType.Add) {
 						var ancestorKey = change.AncestorKeys.FirstOrDefault();
 						if (ancestorKey == null) {
 							// A change with no ancestor key belongs directly under this root.
@@ -130,7 +130,7 @@ namespace FirstFloor.XamlSpy.Presentation {
 							changedNode.RefreshDescendantCount(change.AffectedCount);
 							continue;
 						}
-					} else if (change.Type == TreeChangeType.Deleted && nodeCache.TryGetNode(treeName, change.Key, out changedNode) && changedNode.Parent != null) {
+					} else if (change.Type == TreeChangeType.Remove && nodeCache.TryGetNode(treeName, change.Key, out changedNode) && changedNode.Parent != null) {
 						changedNode.Parent.RemoveNodes(new Node[] {
 							changedNode
 						});
@@ -146,7 +146,7 @@ namespace FirstFloor.XamlSpy.Presentation {
 					foreach (var id in change.AncestorKeys) {
 						if (nodeCache.TryGetNode(treeName, id, out changedNode)) {
 							var affectedCount = change.AffectedCount;
-							if (change.Type == TreeChangeType.Deleted) {
+							if (change.Type == TreeChangeType.Remove) {
 								affectedCount = -affectedCount;
 							}
 							changedNode.RefreshDescendantCount(affectedCount);
@@ -168,7 +168,7 @@ namespace FirstFloor.XamlSpy.Presentation {
 
 			var remoteObject = await change.GetObjectAsync<VisualObject>(this.visualTree);
 			VisualObject vo = remoteObject;
-			parent.InsertNode(new VisualObjectNode(this.Owner, vo), change.NewIndex);
+			parent.InsertNode(new VisualObjectNode((ITreeViewModel)this.Owner, vo), change.NewIndex);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace FirstFloor.XamlSpy.Tests
     /// write.
     /// </summary>
     [Collection("config.xml")]
-    public class AppRegistrationTests : IClassFixture<AppRegistrationTests.Server>
+    public partial class AppRegistrationTests : IClassFixture<AppRegistrationTests.Server>
     {
         private readonly Server server;
 

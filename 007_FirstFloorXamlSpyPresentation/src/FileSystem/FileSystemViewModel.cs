@@ -423,7 +423,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             {
                 // On failure the node is refreshed from its parent so the edited display name does
                 // not stay on screen for an entry that was never renamed.
-                ThreadHelper.BeginUIInvoke(() => node.Refresh(NodeCapabilities.Parent), true);
+                ThreadHelper.BeginUIInvoke(() => node.Parent?.Refresh(NodeCapabilities.Nodes), true);
 
                 NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileRenameException,
                                                       ExceptionHelper.GetErrorMessage(ex));

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Client;
+using FirstFloor.XamlSpy.Text;
 
 namespace FirstFloor.XamlSpy.Presentation.Search
 {
@@ -29,7 +30,7 @@ namespace FirstFloor.XamlSpy.Presentation.Search
                 (searchNodes == null
                      ? null
                      : searchNodes.OfType<SearchRemoteAppNode>()
-                                 .Where(itemNode => (itemNode.App == e.Item))
+                                 .Where(itemNode => (itemNode.App == e.App))
                                  .FirstOrDefault());
 
             if (appNode != null)
@@ -50,7 +51,7 @@ namespace FirstFloor.XamlSpy.Presentation.Search
 
         static readonly MemberDefinition SearchTextMember =
             MemberDefinition.Create(
-                Search.Properties.Resources.Search, null, DisplayCategories.General, DisplayOrder.Name, true);
+                Search.Properties.Resources.Search, null, DisplayCategories.General, null, true);
 
         protected override MemberDictionary LoadMembers()
         {
@@ -64,12 +65,12 @@ namespace FirstFloor.XamlSpy.Presentation.Search
         #region Load nodes stuff
         protected override IEnumerable<Node> LoadNodes()
         {
-            var service = Owner.Service;
+            var service = ((ExplorerViewModel)Owner).Service;
             // Lazily yields a node per app attached at load time; apps attached later appear only
             // after a refresh.
-            foreach (var app in service.AttachedApps)
+            foreach (var app in service.Apps)
             {
-                yield return new SearchRemoteAppNode(Owner, app, searchTerm);
+                yield return new SearchRemoteAppNode((ITreeViewModel)Owner, app, searchTerm);
             }
         }
         #endregion

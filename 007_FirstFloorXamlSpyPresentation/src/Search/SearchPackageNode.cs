@@ -4,7 +4,6 @@ using FirstFloor.XamlSpy.Presentation.Apps;
 using FirstFloor.XamlSpy.Presentation.Package;
 using FirstFloor.XamlSpy.Services.Proxy;
 using FirstFloor.XamlSpy.IO;
-using FirstFloor.XamlSpy.Presentation.Resources;
 
 namespace FirstFloor.XamlSpy.Presentation.Search {
 	public class SearchPackageNode : SearchFileSystemNode {

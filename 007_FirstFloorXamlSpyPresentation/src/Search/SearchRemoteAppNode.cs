@@ -38,7 +38,7 @@ namespace FirstFloor.XamlSpy.Presentation.Search
 
         private SearchRemoteTreeNode CreateSearchRemoteTreeNode(IRemoteTree tree)
         {
-            return new SearchRemoteTreeNode(Owner, tree, searchTerm);
+            return new SearchRemoteTreeNode((ITreeViewModel)Owner, tree, searchTerm);
         }
     }
 }

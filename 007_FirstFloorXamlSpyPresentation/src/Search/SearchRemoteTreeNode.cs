@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FirstFloor.XamlSpy.Text;
 
 namespace FirstFloor.XamlSpy.Presentation.Search
 {
@@ -49,8 +50,8 @@ namespace FirstFloor.XamlSpy.Presentation.Search
                 if (searchResults.Any())
                 {
                     this.ResultMessage = TextFormatter.FormatQuantity(searchResults.Count, "{0} result", "{0} results");
-                    var nodeFactory = this.Owner.NodeFactory;
-                    return searchResults.Select(n => nodeFactory.Create((RemoteObject)n)).ToArray();
+                    var nodeFactory = ((ITreeViewModel)this.Owner).NodeFactory;
+                    return searchResults.Select((n, i) => nodeFactory.CreateSearchNode(n, i)).ToArray();
                 }
                 else
                 {

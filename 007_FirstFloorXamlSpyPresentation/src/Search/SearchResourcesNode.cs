@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Text;
 using FirstFloor.XamlSpy.Presentation.Apps;
-using FirstFloor.XamlSpy.Presentation.Resources;
 
 namespace FirstFloor.XamlSpy.Presentation.Search {
 	public class SearchResourcesNode : SearchViewNode {

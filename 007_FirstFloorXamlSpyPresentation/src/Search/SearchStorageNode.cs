@@ -6,7 +6,6 @@ using FirstFloor.XamlSpy.IO;
 using FirstFloor.XamlSpy.Presentation.Apps;
 
 namespace FirstFloor.XamlSpy.Presentation.Search {
-	using FirstFloor.XamlSpy.Presentation.Resources;
 
 	/// <summary>
 	/// Searches every storage file system the connected app exposes.

@@ -7,7 +7,6 @@ namespace FirstFloor.XamlSpy.Presentation.Search {
 	using System.Windows;
 	using FirstFloor.XamlSpy.Services.Proxy;
 	using FirstFloor.XamlSpy.Presentation.Apps;
-	using FirstFloor.XamlSpy.Presentation.Resources;
 
 	public class SearchUserInterfaceNode : SearchViewNode {
 		ConnectedAppNode appNode;

@@ -1,5 +1,4 @@
 using System.Globalization;
-using FirstFloor.XamlSpy.Presentation.Resources;
 using FirstFloor.XamlSpy.Text;
 using FirstFloor.XamlSpy.ComponentModel;
 

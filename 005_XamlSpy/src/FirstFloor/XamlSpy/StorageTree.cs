@@ -8,5 +8,10 @@ namespace FirstFloor.XamlSpy
         public StorageTree()
         {
         }
+
+        protected override DefaultRemoteTreeObject CreateObject(_TreeObject o)
+        {
+            return new StorageObject(this, o);
+        }
     }
 }

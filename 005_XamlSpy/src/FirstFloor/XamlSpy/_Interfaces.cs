@@ -283,6 +283,20 @@ namespace FirstFloor.XamlSpy {
 }
 namespace FirstFloor.XamlSpy.Win32 {
 	public static class ShellApi {
+		private const uint FileAttributeNormal = 0x80;
+		private const uint ShgfiIcon = 0x100, ShgfiTypeName = 0x400, ShgfiSmallIcon = 0x1, ShgfiUseFileAttributes = 0x10;
+
+		/// <summary>
+		/// Gets the shell's small icon and type name of a file, by its name alone (the file need not exist).
+		/// </summary>
+		public static ShellIcon GetSmallIconForPath( string path ) {
+			var info = new ShellFileInfo();
+			SHGetFileInfo( path, FileAttributeNormal, ref info, (uint)Marshal.SizeOf( info ), ShgfiIcon | ShgfiSmallIcon | ShgfiTypeName | ShgfiUseFileAttributes );
+			return new ShellIcon( info.IconHandle, info.TypeName );
+		}
+
+		[DllImport( "shell32.dll", CharSet = CharSet.Unicode )]
+		private static extern IntPtr SHGetFileInfo( string path, uint fileAttributes, ref ShellFileInfo info, uint size, uint flags );
 #if Desktop
 		/// <summary>
 		/// Enumerates registered file extensions.

@@ -31,6 +31,7 @@ using NLog;
 			RegisterAppService<ServiceClient>("$resourceProcessor");
 			RegisterAppService<VisualTreeService>(ServiceNames.VisualRpc);
 			RegisterAppService<FormsTreeService>(ServiceNames.FormsRpc);
+			RegisterAppService<StorageFileService>(ServiceNames.StorageRpc);
 			RegisterAppService<AutomationTree>(ServiceNames.Automation);
 			RegisterAppService<FormsTree>(ServiceNames.Forms);
 			RegisterAppService<StorageTree>(ServiceNames.Storage);

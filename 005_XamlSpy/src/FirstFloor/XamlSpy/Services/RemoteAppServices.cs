@@ -21,4 +21,11 @@ namespace FirstFloor.XamlSpy.Services
     public class DiagnosticsInformationService : ServiceProxy
     {
     }
+
+    /// <summary>
+    /// The app's storage tree service ("storage-rpc"): the content of a file of the storage tree.
+    /// </summary>
+    public class StorageFileService : ServiceProxy
+    {
+    }
 }

@@ -10,5 +10,15 @@ namespace FirstFloor.XamlSpy.Text
         {
             return FirstFloor.XamlSpy.TextFormatter.Format(value, args);
         }
+
+        public static string FormatQuantity(int quantity, string singular, string plural)
+        {
+            return FirstFloor.XamlSpy.TextFormatter.FormatQuantity(quantity, singular, plural);
+        }
+
+        public static string TrimSingleLine(string value, int maxLength = int.MaxValue)
+        {
+            return FirstFloor.XamlSpy.TextFormatter.TrimSingleLine(value, maxLength);
+        }
     }
 }

@@ -1,0 +1,236 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using FirstFloor.ModernUI.Presentation;
+using FirstFloor.XamlSpy.ApplicationServices;
+using FirstFloor.XamlSpy.Presentation.Search;
+using FirstFloor.XamlSpy.Services;
+using FirstFloor.XamlSpy.Services.Client;
+using FirstFloor.XamlSpy.Services.Config;
+using NLog;
+
+namespace FirstFloor.XamlSpy.Presentation
+{
+    /// <summary>
+    /// The explorer: one root node per connected app, the search results, and the selection that
+    /// the members and the visualizer show.
+    /// </summary>
+    [Export]
+    public class ExplorerViewModel : TreeViewModel, IPartImportsSatisfiedNotification
+    {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+        private ClientService service;
+        private SearchNode searchNode;
+        private string searchTerm;
+
+        public ExplorerViewModel()
+        {
+            this.ToggleAutoSelectionModeCommand = new RelayCommand(o => this.IsAutoSelectionModeEnabled = !this.IsAutoSelectionModeEnabled);
+            this.OpenFileCommand = new RelayCommand(o => OpenFile(o as StorageObjectNode ?? this.SelectedNode as StorageObjectNode));
+        }
+
+        [Import]
+        public ConfigService Config { get; private set; }
+
+        [Import]
+        public VisualizerViewModel Visualizer { get; private set; }
+
+        [Import(AllowDefault = true)]
+        private ISourceCodeService SourceCodeService { get; set; }
+
+        /// <summary>
+        /// Gets the client service whose apps the explorer shows.
+        /// </summary>
+        public ClientService Service
+        {
+            get { return this.service; }
+        }
+
+        public ICommand ToggleAutoSelectionModeCommand { get; private set; }
+
+        /// <summary>
+        /// Gets the command that opens a file of an app's storage tree (the node, or the selected
+        /// one) with the program this computer opens its type with.
+        /// </summary>
+        public ICommand OpenFileCommand { get; private set; }
+
+        /// <summary>
+        /// Gets or sets whether a click in an inspected app selects its element here. It is the
+        /// Browsing option of the selection settings; saving them sends them to every app.
+        /// </summary>
+        public bool IsAutoSelectionModeEnabled
+        {
+            get { return this.Config.Selection.HasOption(SelectionOptions.Browsing); }
+            set
+            {
+                if (value != this.IsAutoSelectionModeEnabled)
+                {
+                    this.Config.Selection.SetOption(SelectionOptions.Browsing, value);
+                    Exception error;
+                    this.Config.TrySave(out error);
+                    OnPropertyChanged("IsAutoSelectionModeEnabled");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the text to search for; clearing it removes the search results.
+        /// </summary>
+        public string SearchTerm
+        {
+            get { return this.searchTerm; }
+            set
+            {
+                if (this.searchTerm != value)
+                {
+                    this.searchTerm = value;
+                    OnPropertyChanged("SearchTerm");
+                    if (string.IsNullOrEmpty(value) && this.searchNode != null && this.RootNodes.Contains(this.searchNode))
+                    {
+                        OnBeforeRemoveNode(this.searchNode);
+                        this.RootNodes.Remove(this.searchNode);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Searches every attached app for the search term; the results node comes first and is
+        /// selected.
+        /// </summary>
+        public void StartSearch()
+        {
+            if (string.IsNullOrEmpty(this.searchTerm))
+            {
+                return;
+            }
+            if (this.searchNode == null)
+            {
+                this.searchNode = new SearchNode(this);
+            }
+            if (!this.RootNodes.Contains(this.searchNode))
+            {
+                this.RootNodes.Insert(0, this.searchNode);
+            }
+            this.searchNode.StartSearch(this.searchTerm);
+            this.SelectedNode = this.searchNode;
+        }
+
+        /// <summary>
+        /// Opens the source of the node's object in the editor, when there is a source code service
+        /// and the object has source information.
+        /// </summary>
+        public void GotoSource(Node node)
+        {
+            SourceInfo source = null;
+            var sourceNode = node as ISourceCodeNode;
+            var objectNode = node as RemoteTreeObjectNode;
+            if (sourceNode != null)
+            {
+                source = sourceNode.SourceCode;
+            }
+            else if (objectNode != null)
+            {
+                source = objectNode.Object.SourceInfo;
+            }
+            if (source != null && this.SourceCodeService != null)
+            {
+                this.SourceCodeService.GoToSource(source);
+            }
+        }
+
+        /// <summary>
+        /// Copies the file from the app into a folder of its own in the temp folder and opens it
+        /// there. A failure is logged.
+        /// </summary>
+        private async void OpenFile(StorageObjectNode node)
+        {
+            if (node == null || !node.Object.IsLeaf)
+            {
+                return;
+            }
+            try
+            {
+                var file = (StorageObject)node.Object;
+                var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                var path = Path.Combine(folder, Path.GetFileName(file.DisplayName));
+                var content = await file.ReadAllBytesAsync();
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(path, content);
+                Process.Start(path);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Failed to open {0}", node.DisplayName);
+            }
+        }
+
+        /// <summary>
+        /// Reloads what the capabilities name on the selected node.
+        /// </summary>
+        public void RefreshNode(NodeCapabilities capabilities)
+        {
+            if (this.SelectedNode != null)
+            {
+                this.SelectedNode.Refresh(capabilities);
+            }
+        }
+
+        /// <summary>
+        /// Shows the apps that are connected now, and from then on each app that connects.
+        /// </summary>
+        public void OnImportsSatisfied()
+        {
+            if (this.service != null)
+            {
+                return;
+            }
+            this.service = ServiceProvider.GetService<ClientService>();
+            this.service.AppConnected += OnAppConnected;
+            this.service.AppDisconnected += OnAppDisconnected;
+            foreach (var app in this.service.Apps)
+            {
+                AddApp(app);
+            }
+        }
+
+        private void OnAppConnected(object sender, AppEventArgs e)
+        {
+            AddApp(e.App);
+        }
+
+        private void AddApp(RemoteApp app)
+        {
+            if (!this.RootNodes.OfType<RemoteAppNode>().Any(n => n.App == app))
+            {
+                this.RootNodes.Add(this.NodeFactory.CreateNode(app));
+            }
+        }
+
+        private void OnAppDisconnected(object sender, AppDisconnectedEventArgs e)
+        {
+            foreach (var node in this.RootNodes.OfType<RemoteAppNode>().Where(n => n.App == e.App).ToArray())
+            {
+                OnBeforeRemoveNode(node);
+                this.RootNodes.Remove(node);
+            }
+            OnAppClosed(e.App.AppId);
+        }
+
+        /// <summary>
+        /// The visualizer follows the selection, once it has settled.
+        /// </summary>
+        protected override void OnPropertyChanged(string propertyName)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == "SelectedNode" && this.Visualizer != null)
+            {
+                this.Visualizer.Node = this.SelectedNode;
+            }
+        }
+    }
+}
