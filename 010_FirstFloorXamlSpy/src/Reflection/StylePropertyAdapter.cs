@@ -6,7 +6,7 @@ using System.Linq;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Markup;
 
-namespace FirstFloor.XamlSpy.Reflection
+namespace FirstFloor.XamlSpy.ComponentModel
 {
 	internal class StylePropertyAdapter : PropertyAdapterBase
 	{

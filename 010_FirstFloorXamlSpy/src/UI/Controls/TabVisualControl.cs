@@ -28,7 +28,7 @@ namespace FirstFloor.XamlSpy.UI.Controls
             Background = new SolidColorBrush(Color.FromArgb(255, 51, 153, 255));
             HorizontalContentAlignment = HorizontalAlignment.Center;
 
-            // Called before any template exists, while the storyboard fields are still null.
+            // ControlBase has applied the template already, so the storyboards exist here.
             Show();
 
         }
