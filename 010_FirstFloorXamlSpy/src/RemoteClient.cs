@@ -18,7 +18,7 @@ namespace FirstFloor.XamlSpy
             this.ClientType = remoteClientInfo.ClientType;
             this.Name = remoteClientInfo.Name;
             this.Platform = remoteClientInfo.Platform;
-            this.PlatformMajorVersion = remoteClientInfo.PlatformMajorVersion;
+            this.PlatformVersion = remoteClientInfo.PlatformVersion;
             this.AutomationId = remoteClientInfo.AutomationId;
             this.Tag = remoteClientInfo.Tag;
             this.RemoteEndPoint = remoteClientInfo.RemoteEndPoint;
@@ -62,7 +62,7 @@ namespace FirstFloor.XamlSpy
         /// <summary>
         /// Gets the major platform version.
         /// </summary>
-        public Int32? PlatformMajorVersion { get; private set; }
+        public String PlatformVersion { get; private set; }
 
         /// <summary>
         /// Gets the application automation ID.

@@ -78,7 +78,7 @@ namespace FirstFloor.XamlSpy
                 ClientId = Guid.NewGuid(),
                 ClientType = clientType,
                 Name = Windows.ApplicationModel.Core.CoreApplication.Id,
-                Platform = Platform.WinRT,
+                Platform = Platform.WinRt,
                 Tag = string.Format(CultureInfo.InvariantCulture, "{0}!{1}", appxPackage.Id.FamilyName, Windows.ApplicationModel.Core.CoreApplication.Id),
                 XamlSpyVersion = typeof(XamlSpyClient).GetTypeInfo().Assembly.GetName().Version.ToString(),
             };
@@ -208,7 +208,7 @@ namespace FirstFloor.XamlSpy
                 {
                     if (t.IsFaulted)
                     {
-                        tcs.SetException(t.Exception.InnerMost());
+                        tcs.SetException(t.Exception.GetRootCause());
                         return;
                     }
  
@@ -224,7 +224,7 @@ namespace FirstFloor.XamlSpy
                     {
                         if (t2.IsFaulted)
                         {
-                            tcs.SetException(t2.Exception.InnerMost());
+                            tcs.SetException(t2.Exception.GetRootCause());
 
                             // make sure rpc client is closed
                             this.rpcClient.Close();

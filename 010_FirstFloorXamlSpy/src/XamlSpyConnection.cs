@@ -115,7 +115,7 @@ namespace FirstFloor.XamlSpy
                     if (task.IsFaulted)
                     {
                         // failed to connect
-                        string message = string.Format(CultureInfo.InvariantCulture, "Failed to connect to the XAML Spy Service ({0}:{1}). {2}", remoteAddress, remotePort, task.Exception.InnerMost().Message);
+                        string message = string.Format(CultureInfo.InvariantCulture, "Failed to connect to the XAML Spy Service ({0}:{1}). {2}", remoteAddress, remotePort, task.Exception.GetRootCause().Message);
                         VisualCues.Message.Show(message, true, Commands.Reconnect);
                     }
                     else

@@ -85,9 +85,10 @@ namespace FirstFloor.XamlSpy
             // XmlWriter takes attributes only before any content, so the object values are kept
             // for the property elements that follow.
             var objectValues = new List<KeyValuePair<PropertyDefinition, DependencyObject>>();
-            foreach (var property in o.Properties(true))
+            foreach (var property in o.Properties(true).Distinct(new PropertyNameComparer()))
             {
-                if (property.IsHidden || property.IsReadOnly || IsIgnored(property.PropertyTypeDefinition.Type))
+                // A framework element's name is written as x:Name.
+                if (property.IsHidden || property.IsReadOnly || IsIgnored(property.PropertyTypeDefinition.Type) || (element != null && property.PropertyName == "Name"))
                     continue;
 
                 object value;

@@ -7,10 +7,11 @@ using System.Threading.Tasks;
 using Windows.Storage;
 
 using FirstFloor.XamlSpy;
+using FirstFloor.XamlSpy.IO;
 
 #endregion
 
-internal static class FileEntryLoaders {
+internal static partial class FileEntryLoaders {
     public static async Task<FileSystemEntry> GetEntry(StorageFolder root, StorageFile file) {
         if (root == null) {
             throw new ArgumentNullException(EncodedStringLookup.Get(-537323649));
@@ -23,12 +24,12 @@ internal static class FileEntryLoaders {
         // The stream is only used to sniff the content type and is closed before the properties
         // are read.
         using (var stream = await file.OpenStreamForReadAsync()) {
-            contentType = ContentTypeResolver.GetContentType(stream);
+            contentType = MimeMapping.GetMimeType(file.Name, () => stream);
         }
 
         var properties = await file.GetBasicPropertiesAsync();
         return new FileSystemEntry {
-            Path = ContentTypeResolver.MakeRelativePath(root.Path, file.Path),
+            Path = IOUtility.GetRelativePath(root.Path, file.Path),
             IsFile = true,
             Size = (long)properties.Size,
             ContentType = contentType,

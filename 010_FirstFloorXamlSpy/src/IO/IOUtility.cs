@@ -204,7 +204,6 @@ namespace FirstFloor.XamlSpy.IO
             entry.IsFile = false;
             // A size of -1 marks the entry as a folder, because folders report no byte size here.
             entry.Size = -1;
-            entry.FileType = FileType.Unknown;
             entry.CreationTime = folder.DateCreated.DateTime;
             entry.LastWriteTime = props.DateModified.DateTime;
 
@@ -259,7 +258,7 @@ namespace FirstFloor.XamlSpy.IO
             entry.Path = file.Path;
             entry.IsFile = true;
             entry.Size = (long)props.Size;
-            entry.FileType = type;
+            entry.ContentType = type == FileType.Zip ? ContentTypes.Zip : type == FileType.Assembly ? ContentTypes.Assembly : ContentTypes.Unknown;
             entry.CreationTime = file.DateCreated.DateTime;
             entry.LastWriteTime = props.DateModified.DateTime;
 

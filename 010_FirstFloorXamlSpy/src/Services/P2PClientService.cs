@@ -39,7 +39,7 @@ namespace FirstFloor.XamlSpy.Services
             try
             {
                 await rpcClient.Connect(this.client.RemoteEndPoint);
-                var listening = rpcClient.Listen();
+                rpcClient.Listen();
                 // The answer comes as RegisterP2PComplete on the main connection, once the peer
                 // has registered its side too.
                 rpcClient.InvokeAsync(ServiceName, "RegisterP2PClient", this.client.ClientId);

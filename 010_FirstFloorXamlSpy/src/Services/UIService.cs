@@ -12,15 +12,13 @@ using Windows.UI.Xaml.Input;
 namespace FirstFloor.XamlSpy.Services
 {
     /// <summary>
-    /// RPC service "ui": the app's visual tree, its objects' types and property values, the
+    /// RPC service "UI": the app's visual tree, its objects' types and property values, the
     /// selection drawn by the overlay, and the events reported to listening clients. Objects are
     /// named by the ids VisualTreeHelperEx hands out, values of their properties by a path of
     /// property names below them. Calls arrive on the UI thread.
     /// </summary>
     public partial class UIService : RpcService
     {
-        public const string Name = "ui";
-
         /// <summary>
         /// Results of a search when the query sets no maximum.
         /// </summary>
@@ -29,7 +27,7 @@ namespace FirstFloor.XamlSpy.Services
         private EventMonitor eventMonitor;
 
         public UIService()
-            : base(Name)
+            : base(ServiceNames.UIService)
         {
             // The pointer and key events of the app's root come through the event monitor.
             if (VisualCues.Root.IsAvailable)
@@ -40,7 +38,7 @@ namespace FirstFloor.XamlSpy.Services
 
         public void SetSelectionSettings(SelectionSettings settings)
         {
-            int argb = settings.Color;
+            uint argb = settings.Color;
             VisualCues.Selection.SelectionColor = ColorHelper.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
             VisualCues.Selection.UseAnimation = settings.Animate;
         }

@@ -10,7 +10,7 @@ using Windows.UI.StartScreen;
 
 namespace FirstFloor.XamlSpy {
 	public partial class AppxManifest {
-		static async Task<AppxManifest> ExtracAppxManifest2Async() {
+		internal static async Task<AppxManifest> LoadManifest() {
 			// Reads the manifest from the installed package folder; an I/O failure opening it
 			// propagates, unlike a parse failure.
 			using (var stream = await Package.Current.InstalledLocation.OpenStreamForReadAsync("appxmanifest.xml")) {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.Appointments;
 using Windows.Storage;
+using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Services {
 	partial class StorageService {
@@ -33,7 +34,7 @@ namespace FirstFloor.XamlSpy.Services {
 				s.Seek(0, SeekOrigin.End);
 				s.Write(replaceContent, 0, replaceContent.Length);
 			}
-			var virtualPath = ContentTypeResolver.GetVirtualPath(root.Path, file.Path);
+			var virtualPath = IOUtility.GetRelativePath(root.Path, file.Path);
 			if (isNotReplacement){
 				FileInserted(rootIndex, virtualPath);
 			}

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FirstFloor.XamlSpy.Model;
 using Windows.Media;
 using Windows.Storage.Streams;
 using Windows.UI.Core;
@@ -12,11 +11,11 @@ namespace FirstFloor.XamlSpy.Services {
 		IEnumerable<ObjectInfo> GetVisualChildrenHierarchy(DependencyObject element) {
 			// Only visible UI elements count; collapsed ones and non-UIElement objects are
 			// skipped, though their descendants are still enumerated.
-			var query = element.GetDescendants().Where(e => (e is UIElement && ((UIElement)e).Visibility == Visibility.Visible));
+			var query = element.Descendants().Where(e => (e is UIElement && ((UIElement)e).Visibility == Visibility.Visible));
 
 			// The result is capped at MaxResults.
 			foreach (var child in query.Take(MaxResults))
-				yield return ObjectInfo.FromXamlObject(child);
+				yield return child.CreateInfo();
 		}
 	}
 }
