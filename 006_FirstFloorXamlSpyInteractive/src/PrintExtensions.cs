@@ -89,5 +89,23 @@ namespace FirstFloor.XamlSpy.Interactive
             // numbered in that order.
             Print(typeDef.GetBaseTypeDefinitionsAndSelf().Reverse(), "element", (o, i) => o.PrintInfo());
         }
+
+        /// <summary>
+        /// Prints remote tree object indented by its depth in the tree.
+        /// </summary>
+        /// <param name="treeObject">Remote tree object.</param>
+        public static void PrintInfo(this IRemoteTreeObject treeObject)
+        {
+            Console.WriteLine("{0}{1}", new string(' ', 2 * treeObject.Depth), treeObject);
+        }
+
+        /// <summary>
+        /// Prints type definition.
+        /// </summary>
+        /// <param name="typeDef">Type definition.</param>
+        public static void PrintInfo(this TypeDefinition typeDef)
+        {
+            Console.WriteLine(typeDef);
+        }
     }
 }

@@ -10,8 +10,10 @@ using Xunit;
 namespace FirstFloor.XamlSpy.Tests
 {
     /// <summary>
-    /// Runs WPTool's Main as its user would, against the phone SDK stand-in's data file.
+    /// Runs WPTool's Main as its user would, against the phone SDK stand-in's data file. It shares
+    /// the console with the print helpers' tests (AppRegistrationTests), so it runs in their collection.
     /// </summary>
+    [Collection("config.xml")]
     public class WPToolTests : IDisposable
     {
         internal const string ProductId = "{3c1a6f0e-2b7d-4e59-9a41-6f0d2c8b7e13}";
