@@ -2,7 +2,7 @@ using FirstFloor.XamlSpy.Windows;
 
 namespace App.Views
 {
-    public sealed partial class ContentTemplateSelector : DataTemplateCollectionSelector
+    public sealed partial class ContentTemplateSelector : DataTypeTemplateSelector
     {
         /// <summary>
         /// Templates come entirely from the XAML.

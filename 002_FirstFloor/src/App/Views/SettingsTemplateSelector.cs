@@ -1,7 +1,7 @@
 using FirstFloor.XamlSpy.Windows;
 
 namespace App.Views {
-    public sealed partial class SettingsTemplateSelector : DataTemplateCollectionSelector {
+    public sealed partial class SettingsTemplateSelector : DataTypeTemplateSelector {
         /// <summary>
         /// Loads the templates declared in this selector's XAML definition.
         /// </summary>
