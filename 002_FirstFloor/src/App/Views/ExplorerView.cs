@@ -40,6 +40,7 @@ namespace App.Views
         internal void SetViewModel(ExplorerViewModel setupInfo)
         {
             this.info = setupInfo;
+            this.DataContext = setupInfo;
             this.VisualizerView.SetViewModel(this.info.Visualizer);
             this.info.Visualizer.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.OnChanged);
 

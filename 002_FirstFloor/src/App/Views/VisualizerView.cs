@@ -38,6 +38,7 @@ namespace App.Views
         internal void SetViewModel(VisualizerViewModel setupInfo)
         {
             this.info = setupInfo;
+            this.DataContext = setupInfo;
             this.info.PropertyChanged += new PropertyChangedEventHandler(this.OnPropertyChanged);
             this.info.ResetRequested += (sender, e) => this.ZoomHost.Reset();
 
