@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("XamlSpy.Wpf")]
 // The agent (002) runs the object generation's client built here, with its internal helpers.
 [assembly: InternalsVisibleTo("FirstFloor.XamlSpy")]
+// The Visual Studio package (009) calls the same ThreadHelper, NetworkingUtility and TextFormatter.
+[assembly: InternalsVisibleTo("FirstFloor.XamlSpy.VisualStudio")]
 // An app reports the version of the client it runs when it registers (DeploymentHelper.DefineMe,
 // built here); the registration server accepts major version 3.
 [assembly: AssemblyFileVersion("3.0.0.0")]

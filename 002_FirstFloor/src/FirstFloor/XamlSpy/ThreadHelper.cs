@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -16,6 +17,11 @@ namespace FirstFloor.XamlSpy
         /// Reference to the UI thread dispatcher.
         /// </summary>
         private static Dispatcher dispatcher;
+
+        /// <summary>
+        /// The UI thread's task scheduler, once asked for.
+        /// </summary>
+        private static TaskScheduler uiScheduler;
 
         #region Private methods
 
@@ -48,6 +54,23 @@ namespace FirstFloor.XamlSpy
                 // With no dispatcher every thread counts as the UI thread, so RequireUIThread
                 // passes and RequireNonUIThread throws.
                 return dispatcher == null || dispatcher.CheckAccess();
+            }
+        }
+
+        /// <summary>
+        ///   Gets the task scheduler of the UI thread. It is taken from the UI thread's
+        ///   synchronization context, so the first call must come from the UI thread.
+        /// </summary>
+        public static TaskScheduler UIScheduler
+        {
+            get
+            {
+                if (uiScheduler == null)
+                {
+                    RequireUIThread();
+                    uiScheduler = TaskScheduler.FromCurrentSynchronizationContext();
+                }
+                return uiScheduler;
             }
         }
 

@@ -12,6 +12,7 @@ namespace FirstFloor.XamlSpy {
 		Stroke = 4,
 		Fill = 8,
 		Inverted = 16,
+		Tooltip = 32,
 		Default = Stroke | Inverted
 	}
 }

@@ -35,6 +35,11 @@ namespace FirstFloor.XamlSpy.VisualStudio.Settings
     /// </remarks>
     public partial class GeneralSettingsPage : DialogPage
     {
+        /// <summary>
+        /// The border thickness of a selection drawn without an outline.
+        /// </summary>
+        public const string DefaultSelectionBorderThickness = SelectionBorderThicknessConverter.NoBorder;
+
         private int servicePort;
         private LicenseSettings license;
         private bool isLicenseDirty;
@@ -106,16 +111,16 @@ namespace FirstFloor.XamlSpy.VisualStudio.Settings
             this.RenderCuesInPopup = (YesNo)(service.General.RenderCuesInPopup ? 1 : 0);
 
             // Selection settings
-            this.SelectionAnimate = (YesNo)(service.Selection.HasOption(SelectionOptions.Animation) ? 1 : 0);
-            // Without the Outline option the default thickness applies; Outline alone selects
-            // Values[1], and Outline with Thick selects Values[0].
+            this.SelectionAnimate = (YesNo)(service.Selection.HasOption(SelectionOptions.Animate) ? 1 : 0);
+            // Without the Stroke option the default thickness applies; Stroke alone selects
+            // Values[1], and Stroke with Inverted (the agent's thick stroke) selects Values[0].
             this.SelectionBorderThickness = DefaultSelectionBorderThickness;
 
-            if (service.Selection.HasOption(SelectionOptions.Outline))
+            if (service.Selection.HasOption(SelectionOptions.Stroke))
             {
                 this.SelectionBorderThickness = SelectionBorderThicknessConverter.Values[1];
 
-                if (service.Selection.HasOption(SelectionOptions.Thick))
+                if (service.Selection.HasOption(SelectionOptions.Inverted))
                 {
                     this.SelectionBorderThickness = SelectionBorderThicknessConverter.Values[0];
                 }
@@ -205,11 +210,11 @@ namespace FirstFloor.XamlSpy.VisualStudio.Settings
             service.General.RenderCuesInPopup = this.RenderCuesInPopup == YesNo.Yes;
 
             // Selection
-            service.Selection.SetOption(SelectionOptions.Animation, this.SelectionAnimate == YesNo.Yes);
-            // The default thickness means no outline; Values[0] additionally sets Thick. This must
+            service.Selection.SetOption(SelectionOptions.Animate, this.SelectionAnimate == YesNo.Yes);
+            // The default thickness means no stroke; Values[0] additionally sets Inverted. This must
             // stay the reverse of the mapping in ResetConfigSensitiveSettings.
-            service.Selection.SetOption(SelectionOptions.Outline, this.SelectionBorderThickness != DefaultSelectionBorderThickness);
-            service.Selection.SetOption(SelectionOptions.Thick, this.SelectionBorderThickness == SelectionBorderThicknessConverter.Values[0]);
+            service.Selection.SetOption(SelectionOptions.Stroke, this.SelectionBorderThickness != DefaultSelectionBorderThickness);
+            service.Selection.SetOption(SelectionOptions.Inverted, this.SelectionBorderThickness == SelectionBorderThicknessConverter.Values[0]);
             service.Selection.SetOption(SelectionOptions.Fill, this.SelectionFill == YesNo.Yes);
             service.Selection.SetOption(SelectionOptions.Tooltip, this.SelectionTooltip == YesNo.Yes);
 

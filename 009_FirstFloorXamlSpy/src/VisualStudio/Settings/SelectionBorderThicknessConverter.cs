@@ -12,6 +12,11 @@ namespace FirstFloor.XamlSpy.VisualStudio.Settings
         public const string ThinBorder = "Thin";
         public const string ThickBorder = "Thick";
 
+        /// <summary>
+        /// The names as the settings page reads them: a thick, a thin and no border.
+        /// </summary>
+        public static readonly string[] Values = {ThickBorder, ThinBorder, NoBorder};
+
         public SelectionBorderThicknessConverter()
         {
         }

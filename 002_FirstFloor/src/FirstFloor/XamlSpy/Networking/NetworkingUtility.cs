@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace FirstFloor.XamlSpy.Networking
 {
@@ -103,6 +106,19 @@ namespace FirstFloor.XamlSpy.Networking
             }
             // Every unparsable form ends here with an ArgumentException.
             throw new ArgumentException(TextFormatter.Format("Invalid end point {0}", endPoint));
+        }
+
+        /// <summary>
+        /// Gets the IPv4 addresses of this host's network interfaces that are up, loopback left out.
+        /// </summary>
+        /// <returns>The addresses, each once.</returns>
+        public static string[] GetAddresses()
+        {
+            return (from ni in NetworkInterface.GetAllNetworkInterfaces()
+                    where ni.OperationalStatus == OperationalStatus.Up && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback
+                    from ua in ni.GetIPProperties().UnicastAddresses
+                    where ua.Address.AddressFamily == AddressFamily.InterNetwork
+                    select ua.Address.ToString()).Distinct().ToArray();
         }
 
         /// <summary>
