@@ -5,6 +5,7 @@ using Microsoft.VisualStudio.Shell;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using System.Linq;
+using FirstFloor.XamlSpy.Configuration;
 using FirstFloor.XamlSpy.Presentation;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Client;

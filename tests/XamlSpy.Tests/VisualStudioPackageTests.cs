@@ -3,9 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using FirstFloor.XamlSpy.Networking;
+using FirstFloor.XamlSpy.Presentation;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Config;
+using FirstFloor.XamlSpy.VisualStudio.Commands;
 using FirstFloor.XamlSpy.VisualStudio.Settings;
+using OleMenuCommand = Microsoft.VisualStudio.Shell.OleMenuCommand;
 using Xunit;
 
 namespace FirstFloor.XamlSpy.Tests
@@ -100,6 +103,35 @@ namespace FirstFloor.XamlSpy.Tests
             var publicAddresses = Enumerable.Cast<HostAddress>(new PublicHostAddressConverter().GetStandardValues(null)).ToArray();
             Assert.Equal(all.Skip(2), publicAddresses);
             Assert.Equal(NetworkingUtility.GetAddresses(), publicAddresses.Select(a => a.Address));
+        }
+
+        [Fact]
+        public void MenuCommandsToggleTheViewModelAndShowItsState()
+        {
+            var members = new MembersViewModel();
+            var sort = new SortMembersAlphabeticalCommand(members);
+            var attached = new ToggleAttachedPropertiesCommand(members);
+            var menu = (OleMenuCommand)sort.GetMenuCommand();
+
+            Assert.Same(menu, sort.GetMenuCommand());
+            Assert.True(sort.IsVisible);
+            Assert.True(sort.IsValidForToolWindow("XamlSpy Properties"));
+            Assert.False(new ShowXamlSpyVisualizerCommand().IsValidForToolWindow("XamlSpy Properties"));
+
+            menu.Invoke();
+            Assert.True(members.IsAlphabetical);
+            Assert.True(members.IncludeAttached);
+            // The shell asks for the state before it shows the command.
+            var status = menu.OleStatus;
+            Assert.True(menu.Checked);
+            Assert.True(menu.Enabled);
+
+            attached.GetMenuCommand().Invoke();
+            Assert.False(members.IncludeAttached);
+            menu.Invoke();
+            status = menu.OleStatus;
+            Assert.False(members.IsAlphabetical);
+            Assert.False(menu.Checked);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
-using FirstFloor.XamlSpy.VisualStudio.ToolWindows;
 
 namespace FirstFloor.XamlSpy.VisualStudio.Commands
 {

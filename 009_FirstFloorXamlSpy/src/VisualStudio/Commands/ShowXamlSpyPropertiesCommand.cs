@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
-using FirstFloor.XamlSpy.VisualStudio.ToolWindows;
 
 namespace FirstFloor.XamlSpy.VisualStudio.Commands
 {
