@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using FirstFloor.XamlSpy;
+using FirstFloor.XamlSpy.Networking;
 using FirstFloor.XamlSpy.Services;
 
 /// <summary>
@@ -27,7 +28,7 @@ internal sealed class RegistrationClient
 
     public RegistrationClient()
     {
-        channel = new RpcChannel(UiDispatcher.Services);
+        channel = new RpcChannel(UiDispatcher.Services, UiDispatcher.BeginInvoke);
         channel.Closed += OnChannelClosed;
         UiDispatcher.Services.RegisterService(new P2PClientService(this));
 
@@ -160,7 +161,7 @@ internal sealed class RegistrationClient
     /// </summary>
     internal async void ConnectPeer(Guid remoteClientId)
     {
-        var peer = new RpcChannel(UiDispatcher.Services);
+        var peer = new RpcChannel(UiDispatcher.Services, UiDispatcher.BeginInvoke);
         lock (syncRoot)
         {
             pendingPeers[remoteClientId] = peer;

@@ -14,18 +14,18 @@ namespace FirstFloor.XamlSpy
         public long Size { get; set; }
 
         [DataMember(Name = "cs")]
-        public long CompressedSize { get; set; }
+        public long? CompressedSize { get; set; }
 
         [DataMember(Name = "ct")]
         public string ContentType { get; set; }
 
         [DataMember(Name = "c")]
-        public DateTime CreationTime { get; set; }
+        public DateTime? CreationTime { get; set; }
 
         [DataMember(Name = "la")]
-        public DateTime LastAccessTime { get; set; }
+        public DateTime? LastAccessTime { get; set; }
 
         [DataMember(Name = "lw")]
-        public DateTime LastWriteTime { get; set; }
+        public DateTime? LastWriteTime { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace FirstFloor.XamlSpy
     using System.Runtime.Serialization;
 
     [DataContract(Name = "sq")]
-    public class SearchQuery
+    public partial class SearchQuery
     {
         public SearchQuery()
         {

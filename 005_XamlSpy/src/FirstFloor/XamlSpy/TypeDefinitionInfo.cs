@@ -54,5 +54,13 @@ namespace FirstFloor.XamlSpy
         {
             get { return AssemblyFullName == null ? null : AssemblyFullName.Split(',')[0]; }
         }
+
+        /// <summary>
+        /// A brush type of the UI platforms: SolidColorBrush, LinearGradientBrush, Brush.
+        /// </summary>
+        public bool OfTypeBrush()
+        {
+            return TypeName != null && TypeName.EndsWith("Brush", System.StringComparison.Ordinal);
+        }
     }
 }

@@ -10,7 +10,25 @@ namespace FirstFloor.XamlSpy
     [DataContract(Name = "fs")]
     public class VirtualFileSystemInfo
     {
+        private Guid guid;
+
         #region Properties
+
+        /// <summary>
+        /// Tells this file system from others on this side, for the local copies of its files: one
+        /// per instance, made when first asked for (a received instance is made without a constructor).
+        /// </summary>
+        public Guid Guid
+        {
+            get
+            {
+                if (guid == Guid.Empty)
+                {
+                    guid = Guid.NewGuid();
+                }
+                return guid;
+            }
+        }
 
         /// <summary>
         /// Gets and sets the identifier.

@@ -69,7 +69,7 @@ namespace FirstFloor.XamlSpy.IO
             {
                 Path = IOUtility.GetRelativePath(rootFolderPath, info.FullName),
                 IsFile = true,
-                ContentType = IOUtility.GetContentType(info.Name, () => info.OpenRead()),
+                ContentType = MimeMapping.GetMimeType(info.Name, () => info.OpenRead()),
                 Size = info.Length,
                 CreationTime = info.CreationTime,
                 LastAccessTime = info.LastAccessTime,
@@ -198,7 +198,7 @@ namespace FirstFloor.XamlSpy.IO
         {
             return Task.Factory.StartNew(() =>
             {
-                query = query.Resolve(this.fileSystemInfo);
+                query = query.Resolve(this.FileSystemInfo);
                 List<FileSystemEntry> result = new List<FileSystemEntry>();
                 Queue<string> folders = new Queue<string>();
                 folders.Enqueue(query.Path);
@@ -216,7 +216,7 @@ namespace FirstFloor.XamlSpy.IO
                     {
                         continue;
                     }
-                    if (query.IncludeSubfolder && IOUtility.MatchesPattern(query.Expression, currentFolder, query.SubfolderScope))
+                    if (query.IncludeSubfolder)
                     {
                         foreach (string subFolder in Directory.EnumerateDirectories(currentFolder))
                         {

@@ -93,7 +93,7 @@ namespace FirstFloor.XamlSpy.IO {
             return new FileSystemEntry {
                 Path = file.FileName,
                 IsFile = true,
-                ContentType = IOUtility.GetContentType(file.FileName, () => file.OpenReader()),
+                ContentType = MimeMapping.GetMimeType(file.FileName, () => file.OpenReader()),
                 Size = file.UncompressedSize,
                 CompressedSize = file.CompressedSize,
                 LastWriteTime = file.LastModified,
@@ -116,15 +116,12 @@ namespace FirstFloor.XamlSpy.IO {
             }
         }
 
-        /// <summary>
-        /// Every matching entry is reported with IsFile set to true, including directory entries.
-        /// </summary>
         static IEnumerable<FileSystemEntryInfo> SearchInfo(ZipFile zip, string virtualPath) {
             foreach (var zipEntry in zip.Entries) {
                 if (IOUtility.IsBasePathOf(virtualPath, zipEntry.FileName)) {
                     yield return new FileSystemEntryInfo {
                         Path = zipEntry.FileName,
-                        IsFile = true
+                        IsFile = !zipEntry.IsDirectory
                     };
                 }
             }

@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+
 namespace FirstFloor.XamlSpy.Text
 {
     /// <summary>
@@ -19,6 +22,16 @@ namespace FirstFloor.XamlSpy.Text
         public static string TrimSingleLine(string value, int maxLength = int.MaxValue)
         {
             return FirstFloor.XamlSpy.TextFormatter.TrimSingleLine(value, maxLength);
+        }
+
+        /// <summary>
+        /// A size in kilobytes, rounded up as Explorer shows it ("13 KB"), with the exact number of
+        /// bytes after it where asked for ("13 KB (12,345 bytes)").
+        /// </summary>
+        public static string FormatKBytes(long bytes, bool includeBytes)
+        {
+            string text = string.Format(CultureInfo.CurrentCulture, "{0:N0} KB", Math.Ceiling(bytes / 1024.0));
+            return includeBytes ? string.Format(CultureInfo.CurrentCulture, "{0} ({1:N0} bytes)", text, bytes) : text;
         }
     }
 }

@@ -76,7 +76,7 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
         /// returns the full path of the copy.
         /// </summary>
         public string ExtractEntryToTempStorage(string entryName) {
-            var storage = TempStorage.Root.CreateSubStorage();
+            var storage = DiskStorage.RootStorage.CreateSubStorage();
             var fileName = Path.GetFileName(entryName.Replace('\\', '/'));
             using (var input = OpenRead(entryName))
             using (var output = storage.CreateFile(fileName)) {

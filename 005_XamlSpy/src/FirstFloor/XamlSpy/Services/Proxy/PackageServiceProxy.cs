@@ -9,6 +9,9 @@ using FirstFloor.XamlSpy.Text;
 
 namespace FirstFloor.XamlSpy.Services.Proxy
 {
+    using Client = FirstFloor.XamlSpy.Client;
+    using TextFormatter = FirstFloor.XamlSpy.Text.TextFormatter;
+
     /// <summary>
     /// Read-only view of an application package: uses the local file system when the package is
     /// reachable locally, otherwise calls the remote service.

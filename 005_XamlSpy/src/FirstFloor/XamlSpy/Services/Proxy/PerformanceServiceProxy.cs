@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 
 namespace FirstFloor.XamlSpy.Services.Proxy
 {
+    using Client = FirstFloor.XamlSpy.Client;
+
     public class PerformanceServiceProxy : ServiceProxy
     {
         public PerformanceServiceProxy(Client client) : base(client, "Performance")

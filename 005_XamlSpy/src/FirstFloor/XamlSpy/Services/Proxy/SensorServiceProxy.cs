@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 
 namespace FirstFloor.XamlSpy.Services.Proxy
 {
+    using Client = FirstFloor.XamlSpy.Client;
+
     public class SensorServiceProxy : ServiceProxy
     {
         public SensorServiceProxy(Client client) : base(client, "Sensor")

@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 
 namespace FirstFloor.XamlSpy.Services.Proxy
 {
+    using Client = FirstFloor.XamlSpy.Client;
+
     /// <summary>
     /// Base for client-side proxies that forward calls to one named service on the target through
     /// the shared Client.

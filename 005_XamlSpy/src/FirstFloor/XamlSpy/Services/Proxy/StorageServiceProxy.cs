@@ -9,6 +9,9 @@ using FirstFloor.XamlSpy.IO;
 
 namespace FirstFloor.XamlSpy.Services.Proxy
 {
+    using Client = FirstFloor.XamlSpy.Client;
+    using TextFormatter = FirstFloor.XamlSpy.Text.TextFormatter;
+
     /// <summary>
     /// Uses the local file system directly when one was created, otherwise forwards each call to
     /// the target's storage service keyed by the file system identifier.

@@ -10,6 +10,8 @@ using System.Windows.Media.Media3D;
 using FirstFloor.XamlSpy.ComponentModel;
 
 namespace FirstFloor.XamlSpy.Services.Proxy {
+    using Client = FirstFloor.XamlSpy.Client;
+
     /// <summary>
     /// Client-side proxy for the remote UI service: forwards calls over the base ServiceProxy and
     /// caches type, property and base-type metadata so repeated lookups avoid round trips.
@@ -28,19 +30,19 @@ namespace FirstFloor.XamlSpy.Services.Proxy {
         private readonly Dictionary<string, UITypeEditor> typeFullNameToEditorMap = new Dictionary<string, UITypeEditor>();
         private PropertyDefinition[] attachedPropertyDefinitions;
 
-        public UIServiceProxy(Client client) : base(client, UIService.Name) {
+        public UIServiceProxy(Client client) : base(client, ServiceNames.UIService) {
             // Entries are keyed by full type name as reported by the remote side;
             // GetStandardValuesConverter checks this map before building a standard-values
             // converter.
-            this.typeFullNameToConverterMap[typeof(CornerRadiusInvariantConverter).FullName] = new InvariantCornerRadiusConverter();
-            this.typeFullNameToConverterMap[typeof(PointInvariantConverter).FullName] = new InvariantPointConverter();
-            this.typeFullNameToConverterMap[typeof(RectInvariantConverter).FullName] = new InvariantRectConverter();
-            this.typeFullNameToConverterMap[typeof(SizeInvariantConverter).FullName] = new InvariantSizeConverter();
-            this.typeFullNameToConverterMap[typeof(ThicknessInvariantConverter).FullName] = new InvariantThicknessConverter();
-            this.typeFullNameToConverterMap[typeof(ColorInvariantConverter).FullName] = new InvariantColorConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantCornerRadiusConverter).FullName] = new InvariantCornerRadiusConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantPointConverter).FullName] = new InvariantPointConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantRectConverter).FullName] = new InvariantRectConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantSizeConverter).FullName] = new InvariantSizeConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantThicknessConverter).FullName] = new InvariantThicknessConverter();
+            this.typeFullNameToConverterMap[typeof(InvariantColorConverter).FullName] = new InvariantColorConverter();
             this.typeFullNameToConverterMap[typeof(Matrix).FullName] = new InvariantMatrixConverter();
             this.typeFullNameToConverterMap[typeof(Matrix3D).FullName] = new InvariantMatrix3DConverter();
-            this.typeFullNameToEditorMap[typeof(ColorInvariantConverter).FullName] = new ColorEditor();
+            this.typeFullNameToEditorMap[typeof(InvariantColorConverter).FullName] = new ColorEditor();
             // Platform-specific names are added on top of the shared entries; a WinRt sub-platform
             // also gets the WinRt mappings.
             if (client.Platform == Platform.WinRt || client.SubPlatform == Platform.WinRt) {
@@ -321,16 +323,12 @@ namespace FirstFloor.XamlSpy.Services.Proxy {
 
             return PropertyDefinition.Create(
                 name: propertyDefinitionInfo.PropertyName,
-                content: null,
                 category: category,
-                propertyName: propertyDefinitionInfo.PropertyName,
                 description: description,
-                defaultValueString: propertyDefinitionInfo.DefaultValueString,
-                isReadOnly: propertyDefinitionInfo.IsReadOnly,
-                isRequired: false,
-                isMany: true,
-                converter: converter,
-                editor: editor,
+                defaultValue: propertyDefinitionInfo.DefaultValueString,
+                readOnly: propertyDefinitionInfo.IsReadOnly,
+                typeConverter: converter,
+                uiTypeEditor: editor,
                 propertyType: typeFullName
                 );
         }

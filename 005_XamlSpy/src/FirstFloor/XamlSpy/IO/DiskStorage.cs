@@ -7,10 +7,10 @@ namespace FirstFloor.XamlSpy.IO {
 	/// <summary>
 	/// A tree of scratch folders under the temp directory, with one shared root per process.
 	/// </summary>
-	public class TempStorage {
+	public class DiskStorage {
 		private readonly string _RootDir;
 
-		private TempStorage() {
+		private DiskStorage() {
 			_RootDir = Path.Combine(Path.GetTempPath(), ResourceStrings.aci(-775513012));
 			if (Directory.Exists(_RootDir)) {
 				// The root is reused across runs, so only old leftovers are removed, in the
@@ -21,15 +21,20 @@ namespace FirstFloor.XamlSpy.IO {
 			}
 		}
 
-		private TempStorage(TempStorage root, string dir) {
+		private DiskStorage(DiskStorage root, string dir) {
 			_RootDir = Path.Combine(root._RootDir, dir);
 			// CreateDirectory does nothing when the folder already exists, so a named sub-storage
 			// can be reopened.
 			Directory.CreateDirectory(_RootDir);
 		}
 
-		private static readonly TempStorage _Root = new TempStorage();
-		public static TempStorage Root { get { return _Root; } }
+		private static readonly DiskStorage _Root = new DiskStorage();
+		public static DiskStorage RootStorage { get { return _Root; } }
+
+		/// <summary>
+		/// The full path of this storage's folder.
+		/// </summary>
+		public string Folder { get { return _RootDir; } }
 
 		public void ClearAsync() {
 			// The listings are taken on the calling thread, so items created after this call are
@@ -69,12 +74,19 @@ namespace FirstFloor.XamlSpy.IO {
 			return name;
 		}
 
-		public TempStorage CreateSubStorage() {
-			return new TempStorage(this, GetNewName());
+		public DiskStorage CreateSubStorage() {
+			return new DiskStorage(this, GetNewName());
 		}
 
-		public TempStorage CreateSubStorage(string folderName) {
-			return new TempStorage(this, folderName);
+		public DiskStorage CreateSubStorage(string folderName) {
+			return new DiskStorage(this, folderName);
+		}
+
+		/// <summary>
+		/// The sub-storage of the id: the same folder for the same id, in this run and the next.
+		/// </summary>
+		public DiskStorage GetOrCreateSubStorage(Guid id) {
+			return new DiskStorage(this, id.ToString());
 		}
 
 		public string GetFullPath(string relativePath) {
@@ -94,6 +106,16 @@ namespace FirstFloor.XamlSpy.IO {
 				File.SetAttributes(fullPath, FileAttributes.Normal);
 			}
 			return File.Create(fullPath);
+		}
+
+		public void CreateFolder(string relativeFolderPath) {
+			Directory.CreateDirectory(GetFullPath(relativeFolderPath));
+		}
+
+		public void WriteAllText(string relativeFilePath, string contents) {
+			using (var writer = new StreamWriter(CreateFile(relativeFilePath))) {
+				writer.Write(contents);
+			}
 		}
 	}
 }

@@ -1,0 +1,12 @@
+namespace FirstFloor.XamlSpy.IO
+{
+    /// <summary>
+    /// What a file search returns.
+    /// </summary>
+    public enum FileSystemEntryKind
+    {
+        FolderAndFile,
+        Folder,
+        File
+    }
+}
