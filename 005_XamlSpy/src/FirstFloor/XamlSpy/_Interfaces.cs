@@ -297,6 +297,18 @@ namespace FirstFloor.XamlSpy.Win32 {
 
 		[DllImport( "shell32.dll", CharSet = CharSet.Unicode )]
 		private static extern IntPtr SHGetFileInfo( string path, uint fileAttributes, ref ShellFileInfo info, uint size, uint flags );
+
+		/// <summary>
+		/// Reads an indirect string ("@{package? ms-resource://...}") from where it points.
+		/// </summary>
+		public static bool TryLoadIndirectString( string source, out string value ) {
+			var buffer = new System.Text.StringBuilder( 1024 );
+			value = SHLoadIndirectString( source, buffer, buffer.Capacity, IntPtr.Zero ) == 0 ? buffer.ToString() : null;
+			return value != null;
+		}
+
+		[DllImport( "shlwapi.dll", CharSet = CharSet.Unicode )]
+		private static extern int SHLoadIndirectString( string source, System.Text.StringBuilder output, int outputSize, IntPtr reserved );
 #if Desktop
 		/// <summary>
 		/// Enumerates registered file extensions.

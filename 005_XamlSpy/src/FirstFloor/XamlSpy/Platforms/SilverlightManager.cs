@@ -86,7 +86,7 @@ namespace FirstFloor.XamlSpy.Platforms {
                 if (iconSource != null) {
                     // The largest icon is picked by area. The sizes are multiplied as doubles so
                     // large widths and heights cannot overflow an int.
-                    Icon icon = iconSource.OrderByDescending(i => (double)i.Width * (double)i.Height).FirstOrDefault();
+                    Icon icon = iconSource.OrderByDescending(i => (double)i.Size.Width * (double)i.Size.Height).FirstOrDefault();
                     if (icon != null) {
                         using (Stream input = package.OpenRead(icon.Source)) {
                             byte[] data = new byte[input.Length];

@@ -22,12 +22,12 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
         /// </summary>
         AppManifest(Package package)
             : base(package, AppManifest.ManifestFileName) {
-            document = Document.Root.Element(XName.Get("AssemblyParts", XmlnsUtility.AppManifest2009));
+            document = Document.Root.Element(XName.Get("Deployment.Parts", Xmlns.ClientDeployment));
             if(document == null)
                 throw new ArgumentException(string.Format("This build does not contain an '{0}' file.", FileName));
-            var oobSettings = Document.Root.Element(XName.Get("Deployment.OutOfBrowserSettings", XmlnsUtility.AppManifest2009));
+            var oobSettings = Document.Root.Element(XName.Get("Deployment.OutOfBrowserSettings", Xmlns.ClientDeployment));
             if(oobSettings != null) {
-                var oobSettingsRoot = oobSettings.Element(XName.Get("OutOfBrowserSettings", XmlnsUtility.AppManifest2009));
+                var oobSettingsRoot = oobSettings.Element(XName.Get("OutOfBrowserSettings", Xmlns.ClientDeployment));
                 // If the wrapper element has no inner OutOfBrowserSettings child, null is passed
                 // on to the constructor.
                 outOfBrowserSettings = new OutOfBrowserSettings(oobSettingsRoot);
@@ -57,7 +57,7 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
         public IEnumerable<AssemblyPart> AssemblyParts {
             // The sequence is lazily evaluated, so it reflects parts added later through
             // AddAssemblyPart.
-            get { return document.Elements(XName.Get("AssemblyPart", XmlnsUtility.AppManifest2009)).Select(p => new AssemblyPart(p)); }
+            get { return document.Elements(XName.Get("AssemblyPart", Xmlns.ClientDeployment)).Select(p => new AssemblyPart(p)); }
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
         /// </summary>
         public IEnumerable<ExtensionPart> ExternalParts {
             // Searches all descendants, so extension parts are found under any node, not just one.
-            get { return Document.Descendants(XName.Get("ExtensionPart", XmlnsUtility.AppManifest2009)).Select(p => new ExtensionPart(p)); }
+            get { return Document.Descendants(XName.Get("ExtensionPart", Xmlns.ClientDeployment)).Select(p => new ExtensionPart(p)); }
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
                 var source = string.Format("{0}.dll", name);
                 // The new element is added to the live document, so ToByteArray includes it.
                 document.Add(
-                    new XElement(XName.Get("AssemblyPart", XmlnsUtility.AppManifest2009),
-                                 new XAttribute(XName.Get("x", XmlnsUtility.Xaml2006), name),
+                    new XElement(XName.Get("AssemblyPart", Xmlns.ClientDeployment),
+                                 new XAttribute(XName.Get("Name", Xmlns.Xaml), name),
                                  new XAttribute("Source", source)));
                 result = new AssemblyPart(name, source);
             }

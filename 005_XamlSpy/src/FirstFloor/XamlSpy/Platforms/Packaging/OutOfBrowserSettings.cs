@@ -23,18 +23,18 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
             SetEnableGPUAcceleration((bool?)element.Attribute("EnableGPUAcceleration") ?? false);
             SetShortName((string)element.Attribute("ShortName"));
             SetShowInstallMenuItem((bool?)element.Attribute("ShowInstallMenuItem") ?? false);
-            var blurbElement = element.GetPropertyElement("OutOfBrowserShortTitle");
+            var blurbElement = element.GetPropertyElement("Blurb");
             if(blurbElement != null)
                 SetBlurb(blurbElement.Value);
-            var iconsElement = element.GetPropertyElement("OutOfBrowserSettings.Icons");
+            var iconsElement = element.GetPropertyElement("Icons");
             if(iconsElement != null)
-                SetIcons(iconsElement.Elements(XName.Get("Icon", XmlnsUtility.AppManifest2009)).Select(p => new Icon(p)).ToArray());
-            var securitySettingsElement = element.GetPropertyElement("OutOfBrowserSecuritySettings");
+                SetIcons(iconsElement.Elements(XName.Get("Icon", Xmlns.ClientDeployment)).Select(p => new Icon(p)).ToArray());
+            var securitySettingsElement = element.GetPropertyElement("SecuritySettings");
             if(securitySettingsElement != null)
-                SetSecuritySettings(new SecuritySettings(securitySettingsElement.Element(XName.Get("OutOfBrowserSecuritySettings", XmlnsUtility.AppManifest2009))));
-            var windowSettingsElement = element.GetPropertyElement("OutOfBrowserSettings.WindowSettings");
+                SetSecuritySettings(new SecuritySettings(securitySettingsElement.Element(XName.Get("SecuritySettings", Xmlns.ClientDeployment))));
+            var windowSettingsElement = element.GetPropertyElement("WindowSettings");
             if(windowSettingsElement != null)
-                SetWindowSettings(new WindowSettings(windowSettingsElement.Element(XName.Get("OutOfBrowserSettings.WindowSettings", XmlnsUtility.AppManifest2009))));
+                SetWindowSettings(new WindowSettings(windowSettingsElement.Element(XName.Get("WindowSettings", Xmlns.ClientDeployment))));
         }
 
         /// <summary>
