@@ -10,6 +10,7 @@ using FirstFloor.XamlSpy.Presentation;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Client;
 using FirstFloor.XamlSpy.Services.Config;
+using FirstFloor.XamlSpy.Services.Server;
 using FirstFloor.XamlSpy.VisualStudio;
 using FirstFloor.XamlSpy.VisualStudio.Commands;
 using FirstFloor.XamlSpy.VisualStudio.Settings;
@@ -99,6 +100,21 @@ namespace FirstFloor.XamlSpy
                     mcs.AddCommand(command.GetMenuCommand());
                 }
             }
+
+            // The desktop side is the registration server: the agents register with it, and so does
+            // the desktop's client, as an inspector (the agents send their events to inspectors only);
+            // the server pairs them, and the client's Apps list the agents.
+            Services.ServiceProvider.GetService<ClientService>().App.IsInspectable = false;
+            try
+            {
+                configService.StopAndRestart();
+            }
+            catch (Exception e)
+            {
+                // The address may be in use (the relay service of the P2P generation reads the same
+                // settings); the options page can change it and restart.
+                LogManager.GetCurrentClassLogger().Error(e, "Failed to start the XAML Spy service");
+            }
         }
 
         private void OnSettingsSaved(object sender, EventArgs e)
@@ -130,6 +146,8 @@ namespace FirstFloor.XamlSpy
         {
             if (_compositionContainer != null)
             {
+                Services.ServiceProvider.GetService<ClientService>().Close();
+                Services.ServiceProvider.GetService<ServerService>().Stop();
                 // The provider is disposed first so its output pane writer is released along with
                 // the container.
                 _compositionContainer.GetExportedValue<VSServiceProvider>().Dispose();

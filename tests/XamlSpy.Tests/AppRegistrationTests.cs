@@ -100,6 +100,37 @@ namespace FirstFloor.XamlSpy.Tests
         }
 
         [Fact]
+        public void TheRestartedServerPairsAnAgentWithTheDesktopWhereTheSettingsSay()
+        {
+            // the package restarts the server after the port was changed; the desktop's client then
+            // registers as an inspector (on the UI thread, which Mono lacks: here it is a wire client)
+            server.Dispose();
+            var moved = new Server();
+            try
+            {
+                Assert.Throws<System.Net.Sockets.SocketException>(() => new System.Net.Sockets.TcpClient("127.0.0.1", server.Port));
+
+                var agent = DefineApp("Agent");
+                var desktop = DefineApp("devenv");
+                desktop.IsInspectable = false;
+                using (var agentMain = new WireClient(moved.Port))
+                using (var desktopMain = new WireClient(moved.Port))
+                {
+                    Assert.IsType<_AppRegistration>(agentMain.Call("server-rpc", "Register", agent, moved.Password).Result);
+                    Assert.IsType<_AppRegistration>(desktopMain.Call("server-rpc", "Register", desktop, moved.Password).Result);
+
+                    agentMain.ReceiveRequest("client-rpc", "RequestConnect", desktop.AppId);
+                    desktopMain.ReceiveRequest("client-rpc", "RequestConnect", agent.AppId);
+                }
+            }
+            finally
+            {
+                moved.Dispose();
+                server.Start();
+            }
+        }
+
+        [Fact]
         public async Task TheDesktopWalksTheTreesOfAnAppThroughObjectServiceProxy()
         {
             ServiceProvider.RegisterService<TreeRpcService>("obj-rpc");
@@ -198,6 +229,15 @@ namespace FirstFloor.XamlSpy.Tests
                 listener.Start();
                 Port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
+                Start();
+            }
+
+            /// <summary>
+            /// Starts the server where the settings say, as the package does (ConfigService.StopAndRestart).
+            /// </summary>
+            public void Start()
+            {
+                var config = ServiceProvider.GetService<ConfigService>();
                 config.Service.Address = "127.0.0.1";
                 config.Service.Port = Port;
                 config.Service.AllowRemoteConnections = false;

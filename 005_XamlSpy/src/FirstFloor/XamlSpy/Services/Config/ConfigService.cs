@@ -1,10 +1,12 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.ServiceProcess;
 using System.Xml.Linq;
 using FirstFloor.XamlSpy.Configuration;
 using FirstFloor.XamlSpy.IO;
+using FirstFloor.XamlSpy.Networking;
+using FirstFloor.XamlSpy.Services.Client;
+using FirstFloor.XamlSpy.Services.Server;
 
 namespace FirstFloor.XamlSpy.Services.Config
 {
@@ -12,16 +14,10 @@ namespace FirstFloor.XamlSpy.Services.Config
     /// The settings that the build tasks, the Visual Studio package and the app registration share.
     /// They are kept in the same config.xml as Configuration.Config, in the same elements and
     /// attributes, so the relay service reads what is saved here; other elements of the file are
-    /// kept as they are. Nothing here needs WPF, so an MSBuild on .NET Core can load it.
+    /// kept as they are. Nothing but StopAndRestart needs WPF, so an MSBuild on .NET Core can load it.
     /// </summary>
     public class ConfigService : IService
     {
-        /// <summary>
-        /// The name of the Windows service that hosts the relay server (015).
-        /// </summary>
-        private const string ServiceName = "XamlSpySvc";
-        private static readonly TimeSpan ServiceTimeout = TimeSpan.FromSeconds(30);
-
         public ConfigService()
         {
             Service = new ServiceElement();
@@ -158,20 +154,20 @@ namespace FirstFloor.XamlSpy.Services.Config
         }
 
         /// <summary>
-        /// Restarts the relay service so that it takes the saved service settings.
+        /// Restarts the registration server (ServerService, which the Visual Studio package runs)
+        /// where the saved service settings say, and connects the desktop's client to it again with
+        /// the saved password; a server that listens on every address is reached over loopback.
         /// </summary>
         public void StopAndRestart()
         {
-            using (var controller = new ServiceController(ServiceName))
-            {
-                if (controller.Status != ServiceControllerStatus.Stopped)
-                {
-                    controller.Stop();
-                    controller.WaitForStatus(ServiceControllerStatus.Stopped, ServiceTimeout);
-                }
-                controller.Start();
-                controller.WaitForStatus(ServiceControllerStatus.Running, ServiceTimeout);
-            }
+            var settings = Service;
+            var client = ServiceProvider.GetService<ClientService>();
+            var server = ServiceProvider.GetService<ServerService>();
+            client.Close();
+            server.Stop();
+            server.Start();
+            string address = settings.Address == NetworkingUtility.AnyHost ? NetworkingUtility.Localhost : settings.Address;
+            ThreadHelper.BeginUIInvoke(() => client.ConnectAsync(address, settings.Port, settings.Password));
         }
     }
 }

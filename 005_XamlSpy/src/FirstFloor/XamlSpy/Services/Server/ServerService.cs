@@ -34,9 +34,19 @@ namespace FirstFloor.XamlSpy.Services.Server
             this.CreateEndPoint().Start();
         }
 
+        /// <summary>
+        /// Stops the server and forgets its end point and registrations, so that the next start
+        /// listens where the settings say then.
+        /// </summary>
         public void Stop()
         {
             this.CreateEndPoint().Stop();
+            lock (this.syncRoot)
+            {
+                this.endPoint = null;
+            }
+            // the registration service joins the end point that it is made with
+            ServiceProvider.RegisterService<AppRegistrationService>("server-rpc");
         }
     }
 }
