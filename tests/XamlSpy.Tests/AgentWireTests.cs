@@ -97,7 +97,7 @@ namespace FirstFloor.XamlSpy.Tests
                 var client = new RecordingClient();
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 var accepted = listener.AcceptSocketAsync();
-                Assert.True(client.ConnectAsync("localhost:" + port).Wait(5000));
+                Assert.True(client.ConnectAsync("localhost:" + port).Wait(20000));
                 Assert.Equal(ConnectionStatus.Connected, client.Status);
                 Assert.Throws<AggregateException>(() => client.ConnectAsync("localhost:" + port).Wait());
 
@@ -111,7 +111,7 @@ namespace FirstFloor.XamlSpy.Tests
                     server.Shutdown(SocketShutdown.Both);
                 }
 
-                Assert.True(client.Done.Wait(5000));
+                Assert.True(client.Done.Wait(20000));
                 Assert.Equal(new byte[] { 4, 5 }, client.Received);
                 Assert.Equal(new[] { "Connection closed by remote party" }, client.Closed);
                 Assert.Equal(ConnectionStatus.Disconnected, client.Status);

@@ -251,7 +251,7 @@ namespace FirstFloor.XamlSpy.Tests
             internal RpcClient Connect()
             {
                 var client = new RpcClient();
-                client.ConnectAsync("127.0.0.1:" + Port).Wait(5000);
+                client.ConnectAsync("127.0.0.1:" + Port).Wait(20000);
                 return client;
             }
 

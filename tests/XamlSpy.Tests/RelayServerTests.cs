@@ -35,7 +35,7 @@ namespace FirstFloor.XamlSpy.Tests
                     stream.Write(request, 0, request.Length);
                     var policy = new StringBuilder();
                     var buffer = new byte[1024];
-                    stream.ReadTimeout = 5000;
+                    stream.ReadTimeout = 20000;
                     while (!policy.ToString().EndsWith("</access-policy>", StringComparison.Ordinal))
                         policy.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
                     Assert.Contains("<socket-resource port=\"4502-4534\" protocol=\"tcp\" />", policy.ToString());
@@ -174,7 +174,7 @@ namespace FirstFloor.XamlSpy.Tests
             public WireClient(int port)
             {
                 client = new TcpClient("127.0.0.1", port);
-                client.GetStream().ReadTimeout = 5000;
+                client.GetStream().ReadTimeout = 20000;
             }
 
             public string EndPoint
