@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.XamlSpy.Presentation.Settings;
 
 namespace FirstFloor.XamlSpy.Presentation
 {

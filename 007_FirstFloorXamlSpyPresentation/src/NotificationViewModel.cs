@@ -3,9 +3,10 @@ using System.ComponentModel.Composition;
 using System.Windows.Input;
 using System.Windows.Media;
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.XamlSpy.HostServices;
+using FirstFloor.XamlSpy.ApplicationServices;
 using FirstFloor.XamlSpy.Presentation.Media;
 using FirstFloor.XamlSpy.Presentation.Mui;
+using FirstFloor.XamlSpy.Text;
 using System.Linq;
 
 namespace FirstFloor.XamlSpy.Presentation
@@ -123,14 +124,39 @@ namespace FirstFloor.XamlSpy.Presentation
             }
         }
 
-        public void AddNotification(NotificationStatus status, string message, params object[] o)
+        /// <summary>
+        /// Drops the notification of the source with this id, shown or queued; when it was shown,
+        /// the next queued one takes its place.
+        /// </summary>
+        public void ClearNotification(int id)
         {
+            _notifations.RemoveAll(d => d.Id == id);
+            if (_currentNotification != null && _currentNotification.Id == id)
+            {
+                RemoveHighestPriorityNotification();
+            }
+        }
+
+        /// <summary>
+        /// Tells that a feature is not part of this edition.
+        /// </summary>
+        public void ShowExpressEditionLimitation(string message)
+        {
+            AddNotification(NotificationIds.ExpressEdition, NotificationStatus.Info, message);
+        }
+
+        /// <summary>
+        /// Shows or queues a notification; it replaces the one its source (the id) has.
+        /// </summary>
+        public void AddNotification(int id, NotificationStatus status, string message, params object[] o)
+        {
+            ClearNotification(id);
             // While a critical notification is shown, further critical ones are discarded, not
             // queued.
             if (status == NotificationStatus.Critical && _currentNotification != null && _currentNotification.Status == status){
                 return;
             }
-            var notification = new Notification(status, TextFormatter.Format(message, o));
+            var notification = new Notification(id, status, TextFormatter.Format(message, o));
             if (_currentNotification == null)
             {
                 Notification = notification;

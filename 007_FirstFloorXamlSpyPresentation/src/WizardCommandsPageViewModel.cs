@@ -5,7 +5,6 @@ using FirstFloor.XamlSpy.ApplicationServices;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.Services.Proxy;
-using FirstFloor.XamlSpy.Views;
 
 namespace FirstFloor.XamlSpy.Presentation
 {

@@ -179,7 +179,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
             // await sits inside the using block.
             using (var monitor = this.DialogService.CreateTaskMonitor(AppGlobals.ApplicationName)) {
                 // reset notifications
-                this.Notifications.ClearNotification(NotificationIDs.AppError);
+                this.Notifications.ClearNotification(NotificationIds.AppError);
 
                 // This method does not check CanActivateSelectedApp itself, so a null manager or a
                 // selection that is not an AppNode throws inside the try and is reported as an
@@ -194,7 +194,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
                 catch (Exception e) { // application activation failed
                     // Cancellation is ignored, but any other failure replaces the AppError
                     // notification cleared above, so only the latest error is shown.
-                    this.Notifications.AddNotification(NotificationIDs.AppError, NotificationStatus.Error, Resources.Res.Message_ActivateAppFailed, ExceptionHelper.GetErrorMessage(e));
+                    this.Notifications.AddNotification(NotificationIds.AppError, NotificationStatus.Error, Resources.Res.Message_ActivateAppFailed, ExceptionHelper.GetErrorMessage(e));
                 }
             }
         }

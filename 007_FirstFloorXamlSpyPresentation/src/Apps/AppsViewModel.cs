@@ -86,7 +86,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
 
             using (var monitor = this.DialogService.CreateTaskMonitor(AppGlobals.ApplicationName)) {
                 // reset notifications
-                this.Notifications.ClearNotification(NotificationIDs.AppError);
+                this.Notifications.ClearNotification(NotificationIds.AppError);
 
                 try {
                     // attempt activating the selected application
@@ -98,7 +98,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
                 catch (Exception e) { // application activation failed
                     // Any failure other than cancellation replaces the single AppError
                     // notification cleared before the attempt.
-                    this.Notifications.AddNotification(NotificationIDs.AppError, NotificationStatus.Error, Resources.Res.Message_ActivateAppFailed, ExceptionHelper.GetErrorMessage(e));
+                    this.Notifications.AddNotification(NotificationIds.AppError, NotificationStatus.Error, Resources.Res.Message_ActivateAppFailed, ExceptionHelper.GetErrorMessage(e));
                 }
             }
         }

@@ -141,7 +141,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             {
                 // Earlier file system errors are cleared so that only the result of this action is
                 // shown.
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 var realNode = GetRealNode();
                 if (realNode != null)
@@ -160,7 +160,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             }
             catch (Exception ex)
             {
-                this.NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileOpenException,
+                this.NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FileOpenException,
                                                            ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -195,7 +195,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
 
             try
             {
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 string path = null;
 
@@ -228,7 +228,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             }
             catch (Exception ex)
             {
-                NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FolderOpenException,
+                NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FolderOpenException,
                                                       ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -263,7 +263,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             var node = GetRealNode();
             try
             {
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 // Children are loaded before the folder is created, so the new node lands in a
                 // populated child list and is not replaced by a later first load.
@@ -281,7 +281,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             }
             catch (Exception ex)
             {
-                NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileCreateException,
+                NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FileCreateException,
                                                       ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -324,7 +324,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             var node = GetRealNode();
             try
             {
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 // As with folders, children are loaded first so the inserted node joins the
                 // already loaded list.
@@ -342,7 +342,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             }
             catch (Exception ex)
             {
-                NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileCreateException,
+                NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FileCreateException,
                                                       ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -399,7 +399,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
         {
             try
             {
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 var name = node.DisplayName;
                 IOUtility.VerifyValidFileName(name);
@@ -425,7 +425,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 // not stay on screen for an entry that was never renamed.
                 ThreadHelper.BeginUIInvoke(() => node.Parent?.Refresh(NodeCapabilities.Nodes), true);
 
-                NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileRenameException,
+                NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FileRenameException,
                                                       ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -463,7 +463,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             var node = GetRealNode();
             try
             {
-                NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                 var msg = TextFormatter.Format(Resources.Strings.ConfirmRemoveFolderOrFile, node.DisplayName);
                 // Deletion only goes ahead after an explicit OK. Cancel or closing the dialog
@@ -480,7 +480,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             }
             catch (Exception ex)
             {
-                NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.FileRemoveException,
+                NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.FileRemoveException,
                                                       ExceptionHelper.GetErrorMessage(ex));
             }
         }
@@ -541,7 +541,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 var node = GetRealNode();
                 try
                 {
-                    NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                    NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                     await node.FileSystem.CopyAsync(node.Entry, node.DisplayName, LocalFileOptions.AllowMove, monitor);
                     // This delete runs only after the copy has finished. A cancel or error during
@@ -555,7 +555,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 }
                 catch (Exception ex)
                 {
-                    NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.CopyException,
+                    NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.CopyException,
                                                           ExceptionHelper.GetErrorMessage(ex));
                 }
             }
@@ -584,7 +584,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             {
                 try
                 {
-                    NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                    NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                     var node = GetRealNode();
                     if (node != null)
@@ -608,7 +608,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 }
                 catch (Exception ex)
                 {
-                    NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.CopyException,
+                    NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.CopyException,
                                                           ExceptionHelper.GetErrorMessage(ex));
                 }
             }
@@ -654,7 +654,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
 
                 try
                 {
-                    NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                    NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                     var task = node.FileSystem.PasteAsync(node.Entry, monitor);
                     await task;
@@ -668,7 +668,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 }
                 catch (Exception ex)
                 {
-                    NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.PasteException,
+                    NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.PasteException,
                                                           ExceptionHelper.GetErrorMessage(ex));
                 }
             }
@@ -712,7 +712,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             {
                 try
                 {
-                    NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                    NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                     await node.FileSystem.CreateArchiveAsync(archivePath, node.DisplayName, monitor);
                     success = true;
@@ -722,7 +722,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 }
                 catch (Exception ex)
                 {
-                    NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.BackupException,
+                    NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.BackupException,
                                                           ExceptionHelper.GetErrorMessage(ex));
                 }
             }
@@ -782,7 +782,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 {
                     try
                     {
-                        NotificationViewModel.ClearNotification(NotificationCategories.FileSystem);
+                        NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
                         await node.FileSystem.RestoreArchiveAsync(dialog.FileName, monitor);
                         complete = true;
@@ -792,7 +792,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                     }
                     catch (Exception ex)
                     {
-                        NotificationViewModel.AddNotification(NotificationCategories.FileSystem, NotificationStatus.Error, Resources.Strings.RestoreException,
+                        NotificationViewModel.AddNotification(NotificationIds.FileSystemError, NotificationStatus.Error, Resources.Strings.RestoreException,
                                                               ExceptionHelper.GetErrorMessage(ex));
                     }
                 }

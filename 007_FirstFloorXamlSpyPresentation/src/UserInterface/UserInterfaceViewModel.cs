@@ -286,7 +286,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             }
             catch (Exception ex)
             {
-                NotificationService.AddNotification(NotificationSectionId.Development, NotificationStatus.Error, Resources.CouldNotNavigateToSourceMessage, ExceptionHelper.GetErrorMessage(ex));
+                NotificationService.AddNotification(NotificationIds.MiscError, NotificationStatus.Error, Resources.CouldNotNavigateToSourceMessage, ExceptionHelper.GetErrorMessage(ex));
             }
         }
 
@@ -339,7 +339,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             }
             catch (Exception ex)
             {
-                NotificationService.AddNotification(NotificationSectionId.Development, NotificationStatus.Error, Resources.CouldNotSynchronizeSelectedElementMessage, ExceptionHelper.GetErrorMessage(ex));
+                NotificationService.AddNotification(NotificationIds.MiscError, NotificationStatus.Error, Resources.CouldNotSynchronizeSelectedElementMessage, ExceptionHelper.GetErrorMessage(ex));
             }
         }
 
@@ -376,7 +376,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             }
             catch (Exception ex)
             {
-                NotificationService.AddNotification(NotificationSectionId.Development, NotificationStatus.Error, Resources.CouldNotRetrieveObjectXamlMessage, ExceptionHelper.GetErrorMessage(ex));
+                NotificationService.AddNotification(NotificationIds.MiscError, NotificationStatus.Error, Resources.CouldNotRetrieveObjectXamlMessage, ExceptionHelper.GetErrorMessage(ex));
             }
         }
 
