@@ -37,13 +37,13 @@ namespace FirstFloor.XamlSpy.Presentation.Performance
                         return "not available";
                     }
 
-                    if (this.type == PerformanceMonitorType.Byte)
+                    if (this.type == PerformanceMonitorType.ByteUsage)
                     {
                         // Fractional bytes are truncated by the cast to long.
                         return TextFormatter.FormatBytes((long)number);
                     }
 
-                    if (this.type == PerformanceMonitorType.Percent)
+                    if (this.type == PerformanceMonitorType.Percentage)
                     {
                         return TextFormatter.FormatPercentage(number, 1);
                     }
