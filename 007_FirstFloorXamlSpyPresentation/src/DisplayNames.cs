@@ -35,6 +35,48 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
+        /// Gets the platform with its version, for example "WPF 4.5"; no version gives the
+        /// platform alone.
+        /// </summary>
+        public static string GetPlatformVersionDisplayName(Platform platform, Version version)
+        {
+            return GetPlatformName(platform, null, version);
+        }
+
+        public static string GetPlatformVersionDisplayName(Platform platform, string version)
+        {
+            Version parsed;
+            return Version.TryParse(version, out parsed)
+                ? GetPlatformVersionDisplayName(platform, parsed)
+                : (GetDisplayName(platform) + " " + version).TrimEnd();
+        }
+
+        /// <summary>
+        /// Gets what a file system holds: an app's package, its storage, a folder or an archive.
+        /// </summary>
+        public static string GetFileSystemTypeDisplayName(VirtualFileSystemInfo fileSystem)
+        {
+            switch (fileSystem.LogicalType)
+            {
+                case LogicalFileSystemType.ApplicationPackage:
+                    return "App package";
+                case LogicalFileSystemType.IsolatedStorageFile:
+                    return "Isolated storage";
+            }
+            switch (fileSystem.Type)
+            {
+                case VirtualFileSystemType.AssemblyFile:
+                    return "Assembly";
+                case VirtualFileSystemType.LocalFileFolder:
+                    return "Folder";
+                case VirtualFileSystemType.ZipFile:
+                    return "Compressed folder";
+                default:
+                    return fileSystem.Name;
+            }
+        }
+
+        /// <summary>
         /// Gets the platform with its version and, when there is one, the subplatform, for example
         /// "Windows Phone 8.0 (Silverlight)".
         /// </summary>

@@ -1,11 +1,15 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.ApplicationServices;
+using FirstFloor.XamlSpy.Presentation.Apps;
+using FirstFloor.XamlSpy.Presentation.FileSystem;
+using FirstFloor.XamlSpy.Presentation.UserInterface;
 using FirstFloor.XamlSpy.Presentation.Search;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Client;
@@ -15,8 +19,9 @@ using NLog;
 namespace FirstFloor.XamlSpy.Presentation
 {
     /// <summary>
-    /// The explorer: one root node per connected app, the search results, and the selection that
-    /// the members and the visualizer show.
+    /// The explorer: one root node per connected app (the apps of the object generation, and those
+    /// the relay server pairs it with), the search results, and the selection that the members and
+    /// the visualizer show.
     /// </summary>
     [Export]
     public class ExplorerViewModel : TreeViewModel, IPartImportsSatisfiedNotification
@@ -24,6 +29,7 @@ namespace FirstFloor.XamlSpy.Presentation
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         private ClientService service;
+        private ExplorerClient client;
         private SearchNode searchNode;
         private string searchTerm;
 
@@ -41,6 +47,40 @@ namespace FirstFloor.XamlSpy.Presentation
 
         [Import(AllowDefault = true)]
         private ISourceCodeService SourceCodeService { get; set; }
+
+        /// <summary>
+        /// Gets the settings shared with the relay server: where it listens, and its password.
+        /// </summary>
+        [Import]
+        private Configuration.Config Settings { get; set; }
+
+        [Import]
+        public IDialogService DialogService { get; private set; }
+
+        [Import]
+        private NotificationViewModel Notifications { get; set; }
+
+
+        [Import]
+        public FileSystemViewModel FileSystem { get; private set; }
+
+        [Import]
+        public UserInterfaceViewModel UserInterface { get; private set; }
+
+        /// <summary>
+        /// The handlers of the apps' calls and of the settings, which nothing else asks for.
+        /// </summary>
+        [Import]
+        private Sensors.SensorsViewModel Sensors { get; set; }
+
+
+        /// <summary>
+        /// Gets the id the apps know this explorer by.
+        /// </summary>
+        public Guid LocalClientId
+        {
+            get { return this.client.ClientId; }
+        }
 
         /// <summary>
         /// Gets the client service whose apps the explorer shows.
@@ -181,6 +221,40 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
+        /// Gets one of the services the apps call back on this explorer (UICallbackService,
+        /// SensorCallbackService, SystemService).
+        /// </summary>
+        public T GetLocalService<T>() where T : RpcService
+        {
+            return this.client.GetService<T>();
+        }
+
+        /// <summary>
+        /// Gets the section of the given type of the app with the given id, or null where the
+        /// explorer doesn't show that app or the app has no such section.
+        /// </summary>
+        public async Task<T> GetConnectedAppViewNodeAsync<T>(Guid clientId) where T : Node
+        {
+            var appNode = this.RootNodes.OfType<ConnectedAppNode>().FirstOrDefault(n => n.Client.ClientId == clientId);
+            return appNode == null ? null : await appNode.GetNodeAsync<T>();
+        }
+
+        /// <summary>
+        /// Tells, while no app is shown, how to get one in.
+        /// </summary>
+        public void UpdateNoAppsNotification()
+        {
+            if (this.RootNodes.Any(n => n is RemoteAppNode || n is ConnectedAppNode))
+            {
+                this.Notifications.ClearNotification(NotificationIds.NoApps);
+            }
+            else
+            {
+                this.Notifications.AddNotification(NotificationIds.NoApps, NotificationStatus.Info, Strings.NoAppsMessage);
+            }
+        }
+
+        /// <summary>
         /// Shows the apps that are connected now, and from then on each app that connects.
         /// </summary>
         public void OnImportsSatisfied()
@@ -189,6 +263,10 @@ namespace FirstFloor.XamlSpy.Presentation
             {
                 return;
             }
+            this.client = new ExplorerClient();
+            this.client.ClientConnected += OnClientConnected;
+            this.client.ClientDisconnected += OnClientDisconnected;
+            ConnectAsync();
             this.service = ServiceProvider.GetService<ClientService>();
             this.service.AppConnected += OnAppConnected;
             this.service.AppDisconnected += OnAppDisconnected;
@@ -196,6 +274,44 @@ namespace FirstFloor.XamlSpy.Presentation
             {
                 AddApp(app);
             }
+        }
+
+        /// <summary>
+        /// Registers with the relay server where the settings say it listens; a failure is told in
+        /// the notification bar.
+        /// </summary>
+        private async void ConnectAsync()
+        {
+            var settings = this.Settings.Service;
+            try
+            {
+                this.Notifications.ClearNotification(NotificationIds.ConnectionError);
+                await this.client.ConnectAsync(settings.Address, settings.Port, settings.Password);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Failed to connect to {0}:{1}", settings.Address, settings.Port);
+                this.Notifications.AddNotification(NotificationIds.ConnectionError, NotificationStatus.Warning, Strings.ConnectionFailedMessage, ex.GetRootCauseMessage());
+            }
+            UpdateNoAppsNotification();
+        }
+
+        private void OnClientConnected(object sender, ClientEventArgs e)
+        {
+            this.RootNodes.Add(this.NodeFactory.CreateNode(e.Client));
+            this.UserInterface.OnClientConnected(e);
+            UpdateNoAppsNotification();
+        }
+
+        private void OnClientDisconnected(object sender, ClientEventArgs e)
+        {
+            this.UserInterface.OnClientDisconnected(e);
+            foreach (var node in this.RootNodes.OfType<ConnectedAppNode>().Where(n => n.Client == e.Client).ToArray())
+            {
+                OnBeforeRemoveNode(node);
+                this.RootNodes.Remove(node);
+            }
+            UpdateNoAppsNotification();
         }
 
         private void OnAppConnected(object sender, AppEventArgs e)
@@ -208,6 +324,7 @@ namespace FirstFloor.XamlSpy.Presentation
             if (!this.RootNodes.OfType<RemoteAppNode>().Any(n => n.App == app))
             {
                 this.RootNodes.Add(this.NodeFactory.CreateNode(app));
+                UpdateNoAppsNotification();
             }
         }
 
@@ -219,6 +336,7 @@ namespace FirstFloor.XamlSpy.Presentation
                 this.RootNodes.Remove(node);
             }
             OnAppClosed(e.App.AppId);
+            UpdateNoAppsNotification();
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
+using FirstFloor.XamlSpy.ComponentModel;
 
 namespace FirstFloor.XamlSpy.Presentation
 {
@@ -29,6 +30,8 @@ namespace FirstFloor.XamlSpy.Presentation
         private int nodesVersion;
         private MemberDictionary members;
         private Task<MemberDictionary> loadMembersTask;
+        private PropertiesViewModel properties;
+        private Task<PropertiesViewModel> loadPropertiesTask;
 
         protected Node(IHierarchicalViewModel owner)
         {
@@ -293,7 +296,10 @@ namespace FirstFloor.XamlSpy.Presentation
             {
                 this.members = null;
                 this.loadMembersTask = null;
+                this.properties = null;
+                this.loadPropertiesTask = null;
                 OnPropertyChanged("Members");
+                OnPropertyChanged("Properties");
             }
         }
 
@@ -480,6 +486,50 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
+        /// Gets the loaded properties, or null while they are not loaded.
+        /// </summary>
+        public PropertiesViewModel GetProperties()
+        {
+            return this.properties;
+        }
+
+        /// <summary>
+        /// Loads the properties once, until a refresh of the properties; a load that fails gives
+        /// properties that show its error.
+        /// </summary>
+        public async Task<PropertiesViewModel> GetPropertiesAsync()
+        {
+            if (this.properties != null)
+            {
+                return this.properties;
+            }
+            if (this.loadPropertiesTask == null)
+            {
+                this.loadPropertiesTask = LoadPropertiesViewModelAsync();
+            }
+            var task = this.loadPropertiesTask;
+            var result = await task;
+            if (task == this.loadPropertiesTask)
+            {
+                this.properties = result;
+                this.loadPropertiesTask = null;
+            }
+            return result;
+        }
+
+        private async Task<PropertiesViewModel> LoadPropertiesViewModelAsync()
+        {
+            try
+            {
+                return new PropertiesViewModel(await LoadPropertiesAsync() ?? new PropertyCollection());
+            }
+            catch (Exception ex)
+            {
+                return new PropertiesViewModel(ex);
+            }
+        }
+
+        /// <summary>
         /// Creates the nodes of remote tree objects, each of the type the owner's factory picks.
         /// </summary>
         protected Task<Node[]> CreateNodesAsync(IEnumerable<IRemoteTreeObject> objects)
@@ -515,6 +565,20 @@ namespace FirstFloor.XamlSpy.Presentation
         protected virtual Task<MemberDictionary> LoadMembersAsync()
         {
             return Task.FromResult(LoadMembers());
+        }
+
+        /// <summary>
+        /// Creates the properties of the node (a node of an app's sections): an empty collection
+        /// that subclasses fill.
+        /// </summary>
+        protected virtual PropertyCollection LoadProperties()
+        {
+            return new PropertyCollection();
+        }
+
+        protected virtual Task<PropertyCollection> LoadPropertiesAsync()
+        {
+            return Task.FromResult(LoadProperties());
         }
 
         protected virtual void OnParentChanged(Node oldParent, Node newParent)

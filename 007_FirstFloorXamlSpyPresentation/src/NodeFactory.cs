@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using FirstFloor.XamlSpy.Presentation.Apps;
 using FirstFloor.XamlSpy.Presentation.Search;
 
 namespace FirstFloor.XamlSpy.Presentation
@@ -17,6 +18,14 @@ namespace FirstFloor.XamlSpy.Presentation
         public Node CreateNode(RemoteApp app)
         {
             return new RemoteAppNode(Host, app);
+        }
+
+        /// <summary>
+        /// An app reached through the relay server (ExplorerClient) shows the sections it serves.
+        /// </summary>
+        public Node CreateNode(Client client)
+        {
+            return new ConnectedAppNode(Host, client);
         }
 
         /// <summary>

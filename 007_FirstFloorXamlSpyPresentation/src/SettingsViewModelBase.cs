@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using FirstFloor.ModernUI.Presentation;
-using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.XamlSpy.Configuration;
 using FirstFloor.XamlSpy.ApplicationServices;
 

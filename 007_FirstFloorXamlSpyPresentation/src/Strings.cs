@@ -5,12 +5,24 @@ namespace FirstFloor.XamlSpy.Presentation
     /// </summary>
     internal static class Strings
     {
+        public const string AddFileExpressLimitationMessage = "Adding files is not available in this edition.";
+        public const string AddFolderExpressLimitationMessage = "Adding folders is not available in this edition.";
         public const string ApplyCmdName = "Apply";
+        public const string BackupExpressLimitationMessage = "Backing up storage is not available in this edition.";
         public const string Category_ObjectVisual = "Object";
+        public const string ConnectionFailedMessage = "Could not connect to the XAML Spy service. {0}";
+        public const string CopyExpressLimitationMessage = "Copying files is not available in this edition.";
+        public const string CutExpressLimitationMessage = "Cutting files is not available in this edition.";
         public const string Description_LocalCommand = "The program that opens this file on this computer.";
         public const string EmptyTWindow = "The tree is empty.";
         public const string LoadingNodes = "Loading...";
         public const string NeedToAttachToApp = "Attach to the app to see this tree.";
+        public const string NoAppsMessage = "No app is connected. Start an app that includes XAML Spy.";
+        public const string OpenFolderExpressLimitationMessage = "Opening folders is not available in this edition.";
+        public const string OpenFromEditorExpressLimitationMessage = "Opening files is not available in this edition.";
+        public const string PasteExpressLimitationMessage = "Pasting files is not available in this edition.";
+        public const string RemoveExpressLimitationMessage = "Deleting files is not available in this edition.";
+        public const string RestoreExpressLimitationMessage = "Restoring storage is not available in this edition.";
     }
 
     /// <summary>
@@ -20,5 +32,32 @@ namespace FirstFloor.XamlSpy.Presentation
     {
         public const string AutomationInvokePatternInvokeError = "Could not invoke the element. {0}";
         public const string ShowOptionsError = "Could not show the options. {0}";
+    }
+
+    /// <summary>
+    /// Texts of the automation nodes.
+    /// </summary>
+    internal static class ResourcesStrings
+    {
+        public const string SearchContractDisabledMessage = "The elements of a server application can't be read.";
+        public const string VisualNodePropertyBoundingRectangleFormat = "{0},{1},{2},{3}";
+    }
+
+    /// <summary>
+    /// The text of a value that can't be had.
+    /// </summary>
+    internal static class Unresolved
+    {
+        public const string Text = "(unresolved)";
+    }
+
+    /// <summary>
+    /// Texts of the user interface section.
+    /// </summary>
+    internal static class CommonResources
+    {
+        public const string UserInterface = "user interface";
+        public const string UserInterface_AccessError = "The elements of the app can't be read.";
+        public const string UserInterface_AccessError_Hint = "Reload";
     }
 }

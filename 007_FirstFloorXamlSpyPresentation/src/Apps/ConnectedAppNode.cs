@@ -2,9 +2,7 @@ using FirstFloor.XamlSpy.ComponentModel;
 using FirstFloor.XamlSpy.Platforms;
 using FirstFloor.XamlSpy.Presentation.Automation;
 using FirstFloor.XamlSpy.Presentation.Media;
-using FirstFloor.XamlSpy.Presentation.Package;
 using FirstFloor.XamlSpy.Presentation.Performance;
-using FirstFloor.XamlSpy.Presentation.Resource;
 using FirstFloor.XamlSpy.Presentation.Sensors;
 using FirstFloor.XamlSpy.Presentation.Storage;
 using FirstFloor.XamlSpy.Presentation.UserInterface;
@@ -44,14 +42,10 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
       // client.
       var capabilities = Client.GetCapabilities();
 
-      if( (capabilities & ClientCapabilities.Package) > 0 )
-        yield return new PackageNode( Owner, Client );
 
       if( (capabilities & ClientCapabilities.Storage) > 0 )
         yield return new StorageNode( Owner, Client );
 
-      if( (capabilities & ClientCapabilities.Resources) > 0 )
-        yield return new ResourcesNode( Owner, Client );
 
       if( (capabilities & ClientCapabilities.Performance) > 0 )
         yield return new PerformanceNode( Owner, Client );

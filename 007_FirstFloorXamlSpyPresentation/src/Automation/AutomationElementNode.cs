@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Automation;
 using FirstFloor.XamlSpy.ComponentModel;
-using FirstFloor.XamlSpy.Presentation.Services;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Text;
 
@@ -20,27 +19,27 @@ namespace FirstFloor.XamlSpy.Presentation.Automation {
         /// Property definitions are shared by every node and only describe the rows shown in the
         /// property grid; the values come from the element on each load.
         /// </summary>
-        private static readonly PropertyDefinition acceleratorKeyProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition accessKeyProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition automationIdProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition boundingRectangleProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition classNameProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition controlTypeProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition frameworkIdProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition hasKeyboardFocusProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition helpTextProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isContentElementProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isControlElementProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isEnabledProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isKeyboardFocusableProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isOffscreenProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isPasswordProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition isRequiredForFormProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition itemStatusProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition itemTypeProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition localizedControlTypeProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition nameProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
-        private static readonly PropertyDefinition orientationProperty = PropertyDefinition.Create("", null, "", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition acceleratorKeyProperty = PropertyDefinition.Create("AcceleratorKey", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition accessKeyProperty = PropertyDefinition.Create("AccessKey", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition automationIdProperty = PropertyDefinition.Create("AutomationId", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition boundingRectangleProperty = PropertyDefinition.Create("BoundingRectangle", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition classNameProperty = PropertyDefinition.Create("ClassName", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition controlTypeProperty = PropertyDefinition.Create("ControlType", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition frameworkIdProperty = PropertyDefinition.Create("FrameworkId", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition hasKeyboardFocusProperty = PropertyDefinition.Create("HasKeyboardFocus", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition helpTextProperty = PropertyDefinition.Create("HelpText", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isContentElementProperty = PropertyDefinition.Create("IsContentElement", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isControlElementProperty = PropertyDefinition.Create("IsControlElement", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isEnabledProperty = PropertyDefinition.Create("IsEnabled", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isKeyboardFocusableProperty = PropertyDefinition.Create("IsKeyboardFocusable", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isOffscreenProperty = PropertyDefinition.Create("IsOffscreen", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isPasswordProperty = PropertyDefinition.Create("IsPassword", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition isRequiredForFormProperty = PropertyDefinition.Create("IsRequiredForForm", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition itemStatusProperty = PropertyDefinition.Create("ItemStatus", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition itemTypeProperty = PropertyDefinition.Create("ItemType", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition localizedControlTypeProperty = PropertyDefinition.Create("LocalizedControlType", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition nameProperty = PropertyDefinition.Create("Name", null, "Automation", null, "", null, false, false, true, null, null, null, null);
+        private static readonly PropertyDefinition orientationProperty = PropertyDefinition.Create("Orientation", null, "Automation", null, "", null, false, false, true, null, null, null, null);
 
         public AutomationElementNode(IHierarchicalViewModel owner, AutomationElement element)
             : base(owner) {

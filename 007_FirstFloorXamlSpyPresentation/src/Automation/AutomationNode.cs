@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Automation;
 using FirstFloor.XamlSpy.Presentation.Apps;
-using FirstFloor.XamlSpy.Presentation.Services;
 using FirstFloor.XamlSpy.Services;
 
 namespace FirstFloor.XamlSpy.Presentation.Automation {
@@ -23,13 +22,13 @@ namespace FirstFloor.XamlSpy.Presentation.Automation {
         protected override async Task<Node[]> LoadNodesAsync() {
             // These platforms and remote devices cannot be walked from this process, so loading
             // fails instead of showing an empty tree.
-            if (this.Client.Platform == Platform.WP7 || this.Client.Platform == Platform.WP8 || this.Client.IsRemoteDevice) {
+            if (this.Client.Platform == Platform.WindowsPhone || this.Client.IsRemoteDevice) {
                 throw new System.NotSupportedException();
             }
 
             // A Store app tagged as a server application gets a single message node in place of
             // its element tree.
-            if (this.Client.Platform == Platform.WinStore && this.Client.Tag != null && this.Client.Tag.Contains("Windows.ServerApplication")) {
+            if (this.Client.Platform == Platform.WindowsStore && this.Client.Tag != null && this.Client.Tag.Contains("Windows.ServerApplication")) {
                 return new Node[] { new TextNode(ResourcesStrings.SearchContractDisabledMessage) };
             }
 

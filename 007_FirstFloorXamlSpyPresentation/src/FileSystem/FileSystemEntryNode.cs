@@ -5,7 +5,6 @@ using System.Windows.Media;
 
 using FirstFloor.XamlSpy.IO;
 using FirstFloor.XamlSpy.ComponentModel;
-using FirstFloor.XamlSpy.Presentation.ComponentModel;
 using FirstFloor.XamlSpy.Presentation.Media;
 using FirstFloor.XamlSpy.Text;
 
@@ -77,7 +76,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
         static readonly PropertyDefinition CompressedSizeProperty = PropertyDefinition.Create(
             name: "Compressed size",
             description: "Size of the file when compressed",
-            category: CommonCategories.Miscellaneous);
+            category: Categories.Miscellaneous);
 
         #endregion
 
@@ -145,7 +144,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
             if (propertyName == "IsSelected" && this.IsRenaming)
             {
                 this.IsRenaming = false;
-                ((ExplorerViewModel)Owner).FileSystem.RenameFile(this);
+                ((ExplorerViewModel)Owner).FileSystem.RenameAsync(this);
             }
 
             base.OnPropertyChanged(propertyName);

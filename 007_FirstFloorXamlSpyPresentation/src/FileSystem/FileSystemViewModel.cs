@@ -274,7 +274,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
 
                 // Creating a folder whose name already exists raises an error instead of picking
                 // another name.
-                var task = node.FileSystem.CreateFolderAsync(Path.Combine(((FileSystemEntryInfo) node.Entry).Path, name), PathCollisionOption.ThrowException);
+                var task = node.FileSystem.CreateFolderAsync(Path.Combine(((FileSystemEntryInfo) node.Entry).Path, name), PathCollisionOption.FailIfExists);
                 var entry = await task;
 
                 InsertNode(node, entry);
@@ -335,7 +335,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
 
                 // An empty file is made by writing an empty stream. An existing name raises an
                 // error instead of being overwritten.
-                var task = node.FileSystem.WriteFileAsync(Stream.Null, Path.Combine(((FileSystemEntryInfo)node.Entry).Path, name), PathCollisionOption.ThrowException, null);
+                var task = node.FileSystem.WriteFileAsync(Stream.Null, Path.Combine(((FileSystemEntryInfo)node.Entry).Path, name), PathCollisionOption.FailIfExists, null);
                 var entry = await task;
 
                 InsertNode(node, entry);
@@ -409,7 +409,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
 
                 // The returned entry can carry a different name than the one typed, so the node is
                 // updated from it before the node is re-sorted.
-                node.UpdateEntry(entry, true);
+                node.Update(entry, true);
 
                 if (node.Parent != null)
                 {
@@ -543,7 +543,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                 {
                     NotificationViewModel.ClearNotification(NotificationIds.FileSystemError);
 
-                    await node.FileSystem.CopyAsync(node.Entry, node.DisplayName, LocalFileOptions.AllowMove, monitor);
+                    await node.FileSystem.CopyAsync(node.Entry, node.DisplayName, LocalFileOptions.CreateLocalCopy, monitor);
                     // This delete runs only after the copy has finished. A cancel or error during
                     // the copy leaves the source untouched.
                     await node.FileSystem.DeleteFoldersAndFilesAsync(new[] { ((FileSystemEntryInfo)node.Entry).Path });
@@ -589,7 +589,7 @@ namespace FirstFloor.XamlSpy.Presentation.FileSystem
                     var node = GetRealNode();
                     if (node != null)
                     {
-                        var task = node.FileSystem.CopyAsync(node.Entry, node.DisplayName, LocalFileOptions.Default, monitor);
+                        var task = node.FileSystem.CopyAsync(node.Entry, node.DisplayName, LocalFileOptions.None, monitor);
                         await task;
                     }
                     else

@@ -36,10 +36,10 @@ namespace FirstFloor.XamlSpy.Presentation.Performance
             this.monitor = monitor;
             var converter = new PerformanceTypeConverter(monitor.Type);
             this.TitlePropertyDefinition = PropertyDefinition.Create("Name", null, "Counter", null, monitor.Description);
-            this.CurrentPropertyDefinition = PropertyDefinition.Create("Current Value", null, "Value", null, "The current value.", converter: converter);
-            this.MinPropertyDefinition = PropertyDefinition.Create("Min. Value", null, "Statistics", null, "The minimum value since monitoring was started.", converter: converter);
-            this.MaxPropertyDefinition = PropertyDefinition.Create("Max. Value", null, "Statistics", null, "The maximum value since monitoring was started.", converter: converter);
-            this.AveragePropertyDefinition = PropertyDefinition.Create("Avg. Value", null, "Statistics", null, "The average from all values since monitoring was started.", converter: converter);
+            this.CurrentPropertyDefinition = PropertyDefinition.Create("Current Value", null, "Value", null, "The current value.", typeConverter: converter);
+            this.MinPropertyDefinition = PropertyDefinition.Create("Min. Value", null, "Statistics", null, "The minimum value since monitoring was started.", typeConverter: converter);
+            this.MaxPropertyDefinition = PropertyDefinition.Create("Max. Value", null, "Statistics", null, "The maximum value since monitoring was started.", typeConverter: converter);
+            this.AveragePropertyDefinition = PropertyDefinition.Create("Avg. Value", null, "Statistics", null, "The average from all values since monitoring was started.", typeConverter: converter);
             // Empty rows so the grid has its layout before the first value arrives.
             this.AddProperty(this.CurrentPropertyDefinition, null);
             this.AddProperty(this.MinPropertyDefinition, null);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using FirstFloor.XamlSpy.Presentation.Apps;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Client;
 using FirstFloor.XamlSpy.Text;
@@ -72,6 +73,20 @@ namespace FirstFloor.XamlSpy.Presentation.Search
             {
                 yield return new SearchRemoteAppNode((ITreeViewModel)Owner, app, searchTerm);
             }
+            // The apps reached through the relay server are searched in the sections they serve.
+            foreach (var appNode in Owner.RootNodes.OfType<ConnectedAppNode>().ToArray())
+            {
+                yield return new ContainerNode(Owner, appNode.DisplayName, CreateSearchNodes(appNode));
+            }
+        }
+
+        private IEnumerable<Node> CreateSearchNodes(ConnectedAppNode appNode)
+        {
+            var capabilities = appNode.Client.GetCapabilities();
+            if ((capabilities & ClientCapabilities.Storage) > 0)
+                yield return new SearchStorageNode(Owner, appNode, searchTerm);
+            if ((capabilities & ClientCapabilities.UserInterface) > 0)
+                yield return new SearchUserInterfaceNode(Owner, appNode, searchTerm);
         }
         #endregion
     }

@@ -1,5 +1,3 @@
-using FirstFloor.XamlSpy.Presentation.SceneGraph;
-
 namespace FirstFloor.XamlSpy.Presentation.Search {
 	using System;
 	using System.Linq;

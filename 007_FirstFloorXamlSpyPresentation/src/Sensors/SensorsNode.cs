@@ -76,7 +76,7 @@ namespace FirstFloor.XamlSpy.Presentation.Sensors
         protected override async Task<Node[]> LoadNodesAsync()
         {
             var readings = await sensorService.GetCurrentReadingsAsync();
-            if (readings.IsAny())
+            if (readings != null && readings.Length > 0)
             {
                 return readings.Select(CreateSensorNodeFromReading).ToArray();
             }

@@ -7,7 +7,6 @@ using FirstFloor.XamlSpy.Presentation.Apps;
 using FirstFloor.XamlSpy.Presentation.FileSystem;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Proxy;
-using FirstFloor.XamlSpy.Services.Storage;
 
 namespace FirstFloor.XamlSpy.Presentation.Storage {
 	public class StorageFileSystemNode : FileSystemEntryNode {
@@ -21,6 +20,16 @@ namespace FirstFloor.XamlSpy.Presentation.Storage {
 			null, Resources.Size, null, Resources.DescribesThePercentageOfFreeSpaceAvailable, null, true, false, true, null, null, null, null);
 
     StorageServiceProxy storage;
+
+		/// <summary>
+		/// The root folder of one of the app's storage file systems, named after it.
+		/// </summary>
+		public StorageFileSystemNode(IHierarchicalViewModel owner, StorageServiceProxy storage)
+			: base(owner, storage, new FileSystemEntry { Path = string.Empty, IsFile = false }) {
+			this.storage = storage;
+			DisplayName = storage.FileSystemInfo.Name;
+		}
+
 		public Client Client { get { return this.storage.Client; } }
 
 		protected override PropertyCollection LoadProperties() {

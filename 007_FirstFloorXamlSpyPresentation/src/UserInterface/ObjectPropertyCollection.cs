@@ -1,10 +1,7 @@
 namespace FirstFloor.XamlSpy.Presentation.UserInterface
 {
-    using FirstFloor.ModernUI.Windows.Controls;
     using FirstFloor.XamlSpy.ApplicationServices;
     using FirstFloor.XamlSpy.ComponentModel;
-    using FirstFloor.XamlSpy.ComponentModel.Design;
-    using FirstFloor.XamlSpy.Presentation.Documents;
     using FirstFloor.XamlSpy.Services.Proxy;
     using FirstFloor.XamlSpy.Text;
     using System;
@@ -20,12 +17,26 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
 
     public class ObjectPropertyCollection : ObservablePropertyCollection
     {
+        /// <summary>
+        /// The app names the members of a collection by their index or key in brackets ("[0]",
+        /// "[Key]"); they show under that name.
+        /// </summary>
+        private const string CollectionMemberPrefix = "[";
+        private const string UnnamedItemPrefix = null;
+
+        /// <summary>
+        /// The row that adds a member: its value, one of the types the collection takes, is set as
+        /// the member after the last one.
+        /// </summary>
+        private const string AddNewCollectionMemberName = "[]";
+        private const string AddNewCollectionMemberDisplayName = "(Add new item)";
+
         private static readonly PropertyDefinition IsRootCollectionProperty = PropertyDefinition.Create(
             "__IsRoot",
             null,
             "Collection",
-            "Determines if this collection is the root object collection.",
             "Is Root Collection",
+            "Determines if this collection is the root object collection.",
             null,
             readOnly: true,
             expandable: false,
@@ -49,7 +60,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             this.parent = parent;
             base.Name = owner.TypeName;
 
-            base.AllowPropertySort = this.ownerInfo != null && this.ownerInfo.CollectionType == CollectionType.Standard;
+            base.AllowPropertySort = this.ownerInfo != null && this.ownerInfo.CollectionType == CollectionType.None;
         }
 
         private ObjectPropertyCollection(IDialogService dialogService, UIServiceProxy service, IPropertyFilter propertyFilter, ObjectInfo owner, TypeDefinitionInfo ownerInfo, bool includeAttached)
@@ -62,7 +73,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             this.includeAttached = includeAttached;
             base.PropertyFilter = propertyFilter;
 
-            base.AllowPropertySort = this.ownerInfo != null && this.ownerInfo.CollectionType == CollectionType.Standard;
+            base.AllowPropertySort = this.ownerInfo != null && this.ownerInfo.CollectionType == CollectionType.None;
         }
 
         public override string GetClassName()
@@ -186,9 +197,9 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
         private async Task AddUIElementCollectionMembersAsync(PropertyValue[] values)
         {
             bool isContainer = this.ownerInfo.CollectionMemberValues != null;
-            // The flag named isStandard is true for the Dictionary collection type. It controls
-            // whether entries can be expanded.
-            bool isStandard = this.ownerInfo.CollectionType == CollectionType.Dictionary;
+            // The flag named isStandard is true for a read-only collection (a dictionary, a
+            // style). It controls whether entries can be expanded.
+            bool isStandard = this.ownerInfo.CollectionType == CollectionType.ReadOnlyCollection;
 
             TypeConverter collectionMemberValuesConverter = null;
             if (isContainer)
@@ -225,8 +236,8 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
                             value.PropertyName,
                             typeof(ObjectPropertyCollection),
                             "Misc",
-                            null,
                             collectionMemberName,
+                            null,
                             readOnly: !isContainer,
                             expandable: isStandard,
                             visible: true,
@@ -236,7 +247,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
                     }
                     else
                     {
-                        var itemPropertyDefinition = PropertyDefinition.Create(value.PropertyName, null, "Misc", null, collectionMemberName, readOnly: true, expandable: isStandard, visible: true);
+                        var itemPropertyDefinition = PropertyDefinition.Create(value.PropertyName, null, "Misc", collectionMemberName, null, readOnly: true, expandable: isStandard, visible: true);
                         this.AddProperty(itemPropertyDefinition, value.Value, value.Source, value.SourceDescription);
                     }
                 }
@@ -245,8 +256,8 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             // add new collection member entry
             if (isContainer)
             {
-                PropertyDefinition addNewCollectionMemberDefinition = PropertyDefinition.Create(AddNewCollectionMemberName, typeof(string), "Misc", null, AddNewCollectionMemberDisplayName, readOnly: false, expandable: false, visible: true, typeConverter: collectionMemberValuesConverter);
-                this.AddProperty(addNewCollectionMemberDefinition, null, source: PropertyValueSource.DefaultValue, sourceDescription: string.Empty);
+                PropertyDefinition addNewCollectionMemberDefinition = PropertyDefinition.Create(AddNewCollectionMemberName, typeof(string), "Misc", AddNewCollectionMemberDisplayName, null, readOnly: false, expandable: false, visible: true, typeConverter: collectionMemberValuesConverter);
+                this.AddProperty(addNewCollectionMemberDefinition, null, source: PropertyValueSource.Unknown, sourceDescription: string.Empty);
             }
 
             // Example: 105 values with 2 non-members gives 103, which is shown as "snipped, max.
@@ -308,7 +319,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             foreach (var propDef in propertyDefinitions)
             {
                 object value = propDef.DefaultValue;
-                PropertyValueSource valueSource = PropertyValueSource.DefaultValue;
+                PropertyValueSource valueSource = PropertyValueSource.Unknown;
                 string valueSourceDescription = null;
 
                 // The values are searched linearly for every definition, and only the first match
@@ -371,11 +382,11 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
 
         private async Task WaitCollectionChange(PropertyValue[] values)
         {
-            // A null type definition leaves the collection empty. Standard types are shown as a
-            // property grid, and every other collection type is shown as a list of members.
+            // A null type definition leaves the collection empty. Types that are no collection are
+            // shown as a property grid, and every other collection type is shown as a list of members.
             if (this.ownerInfo != null)
             {
-                if (this.ownerInfo.CollectionType == CollectionType.Standard)
+                if (this.ownerInfo.CollectionType == CollectionType.None)
                 {
                     await this.AddNonUIElementCollectionMembersAsync(values).ConfigureAwait(continueOnCapturedContext: true);
                 }
@@ -414,7 +425,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
         {
             // The wait entry replaces all existing properties and is not browsable.
             this.ClearProperties();
-            base.AddProperty(PropertyDefinition.Create("__WaitAnimation", null, "Misc", description, displayName, null, readOnly: true, expandable: false, visible: true, typeConverter: null, uiTypeEditor: null, helpUriString: null, isBrowsable: false), value);
+            base.AddProperty(PropertyDefinition.Create("__WaitAnimation", null, "Misc", displayName, description, null, readOnly: true, expandable: false, visible: true, typeConverter: null, uiTypeEditor: null, helpUriString: null, isBrowsable: false), value);
         }
 
         private void OnPropertyCollectionChanged(Task task)

@@ -91,7 +91,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
 
             // Forces loading only when nothing in the path matched and the walk never left this
             // node.
-            var newCollections = await this.uiService.GetChildrenCollectionsAsync(dependencyIds, forceLoading: node == this);
+            var newCollections = await this.uiService.GetChildrenCollectionsAsync(dependencyIds, includeRootObjects: node == this);
             if (newCollections != null)
             {
                 for (int i = 0; i < newCollections.Length; i++)

@@ -8,11 +8,7 @@ using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.ApplicationServices;
 using FirstFloor.XamlSpy.ComponentModel;
 using FirstFloor.XamlSpy.Configuration;
-using FirstFloor.XamlSpy.Extensions;
-using FirstFloor.XamlSpy.Linq;
-using FirstFloor.XamlSpy.OperationServices;
 using FirstFloor.XamlSpy.Services;
-using FirstFloor.XamlSpy.Services.Logging;
 using FirstFloor.XamlSpy.Services.Proxy;
 using FirstFloor.XamlSpy.Services.UI.Events;
 using FirstFloor.XamlSpy.Text;
@@ -199,7 +195,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
             while (pending.Count > 0)
             {
                 var node = pending.Pop();
-                var elementId = node.cgy();
+                var elementId = node.DependencyObject.Id.DependencyId;
                 // A deleted element is detached from its parent and its subtree is never visited,
                 // so its children need no separate handling.
                 if (e.DeletedElementIds != null && e.DeletedElementIds.Contains(elementId))
@@ -208,7 +204,7 @@ namespace FirstFloor.XamlSpy.Presentation.UserInterface
                     if (parent != null)
                     {
                         parent.RemoveNodes(node);
-                        parent.cgz();
+                        parent.RefreshMenu();
                     }
                     continue;
                 }

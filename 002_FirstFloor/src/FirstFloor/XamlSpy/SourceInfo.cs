@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace FirstFloor.XamlSpy
 {
@@ -34,6 +35,38 @@ namespace FirstFloor.XamlSpy
             get { return FilePath != null ? Path.GetFileName(FilePath) : null; }
         }
         
+        /// <summary>
+        /// Gets whether the source file is on this computer.
+        /// </summary>
+        public bool IsFilePathValid
+        {
+            get { return !string.IsNullOrEmpty(FilePath) && File.Exists(FilePath); }
+        }
+
+        /// <summary>
+        /// Gets the solution the source file belongs to: the first one found in its folder or
+        /// above, or null.
+        /// </summary>
+        public string SolutionPath
+        {
+            get
+            {
+                if (!IsFilePathValid)
+                {
+                    return null;
+                }
+                for (var folder = new FileInfo(FilePath).Directory; folder != null; folder = folder.Parent)
+                {
+                    var solution = folder.GetFiles("*.sln").FirstOrDefault();
+                    if (solution != null)
+                    {
+                        return solution.FullName;
+                    }
+                }
+                return null;
+            }
+        }
+
         /// <summary>
         /// Gets a a display friendly string for the source code, e.g. MainPage.xaml:45
         /// </summary>

@@ -6,9 +6,10 @@ using System.Windows.Threading;
 namespace FirstFloor.XamlSpy
 {
     /// <summary>
-    /// Provides assertion helpers for ensuring the current thread.
+    /// Provides assertion helpers for ensuring the current thread, and runs work on the UI thread
+    /// (public: the view models of 007 call it too).
     /// </summary>
-    internal class ThreadHelper
+    public class ThreadHelper
     {
         private const string UIThreadRequired = "Requested operation requires the UI thread";
         private const string NonUIThreadRequired = "Requested operation requires on a non-UI thread";

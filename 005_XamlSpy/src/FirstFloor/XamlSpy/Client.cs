@@ -143,6 +143,14 @@ namespace FirstFloor.XamlSpy
         }
 
         /// <summary>
+        /// The UI automation of the app's main window (where GetCapabilities names Automation).
+        /// </summary>
+        public AutomationService GetAutomationService()
+        {
+            return new AutomationService(this.MainWindowHandle ?? IntPtr.Zero);
+        }
+
+        /// <summary>
         /// A proxy for each of the app's storage file systems.
         /// </summary>
         public async Task<StorageServiceProxy[]> GetStorageServiceProxiesAsync()

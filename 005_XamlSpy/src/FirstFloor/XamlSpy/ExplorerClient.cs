@@ -36,6 +36,7 @@ namespace FirstFloor.XamlSpy
             this.serviceProvider.RegisterService(new P2PService(this));
             this.serviceProvider.RegisterService(new UICallbackService());
             this.serviceProvider.RegisterService(new SensorCallbackService());
+            this.serviceProvider.RegisterService(new SystemService());
 
             this.channel = new RpcChannel(this.serviceProvider, this.Dispatch);
             this.channel.Closed += (sender, e) => this.CloseClients();

@@ -23,5 +23,13 @@ namespace FirstFloor.XamlSpy
             get { return Type == 2; }
             set { Type = value ? 2 : 1; }
         }
+
+        /// <summary>
+        /// The last part of the path: the folder's or file's name ("" for the root).
+        /// </summary>
+        public string GetFileName()
+        {
+            return System.IO.Path.GetFileName(Path ?? string.Empty);
+        }
     }
 }

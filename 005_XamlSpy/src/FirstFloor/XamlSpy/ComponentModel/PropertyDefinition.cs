@@ -59,7 +59,7 @@ namespace FirstFloor.XamlSpy.ComponentModel
             get { return this.Name.IndexOf('.') != -1; }
         }
 
-        public static PropertyDefinition Create(string name, Type type = null, string category = null, string description = null, string displayName = null,
+        public static PropertyDefinition Create(string name, Type type = null, string category = null, string displayName = null, string description = null,
             object defaultValue = null, bool readOnly = false, bool expandable = false, bool visible = true, TypeConverter typeConverter = null,
             UITypeEditor uiTypeEditor = null, string helpUriString = null, bool? isBrowsable = null, string propertyType = null)
         {
