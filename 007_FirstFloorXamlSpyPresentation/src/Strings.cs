@@ -21,6 +21,7 @@ namespace FirstFloor.XamlSpy.Presentation
         public const string OpenFolderExpressLimitationMessage = "Opening folders is not available in this edition.";
         public const string OpenFromEditorExpressLimitationMessage = "Opening files is not available in this edition.";
         public const string PasteExpressLimitationMessage = "Pasting files is not available in this edition.";
+        public const string PropertyStateExtensionSpecification = "Type: {0}";
         public const string RemoveExpressLimitationMessage = "Deleting files is not available in this edition.";
         public const string RestoreExpressLimitationMessage = "Restoring storage is not available in this edition.";
     }

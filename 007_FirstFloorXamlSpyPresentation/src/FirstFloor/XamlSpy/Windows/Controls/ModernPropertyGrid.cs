@@ -1,5 +1,6 @@
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.ComponentModel;
+using FirstFloor.XamlSpy.Presentation;
 using FirstFloor.XamlSpy.Text;
 using FirstFloor.XamlSpy.Windows.Forms;
 using System;
@@ -296,7 +297,7 @@ namespace FirstFloor.XamlSpy.Windows.Controls
 
         private void OnScrollBarScroll(object sender, ScrollEventArgs e)
         {
-            grid.SetTopRow((int)e.NewValue);
+            grid.SetVerticalPosition((int)e.NewValue);
         }
 
         /// <summary>

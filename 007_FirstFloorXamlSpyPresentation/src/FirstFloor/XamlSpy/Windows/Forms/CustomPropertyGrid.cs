@@ -106,6 +106,34 @@ namespace FirstFloor.XamlSpy.Windows.Forms
 			return info;
 		}
 
+		/// <summary>
+		/// Gets the rows of the view as its scroll bar counts them: the rows that fit, all rows
+		/// (none while the scroll bar is hidden, when all fit) and the first row shown.
+		/// </summary>
+		internal ViewInfo ViewInformation
+		{
+			get
+			{
+				return new ViewInfo
+				{
+					VisibleRows = _scrollBar.LargeChange,
+					TotalRows = _scrollBar.Visible ? _scrollBar.Maximum + 1 : 0,
+					TopRow = _scrollBar.Value
+				};
+			}
+		}
+
+		/// <summary>
+		/// Draws the selected row again, so that it shows in the colors set next.
+		/// </summary>
+		internal void RefreshSelectedItemIfNecessary()
+		{
+			if (this.SelectedGridItem != null)
+			{
+				_canvas.Invalidate();
+			}
+		}
+
 		internal void SetVerticalPosition(int value)
 		{
 			// Scrolls as if the thumb were dragged to the given value.
@@ -192,6 +220,15 @@ namespace FirstFloor.XamlSpy.Windows.Forms
 			}
 			// A mouse release can end a scroll drag, so the scroll state is reported again.
 			OnScrollBarStateChanged();
+		}
+
+		internal sealed class ViewInfo
+		{
+			public int VisibleRows { get; set; }
+
+			public int TotalRows { get; set; }
+
+			public int TopRow { get; set; }
 		}
 
 		internal sealed class ScrollBarInfo
