@@ -7,7 +7,6 @@ using System.Windows;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.Configuration;
 using FirstFloor.XamlSpy.Presentation.Apps;
-using FirstFloor.XamlSpy.Presentation.Decompiler;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Proxy;
 
@@ -27,7 +26,6 @@ namespace FirstFloor.XamlSpy.Presentation
         public const string DarkThemeName = "dark";
 
         private Config _config;
-        private DecompilerViewModel _decompilers;
         private ExplorerViewModel _explorer;
 
         public ConfigMonitorViewModel()
@@ -39,13 +37,6 @@ namespace FirstFloor.XamlSpy.Presentation
         {
             get { return _config; }
             set { _config = value; }
-        }
-
-        [Import]
-        private DecompilerViewModel Decompilers
-        {
-            get { return _decompilers; }
-            set { _decompilers = value; }
         }
 
         [Import]
@@ -82,12 +73,6 @@ namespace FirstFloor.XamlSpy.Presentation
             // Only an exact "dark" match picks the dark theme; unknown or empty values fall back
             // to light.
             AppearanceManager.Current.ThemeSource = mui.Theme == DarkThemeName ? AppearanceManager.DarkThemeSource : AppearanceManager.LightThemeSource;
-
-            // trigger config evaluation
-            this.Decompilers.DotPeek.ExePath = this.Config.Decompiler.DotPeekPath;
-            this.Decompilers.ILSpy.ExePath = this.Config.Decompiler.ILSpyPath;
-            this.Decompilers.JustDecompile.ExePath = this.Config.Decompiler.JustDecompilePath;
-            this.Decompilers.Reflector.ExePath = this.Config.Decompiler.ReflectorPath;
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using FirstFloor.XamlSpy.Platforms;
+using FirstFloor.XamlSpy.Platforms.WindowsPhone;
 
 namespace FirstFloor.XamlSpy.Presentation
 {
@@ -31,6 +33,42 @@ namespace FirstFloor.XamlSpy.Presentation
                     return "Mac OS";
                 default:
                     return platform.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Gets a device as the device list shows it: "Lumia 920", "Emulator WVGA (emulator)".
+        /// </summary>
+        public static string GetDisplayName(WindowsPhoneDevice device)
+        {
+            return device.IsEmulator && device.Name.IndexOf("emulator", StringComparison.OrdinalIgnoreCase) < 0 ? device.Name + " (emulator)" : device.Name;
+        }
+
+        /// <summary>
+        /// Gets the kind of an app (AppTypes).
+        /// </summary>
+        public static string GetSubAppTypeDisplayName(string appType)
+        {
+            switch (appType)
+            {
+                case AppTypes.SilverlightInBrowser:
+                    return "In browser";
+                case AppTypes.SilverlightOutOfBrowser:
+                    return "Out of browser";
+                case AppTypes.WindowsPhone:
+                    return "Windows Phone";
+                case AppTypes.WinRtXaml:
+                    return "XAML";
+                case AppTypes.WinRtXamlUnmanaged:
+                    return "XAML (native)";
+                case AppTypes.WinRtHtml:
+                    return "HTML";
+                case AppTypes.WinRtDirectX:
+                    return "DirectX";
+                case AppTypes.Wpf:
+                    return "WPF";
+                default:
+                    return appType;
             }
         }
 

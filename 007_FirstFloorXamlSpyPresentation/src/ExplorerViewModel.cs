@@ -29,12 +29,15 @@ namespace FirstFloor.XamlSpy.Presentation
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         private ClientService service;
-        private ExplorerClient client;
+        private readonly ExplorerClient client;
         private SearchNode searchNode;
         private string searchTerm;
 
         public ExplorerViewModel()
         {
+            // made here, on the UI thread, where the apps' calls are then handed on; the parts that
+            // import the explorer ask for its services before it is composed itself
+            this.client = new ExplorerClient();
             this.ToggleAutoSelectionModeCommand = new RelayCommand(o => this.IsAutoSelectionModeEnabled = !this.IsAutoSelectionModeEnabled);
             this.OpenFileCommand = new RelayCommand(o => OpenFile(o as StorageObjectNode ?? this.SelectedNode as StorageObjectNode));
         }
@@ -62,6 +65,9 @@ namespace FirstFloor.XamlSpy.Presentation
 
 
         [Import]
+        public AppsViewModel Apps { get; private set; }
+
+        [Import]
         public FileSystemViewModel FileSystem { get; private set; }
 
         [Import]
@@ -72,6 +78,9 @@ namespace FirstFloor.XamlSpy.Presentation
         /// </summary>
         [Import]
         private Sensors.SensorsViewModel Sensors { get; set; }
+
+        [Import]
+        private ConfigMonitorViewModel ConfigMonitor { get; set; }
 
 
         /// <summary>
@@ -255,7 +264,8 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
-        /// Shows the apps that are connected now, and from then on each app that connects.
+        /// Shows the apps installed on this computer, the apps that are connected now, and from then
+        /// on each app that connects.
         /// </summary>
         public void OnImportsSatisfied()
         {
@@ -263,10 +273,7 @@ namespace FirstFloor.XamlSpy.Presentation
             {
                 return;
             }
-            this.client = new ExplorerClient();
-            this.client.ClientConnected += OnClientConnected;
-            this.client.ClientDisconnected += OnClientDisconnected;
-            ConnectAsync();
+            this.RootNodes.Add(new InstalledAppsRootNode(this));
             this.service = ServiceProvider.GetService<ClientService>();
             this.service.AppConnected += OnAppConnected;
             this.service.AppDisconnected += OnAppDisconnected;
@@ -274,6 +281,9 @@ namespace FirstFloor.XamlSpy.Presentation
             {
                 AddApp(app);
             }
+            this.client.ClientConnected += OnClientConnected;
+            this.client.ClientDisconnected += OnClientDisconnected;
+            ConnectAsync();
         }
 
         /// <summary>

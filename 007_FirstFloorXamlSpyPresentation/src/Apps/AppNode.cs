@@ -110,7 +110,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
 				string fsPath = this.App.Source.LocalPath;
 				// The file system is rooted at the app's source path and typed as the
 				// application's installed files.
-				var fs = IOUtility.CreateFileSystem(fsPath, true, LogicalFileSystemType.Application);
+				var fs = IOUtility.CreateFileSystem(fsPath, true, LogicalFileSystemType.ApplicationPackage);
 				Node fsNode = new LocalFileSystemNode(this.Owner, fs, fsPath) {
 					DisplayName = Resources.Res.FileSystem_Label,
 					Icon = this.Owner.GetIcon(IconNames.FolderDocument),

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using FirstFloor.XamlSpy.IO;
 using FirstFloor.XamlSpy.Platforms;
+using FirstFloor.XamlSpy.Presentation.Media;
 using FirstFloor.XamlSpy.Presentation.FileSystem;
 
 namespace FirstFloor.XamlSpy.Presentation.Apps {
@@ -49,7 +50,7 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
         private Node GetStorageSystemNode(string label, string fsPath) {
             // Storage folders use the ApplicationStorage file system type, unlike the installed
             // files under AppNode, which use Application.
-            var fs = IOUtility.CreateFileSystem(fsPath, true, LogicalFileSystemType.ApplicationStorage);
+            var fs = IOUtility.CreateFileSystem(fsPath, true, LogicalFileSystemType.IsolatedStorageFile);
             return new LocalFileSystemNode(this.Owner, fs, fsPath) {
                 DisplayName = label
             };

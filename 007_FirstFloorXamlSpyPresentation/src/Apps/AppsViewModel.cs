@@ -3,11 +3,9 @@ using System.ComponentModel.Composition;
 using System.Windows.Input;
 using FirstFloor.ModernUI.Presentation;
 using FirstFloor.XamlSpy.ApplicationServices;
-using FirstFloor.XamlSpy.Controls;
 using FirstFloor.XamlSpy.IO;
 using FirstFloor.XamlSpy.Platforms;
 using FirstFloor.XamlSpy.Presentation.Mui;
-using FirstFloor.XamlSpy.Presentation.Settings;
 
 namespace FirstFloor.XamlSpy.Presentation.Apps {
     /// <summary>

@@ -1,5 +1,6 @@
 using FirstFloor.XamlSpy.ComponentModel;
 using FirstFloor.XamlSpy.Platforms;
+using FirstFloor.XamlSpy.Presentation.Media;
 using FirstFloor.XamlSpy.Text;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using FirstFloor.XamlSpy.Platforms;
+using FirstFloor.XamlSpy.Presentation.Media;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -18,8 +19,9 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
     }
 
     protected override IEnumerable<Node> LoadNodes() {
-      // Only WindowsAny and Silverlight managers are listed, ordered by the platform enum value.
-      var managers = apps.AppManagers.Where( item => item.Platform == Platform.WindowsAny || item.Platform == Platform.Silverlight ).OrderBy( item => item.Platform )
+      // Only the Windows Store and Silverlight managers (those that list installed apps) are
+      // listed, ordered by the platform enum value.
+      var managers = apps.AppManagers.Where( item => item.Platform == Platform.WindowsStore || item.Platform == Platform.Silverlight ).OrderBy( item => item.Platform )
                            .ToArray();
       // With no matching managers, a single text node is shown in place of an empty folder.
       if( managers.Length == 0 ) {
