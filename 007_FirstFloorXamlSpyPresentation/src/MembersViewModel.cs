@@ -22,6 +22,7 @@ namespace FirstFloor.XamlSpy.Presentation
         private bool includeAttached = true;
         private bool isAlphabetical;
         private string error;
+        private PropertiesViewModel properties;
         private int loadVersion;
 
         public MembersViewModel()
@@ -89,6 +90,29 @@ namespace FirstFloor.XamlSpy.Presentation
                     OnPropertyChanged("Error");
                 }
             }
+        }
+
+        /// <summary>
+        /// Gets the properties of a node of an app that the relay server paired the explorer with
+        /// (its sections, files and elements), for a property grid; null where the node has none.
+        /// </summary>
+        public PropertiesViewModel Properties
+        {
+            get { return this.properties; }
+            private set
+            {
+                if (this.properties != value)
+                {
+                    this.properties = value;
+                    OnPropertyChanged("Properties");
+                    OnPropertyChanged("HasProperties");
+                }
+            }
+        }
+
+        public bool HasProperties
+        {
+            get { return this.properties != null; }
         }
 
         /// <summary>
@@ -171,6 +195,7 @@ namespace FirstFloor.XamlSpy.Presentation
             var node = this.node;
             this.members = null;
             this.Error = null;
+            this.Properties = null;
             UpdateView();
             if (node == null || (node.Capabilities & NodeCapabilities.Properties) == 0)
             {
@@ -194,6 +219,13 @@ namespace FirstFloor.XamlSpy.Presentation
                 this.members = result;
                 this.Error = message;
                 UpdateView();
+            }
+
+            // the nodes of the apps of the relay server have properties in place of members
+            var properties = await node.GetPropertiesAsync();
+            if (version == this.loadVersion && properties.Collection.Any())
+            {
+                this.Properties = properties;
             }
         }
 
