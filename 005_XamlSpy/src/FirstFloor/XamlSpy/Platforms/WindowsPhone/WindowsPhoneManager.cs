@@ -104,7 +104,9 @@ namespace FirstFloor.XamlSpy.Platforms.WindowsPhone {
         /// tool wrote where it fails.
         /// </summary>
         private static string RunTool(params string[] args) {
-            var info = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(typeof(WindowsPhoneManager).Assembly.Location), ToolFileName),
+            // where the assembly was loaded from (a shadow copy of it lies elsewhere)
+            string folder = Path.GetDirectoryName(new Uri(typeof(WindowsPhoneManager).Assembly.CodeBase).LocalPath);
+            var info = new ProcessStartInfo(Path.Combine(folder, ToolFileName),
                 string.Join(" ", args.Select(a => "\"" + a + "\""))) {
                 UseShellExecute = false,
                 CreateNoWindow = true,
