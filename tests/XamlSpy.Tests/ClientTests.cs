@@ -104,7 +104,7 @@ namespace FirstFloor.XamlSpy.Tests
                     // as the agents send them: their own id first
                     app.Peer.Send(ServiceNames.SensorService, "OnSensorReading", app.Info.ClientId, new AccelerometerReadingInfo { AccelerationX = 0.5 });
                     var path = new[] { Guid.NewGuid(), Guid.NewGuid() };
-                    app.Peer.Send(ServiceNames.UIService, "OnElementSelected", app.Info.ClientId, path);
+                    app.Peer.Send(ServiceNames.UICallback, "OnElementSelected", app.Info.ClientId, path);
 
                     Assert.True(reading.Task.Wait(Timeout));
                     Assert.Equal(app.Info.ClientId, reading.Task.Result.ClientId);

@@ -10,5 +10,6 @@ namespace FirstFloor.XamlSpy.Services
         public const string SensorService = "Sensor";
         public const string PerformanceService = "Performance";
         public const string UIService = "UI";
+        public const string UICallback = "uic";
     }
 }

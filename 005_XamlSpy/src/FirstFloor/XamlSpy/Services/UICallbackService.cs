@@ -4,7 +4,7 @@ using FirstFloor.XamlSpy.Services.UI.Events;
 namespace FirstFloor.XamlSpy.Services
 {
     /// <summary>
-    /// Receives what the apps' UI services tell the inspector ("UI" on the inspector's side): the
+    /// Receives what the apps' UI services tell the inspector ("uic" on the inspector's side): the
     /// element picked in an app, and changes of its tree.
     /// </summary>
     public class UICallbackService : RpcService
@@ -13,7 +13,7 @@ namespace FirstFloor.XamlSpy.Services
         public event EventHandler<TreeChangedEventArgs> TreeChanged;
 
         public UICallbackService()
-            : base(ServiceNames.UIService)
+            : base(ServiceNames.UICallback)
         {
         }
 
