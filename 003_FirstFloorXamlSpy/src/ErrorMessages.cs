@@ -1,16 +1,17 @@
 /// <summary>
-/// The error messages of the build tasks' assembly.
+/// The error messages of the build tasks' assembly. They are hidden strings: each returns an opaque
+/// token made from its own name only (README, "Hidden strings").
 /// </summary>
 internal static class ErrorMessages {
     internal static string ServiceSettingsExpected() {
-        return "The XamlSpy service settings are required to decorate the XAML with the service.";
+        return "#ServiceSettingsExpected";
     }
 
     internal static string InvalidXamlResolver() {
-        return "The XAML decorator settings have no type resolver.";
+        return "#InvalidXamlResolver";
     }
 
     internal static string ConfigExpected() {
-        return "The XAML decorator settings have no config.";
+        return "#ConfigExpected";
     }
 }

@@ -1,6 +1,6 @@
 /// <summary>
-/// The edition check that UserInterfaceViewModel reads through hidden names (README, "Hidden
-/// strings"): it is the licence's, and stays in force.
+/// The edition check that UserInterfaceViewModel reads through hidden names (README, "Licence"):
+/// it is the licence's, and stays in force.
 /// </summary>
 internal sealed class dn
 {

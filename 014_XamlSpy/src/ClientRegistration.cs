@@ -7,7 +7,7 @@ using FirstFloor.XamlSpy;
 internal sealed partial class ClientRegistration
 {
     /// <summary>
-    /// True once the service confirmed the last registration.
+    /// True once the last registration was confirmed as a premium one.
     /// </summary>
     public bool IsConfirmed()
     {
@@ -15,12 +15,13 @@ internal sealed partial class ClientRegistration
     }
 
     /// <summary>
-    /// Shows a failed registration as a message with a command to try again.
+    /// Shows a failed registration as a message with a command to try again. A registration is
+    /// premium only under a licence, and none can be had (README, "Licence").
     /// </summary>
     private void OnRegistrationCompleted(Task task, string address, int port)
     {
-        this.registrationConfirmed = task.Status == TaskStatus.RanToCompletion;
-        if (this.registrationConfirmed)
+        this.registrationConfirmed = task.Status == TaskStatus.RanToCompletion && !LicenseStatus.GetCurrent().IsRestricted();
+        if (task.Status == TaskStatus.RanToCompletion)
         {
             return;
         }

@@ -57,8 +57,8 @@ internal static class eo
 }
 
 /// <summary>
-/// The features that work with an inspector: picking by hover and the keyboard commands. They are
-/// on once the service confirmed the registration.
+/// The premium features: picking by hover and the keyboard commands. They are on once the
+/// registration is confirmed as a premium one, which takes a licence (README, "Licence").
 /// </summary>
 internal static class FeatureGate
 {

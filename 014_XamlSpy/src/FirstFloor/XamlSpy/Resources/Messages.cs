@@ -9,8 +9,8 @@ namespace FirstFloor.XamlSpy
     public const string ServiceExceptionOnTcpClientInitialize = "XAML Spy: could not connect to the XAML Spy service ({0}).";
 
     /// <summary>
-    /// The text of a notice: "premium-ready" when an inspector connected after the service confirmed
-    /// the registration, "premium-downgraded" when it connected without.
+    /// The text of a notice: "premium-ready" when an inspector connected after the registration was
+    /// confirmed as a premium one, "premium-downgraded" when it connected without.
     /// </summary>
     public static string GetNotice(string notice)
     {
@@ -19,7 +19,7 @@ namespace FirstFloor.XamlSpy
         case "premium-ready":
           return "XAML Spy is connected.";
         case "premium-downgraded":
-          return "XAML Spy is connected, but the service did not confirm the registration.";
+          return "XAML Spy is connected; picking and the keys need a licence.";
         default:
           return notice;
       }
