@@ -2,11 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 
-namespace FirstFloor.XamlSpy.UI
+namespace FirstFloor.XamlSpy
 {
     /// <summary>
     /// A command of the overlay's message bar: it runs the given action and carries the label and
     /// icon its button shows. The label can change while shown, so it raises PropertyChanged.
+    /// Both agents' overlays use it (014 compiles this file by link), hence this namespace, which
+    /// their callers in FirstFloor.XamlSpy and FirstFloor.XamlSpy.UI both see.
     /// </summary>
     public class RelayCommand : ICommand, INotifyPropertyChanged
     {
