@@ -10,15 +10,14 @@ using FirstFloor.XamlSpy.ComponentModel;
 namespace FirstFloor.XamlSpy.Presentation
 {
     /// <summary>
-    /// Base of every tree node: display state, children loaded on demand, and the members shown
-    /// for the node.
+    /// Base of every tree node: display state (the name shown is Displayable's), children loaded
+    /// on demand, and the members shown for the node.
     /// </summary>
-    public abstract class Node : NotifyPropertyChanged
+    public abstract class Node : Displayable
     {
         private readonly IHierarchicalViewModel owner;
         private readonly NodeCollection nodes = new NodeCollection();
         private Node parent;
-        private string displayName;
         private bool isEnabled = true;
         private bool hasNodes = true;
         private bool isExpanded;
@@ -64,19 +63,6 @@ namespace FirstFloor.XamlSpy.Presentation
         public int Depth
         {
             get { return this.parent == null ? 0 : this.parent.Depth + 1; }
-        }
-
-        public string DisplayName
-        {
-            get { return this.displayName; }
-            set
-            {
-                if (this.displayName != value)
-                {
-                    this.displayName = value;
-                    OnPropertyChanged("DisplayName");
-                }
-            }
         }
 
         public bool IsEnabled
