@@ -1,5 +1,5 @@
 using System.Linq;
-using Microsoft.Win32;
+using FirstFloor.XamlSpy.Win32;
 
 namespace FirstFloor.XamlSpy.Presentation
 {
@@ -16,7 +16,7 @@ namespace FirstFloor.XamlSpy.Presentation
 
         public static bool IsAnyInstalledVisualStudioExpress()
         {
-            using (var software = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(@"SOFTWARE\Microsoft"))
+            using (var software = RegistryUtility.OpenLocalMachine32().OpenSubKey(@"SOFTWARE\Microsoft"))
             {
                 return software != null && ExpressKeys.Any(name =>
                 {
