@@ -1,8 +1,9 @@
 using System;
-using System.Linq;
+using FirstFloor.XamlSpy;
 
 /// <summary>
-/// Writes type names for messages sent to the other side.
+/// Writes type names for messages sent to the other side, as TypeClassExtensions.GetDisplayName
+/// writes them with their namespace.
 /// </summary>
 internal static class TypeNameFormatter
 {
@@ -12,20 +13,8 @@ internal static class TypeNameFormatter
 	/// </summary>
 	public static string GetFullName(Type type, bool genericArguments)
 	{
-		string name = type.Namespace == null ? type.Name : type.Namespace + "." + type.Name;
-		if (!type.IsGenericType)
-		{
-			return name;
-		}
-		int tick = name.IndexOf('`');
-		if (tick != -1)
-		{
-			name = name.Substring(0, tick);
-		}
-		if (!genericArguments)
-		{
-			return name;
-		}
-		return name + "<" + string.Join(", ", type.GetGenericArguments().Select(t => GetFullName(t, true))) + ">";
+		string name = type.GetDisplayName(true);
+		int bracket = name.IndexOf('<');
+		return genericArguments || bracket == -1 ? name : name.Substring(0, bracket);
 	}
 }
