@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
@@ -17,21 +16,12 @@ using FirstFloor.XamlSpy.Services;
 /// </summary>
 internal sealed class RegistrationClient
 {
-    private readonly RpcChannel channel;
+    private readonly P2PRegistration registration;
     private readonly ClientInfo me;
-    private readonly Dictionary<Guid, RpcChannel> pendingPeers = new Dictionary<Guid, RpcChannel>();
-    private readonly Dictionary<Guid, RpcChannel> peers = new Dictionary<Guid, RpcChannel>();
-    private readonly object syncRoot = new object();
     private EventHandler ready;
-    private string remoteAddress;
-    private int remotePort;
 
     public RegistrationClient()
     {
-        channel = new RpcChannel(UiDispatcher.Services, UiDispatcher.BeginInvoke);
-        channel.Closed += OnChannelClosed;
-        UiDispatcher.Services.RegisterService(new P2PClientService(this));
-
         Assembly entryAssembly = Assembly.GetEntryAssembly();
         me = new ClientInfo
         {
@@ -43,6 +33,7 @@ internal sealed class RegistrationClient
             AutomationId = PopupAdornerHost.GetDefault().GetHostId(),
             XamlSpyVersion = typeof(RegistrationClient).Assembly.GetName().Version.ToString()
         };
+        registration = new P2PRegistration(me, UiDispatcher.Services, UiDispatcher.BeginInvoke, OnPeerConnected);
     }
 
     /// <summary>
@@ -58,32 +49,20 @@ internal sealed class RegistrationClient
     /// </summary>
     public Task lp(string address, int port, string password)
     {
-        remoteAddress = address;
-        remotePort = port;
         Window mainWindow = Application.Current.MainWindow;
         if (mainWindow != null)
         {
             me.MainWindowHandle = new WindowInteropHelper(mainWindow).Handle.ToInt32();
         }
-        return Register(password);
+        return Register(address, port, password);
     }
 
-    private async Task Register(string password)
+    private async Task Register(string address, int port, string password)
     {
-        await channel.Connect(remoteAddress, remotePort);
-        channel.Listen();
-        try
+        var info = await registration.RegisterAsync(address, port, password);
+        if (info != null && info.SelectionSettings != null)
         {
-            var registration = await channel.InvokeAsync<ClientRegistrationInfo>("P2P", "RegisterClient2", me, password);
-            if (registration != null && registration.SelectionSettings != null)
-            {
-                UiDispatcher.BeginInvoke(() => bba().GetService<UIService>().SetSelectionSettings(registration.SelectionSettings));
-            }
-        }
-        catch (Exception)
-        {
-            channel.Close();
-            throw;
+            UiDispatcher.BeginInvoke(() => bba().GetService<UIService>().SetSelectionSettings(info.SelectionSettings));
         }
     }
 
@@ -92,21 +71,12 @@ internal sealed class RegistrationClient
     /// </summary>
     public void lq()
     {
-        RpcChannel[] open;
-        lock (syncRoot)
-        {
-            open = peers.Values.Concat(pendingPeers.Values).ToArray();
-        }
-        foreach (RpcChannel peer in open)
-        {
-            peer.Close();
-        }
-        channel.Close();
+        registration.Close();
     }
 
     public bool bay()
     {
-        return channel.Connected;
+        return registration.Channel.Connected;
     }
 
     public IRpcServiceProvider bba()
@@ -121,10 +91,7 @@ internal sealed class RegistrationClient
 
     internal bool IsConnected(Guid clientId)
     {
-        lock (syncRoot)
-        {
-            return peers.ContainsKey(clientId);
-        }
+        return registration.Peers.Any(p => p.Key == clientId);
     }
 
     /// <summary>
@@ -133,11 +100,7 @@ internal sealed class RegistrationClient
     /// </summary>
     public Guid[] InvokeCallbacks(Guid[] clientIds, string serviceName, string methodName, object[] args)
     {
-        KeyValuePair<Guid, RpcChannel>[] targets;
-        lock (syncRoot)
-        {
-            targets = peers.Where(p => clientIds.Contains(p.Key)).ToArray();
-        }
+        var targets = registration.Peers.Where(p => clientIds.Contains(p.Key)).ToArray();
         foreach (var target in targets)
         {
             target.Value.Send(serviceName, methodName, args);
@@ -150,68 +113,11 @@ internal sealed class RegistrationClient
     /// </summary>
     internal Guid[] GetClientIds()
     {
-        lock (syncRoot)
-        {
-            return peers.Keys.ToArray();
-        }
+        return registration.Peers.Select(p => p.Key).ToArray();
     }
 
-    /// <summary>
-    /// The service paired this app with an inspector: a second connection registers for the pair.
-    /// </summary>
-    internal async void ConnectPeer(Guid remoteClientId)
+    private void OnPeerConnected(ClientInfo remoteClient, RpcChannel peer)
     {
-        var peer = new RpcChannel(UiDispatcher.Services, UiDispatcher.BeginInvoke);
-        lock (syncRoot)
-        {
-            pendingPeers[remoteClientId] = peer;
-        }
-        try
-        {
-            await peer.Connect(remoteAddress, remotePort);
-            peer.Listen();
-            await peer.InvokeAsync<object>("P2P", "RegisterP2PClient", me.ClientId);
-        }
-        catch (Exception)
-        {
-            lock (syncRoot)
-            {
-                pendingPeers.Remove(remoteClientId);
-            }
-            peer.Close();
-        }
-    }
-
-    /// <summary>
-    /// The service joined the peer connection with the inspector's, or failed to.
-    /// </summary>
-    internal void CompletePeer(ClientInfo remoteClient, string error)
-    {
-        RpcChannel peer;
-        lock (syncRoot)
-        {
-            if (!pendingPeers.TryGetValue(remoteClient.ClientId, out peer))
-            {
-                return;
-            }
-            pendingPeers.Remove(remoteClient.ClientId);
-            if (error == null)
-            {
-                peers[remoteClient.ClientId] = peer;
-            }
-        }
-        if (error != null)
-        {
-            peer.Close();
-            return;
-        }
-        peer.Closed += (sender, e) =>
-        {
-            lock (syncRoot)
-            {
-                peers.Remove(remoteClient.ClientId);
-            }
-        };
         UiDispatcher.BeginInvoke(() =>
         {
             if (ready != null)
@@ -219,46 +125,5 @@ internal sealed class RegistrationClient
                 ready(this, EventArgs.Empty);
             }
         });
-    }
-
-    private void OnChannelClosed(object sender, EventArgs e)
-    {
-        RpcChannel[] open;
-        lock (syncRoot)
-        {
-            open = peers.Values.Concat(pendingPeers.Values).ToArray();
-        }
-        foreach (RpcChannel peer in open)
-        {
-            peer.Close();
-        }
-    }
-}
-
-namespace FirstFloor.XamlSpy.Services
-{
-    /// <summary>
-    /// Receives the service's pairing notices on the connection to the service. Not exported, so
-    /// the scan of the agent's services leaves it out; RegistrationClient registers it.
-    /// </summary>
-    internal sealed class P2PClientService : RpcService
-    {
-        private readonly RegistrationClient client;
-
-        public P2PClientService(RegistrationClient client)
-            : base("P2P")
-        {
-            this.client = client;
-        }
-
-        public void UpdateClientInfo(Guid clientId)
-        {
-            client.ConnectPeer(clientId);
-        }
-
-        public void RegisterP2PComplete(ClientInfo clientInfo, string error)
-        {
-            client.CompletePeer(clientInfo, error);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Networking;
@@ -23,25 +22,17 @@ namespace FirstFloor.XamlSpy
 
         private readonly RpcServiceProvider serviceProvider = new RpcServiceProvider();
         private readonly SynchronizationContext context = SynchronizationContext.Current;
-        private readonly RpcChannel channel;
-        private readonly ClientInfo me;
-        private readonly Dictionary<Guid, RpcChannel> pendingPeers = new Dictionary<Guid, RpcChannel>();
+        private readonly P2PRegistration registration;
         private readonly List<Client> clients = new List<Client>();
         private readonly object syncRoot = new object();
-        private string remoteAddress;
-        private int remotePort;
 
         public ExplorerClient()
         {
-            this.serviceProvider.RegisterService(new P2PService(this));
             this.serviceProvider.RegisterService(new UICallbackService());
             this.serviceProvider.RegisterService(new SensorCallbackService());
             this.serviceProvider.RegisterService(new SystemService());
 
-            this.channel = new RpcChannel(this.serviceProvider, this.Dispatch);
-            this.channel.Closed += (sender, e) => this.CloseClients();
-
-            this.me = new ClientInfo
+            var me = new ClientInfo
             {
                 ClientId = Guid.NewGuid(),
                 ClientType = ClientType.Explorer,
@@ -49,6 +40,7 @@ namespace FirstFloor.XamlSpy
                 Name = Process.GetCurrentProcess().ProcessName,
                 XamlSpyVersion = typeof(ExplorerClient).Assembly.GetFileVersion()
             };
+            this.registration = new P2PRegistration(me, this.serviceProvider, this.Dispatch, this.AddClient);
         }
 
         /// <summary>
@@ -56,12 +48,12 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         public Guid ClientId
         {
-            get { return this.me.ClientId; }
+            get { return this.registration.Info.ClientId; }
         }
 
         public bool IsConnected
         {
-            get { return this.channel.Connected; }
+            get { return this.registration.Channel.Connected; }
         }
 
         public Client[] Clients
@@ -87,21 +79,9 @@ namespace FirstFloor.XamlSpy
         /// Connects to the relay server and registers; the task fails when either step does (a
         /// wrong password, for one).
         /// </summary>
-        public async Task ConnectAsync(string address, int port, string password)
+        public Task ConnectAsync(string address, int port, string password)
         {
-            this.remoteAddress = address;
-            this.remotePort = port;
-            await this.channel.Connect(address, port);
-            this.channel.Listen();
-            try
-            {
-                await this.channel.InvokeAsync<ClientRegistrationInfo>("P2P", "RegisterClient2", this.me, password);
-            }
-            catch (Exception)
-            {
-                this.channel.Close();
-                throw;
-            }
+            return this.registration.RegisterAsync(address, port, password);
         }
 
         /// <summary>
@@ -109,21 +89,7 @@ namespace FirstFloor.XamlSpy
         /// </summary>
         public void Close()
         {
-            this.CloseClients();
-            this.channel.Close();
-        }
-
-        private void CloseClients()
-        {
-            RpcChannel[] open;
-            lock (this.syncRoot)
-            {
-                open = this.clients.Select(c => c.Channel).Concat(this.pendingPeers.Values).ToArray();
-            }
-            foreach (RpcChannel peer in open)
-            {
-                peer.Close();
-            }
+            this.registration.Close();
         }
 
         private void Dispatch(Action action)
@@ -139,51 +105,10 @@ namespace FirstFloor.XamlSpy
         }
 
         /// <summary>
-        /// The server paired this inspector with an app: a second connection registers for the pair.
+        /// The server joined a peer connection with an app's: the app is a Client until it closes.
         /// </summary>
-        private async void ConnectPeer(Guid remoteClientId)
+        private void AddClient(ClientInfo remoteClient, RpcChannel peer)
         {
-            var peer = new RpcChannel(this.serviceProvider, this.Dispatch);
-            lock (this.syncRoot)
-            {
-                this.pendingPeers[remoteClientId] = peer;
-            }
-            try
-            {
-                await peer.Connect(this.remoteAddress, this.remotePort);
-                peer.Listen();
-                await peer.InvokeAsync<object>("P2P", "RegisterP2PClient", this.me.ClientId);
-            }
-            catch (Exception)
-            {
-                lock (this.syncRoot)
-                {
-                    this.pendingPeers.Remove(remoteClientId);
-                }
-                peer.Close();
-            }
-        }
-
-        /// <summary>
-        /// The server joined the peer connection with the app's, or failed to.
-        /// </summary>
-        private void CompletePeer(ClientInfo remoteClient, string error)
-        {
-            RpcChannel peer;
-            lock (this.syncRoot)
-            {
-                if (!this.pendingPeers.TryGetValue(remoteClient.ClientId, out peer))
-                {
-                    return;
-                }
-                this.pendingPeers.Remove(remoteClient.ClientId);
-            }
-            if (error != null)
-            {
-                peer.Close();
-                return;
-            }
-
             var client = new Client(remoteClient, peer);
             lock (this.syncRoot)
             {
@@ -219,30 +144,6 @@ namespace FirstFloor.XamlSpy
             if (handler != null)
             {
                 handler(this, new ClientEventArgs(client));
-            }
-        }
-
-        /// <summary>
-        /// Receives the server's pairing notices on the connection to the server.
-        /// </summary>
-        private sealed class P2PService : RpcService
-        {
-            private readonly ExplorerClient client;
-
-            public P2PService(ExplorerClient client)
-                : base("P2P")
-            {
-                this.client = client;
-            }
-
-            public void UpdateClientInfo(Guid clientId)
-            {
-                this.client.ConnectPeer(clientId);
-            }
-
-            public void RegisterP2PComplete(ClientInfo clientInfo, string error)
-            {
-                this.client.CompletePeer(clientInfo, error);
             }
         }
     }
