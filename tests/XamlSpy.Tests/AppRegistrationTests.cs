@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Networking;
 using FirstFloor.XamlSpy.Services;
@@ -225,10 +224,7 @@ namespace FirstFloor.XamlSpy.Tests
                 var config = ServiceProvider.GetService<ConfigService>();
                 config.Load();
                 Password = config.Service.Password;
-                var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
+                Port = RelayServerTests.FreePort();
                 Start();
             }
 

@@ -9,9 +9,9 @@ using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.UI.Events;
 using Xunit;
+using P2PRegistration = relay::FirstFloor.XamlSpy.Networking.P2PRegistration;
 using RpcChannel = relay::FirstFloor.XamlSpy.Networking.RpcChannel;
 using RpcContext = relay::FirstFloor.XamlSpy.Networking.RpcContext;
-using RpcServer = relay::FirstFloor.XamlSpy.Services.RpcServer;
 
 namespace FirstFloor.XamlSpy.Tests
 {
@@ -26,7 +26,7 @@ namespace FirstFloor.XamlSpy.Tests
         [Fact]
         public void AnInspectorWorksOnAnAppsStorageThroughTheRelay()
         {
-            using (var relay = new Relay())
+            using (var relay = new RelayServerTests.Relay(p2p => new Registration(p2p)))
             using (var app = new App(relay.Port, new StorageService()))
             {
                 app.RegisterAsync().Wait(Timeout);
@@ -85,7 +85,7 @@ namespace FirstFloor.XamlSpy.Tests
         [Fact]
         public void TheAppsCallsBackReachTheInspectorsReceivers()
         {
-            using (var relay = new Relay())
+            using (var relay = new RelayServerTests.Relay(p2p => new Registration(p2p)))
             using (var app = new App(relay.Port))
             {
                 app.RegisterAsync().Wait(Timeout);
@@ -120,31 +120,10 @@ namespace FirstFloor.XamlSpy.Tests
         }
 
         /// <summary>
-        /// The relay server as XamlSpyServer sets it up. Its "P2P" registers as P2PServerService
-        /// does, without the selection settings that one reads from Config (WPF colours, which Mono
-        /// can't load), and hands the peer connections to the P2PServerService.
+        /// The relay server's "P2P" as the tests register it: it registers as P2PServerService does,
+        /// without the selection settings that one reads from Config (WPF colours, which Mono can't
+        /// load), and hands the peer connections to the P2PServerService.
         /// </summary>
-        private sealed class Relay : IDisposable
-        {
-            private readonly RpcServer server;
-
-            public Relay()
-            {
-                Port = RelayServerTests.FreePort();
-                var provider = new RpcServiceProvider();
-                server = new RpcServer("127.0.0.1", Port, false, provider);
-                provider.RegisterService(new Registration(new P2PServerService(server, null)));
-                server.Start();
-            }
-
-            public int Port { get; private set; }
-
-            public void Dispose()
-            {
-                server.Stop();
-            }
-        }
-
         internal sealed class Registration : RpcService
         {
             private static readonly MethodInfo NotifyClientRegistered = typeof(P2PServerService).GetMethod("NotifyClientRegistered", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(ClientInfo), typeof(ClientInfo) }, null);
@@ -180,27 +159,25 @@ namespace FirstFloor.XamlSpy.Tests
         }
 
         /// <summary>
-        /// An app as the WPF agent registers it, serving the given services to the inspector it is
-        /// paired with.
+        /// An app as the WPF agent registers it (P2PRegistration), serving the given services to the
+        /// inspector it is paired with.
         /// </summary>
         private sealed class App : IDisposable
         {
             private readonly int port;
-            private readonly RpcServiceProvider services = new RpcServiceProvider();
-            private readonly RpcChannel main;
+            private readonly P2PRegistration registration;
             private readonly TaskCompletionSource<RpcChannel> peer = new TaskCompletionSource<RpcChannel>();
 
             public App(int port, params RpcService[] services)
             {
                 this.port = port;
+                var provider = new RpcServiceProvider();
                 foreach (var service in services)
                 {
-                    this.services.RegisterService(service);
+                    provider.RegisterService(service);
                 }
-                var pairing = new RpcServiceProvider();
-                pairing.RegisterService(new Pairing(this));
-                main = new RpcChannel(pairing, action => action());
                 Info = new ClientInfo { ClientId = Guid.NewGuid(), Name = "app", ClientType = ClientType.Application, Platform = Platform.Wpf, XamlSpyVersion = "2.0.0.0", MainWindowHandle = 0 };
+                registration = new P2PRegistration(Info, provider, action => action(), (inspector, channel) => peer.TrySetResult(channel));
             }
 
             public ClientInfo Info { get; private set; }
@@ -210,49 +187,14 @@ namespace FirstFloor.XamlSpy.Tests
                 get { return peer.Task.Result; }
             }
 
-            public async Task RegisterAsync()
+            public Task RegisterAsync()
             {
-                await main.Connect("127.0.0.1", port);
-                main.Listen();
-                await main.InvokeAsync<ClientRegistrationInfo>("P2P", "RegisterClient2", Info, null);
-            }
-
-            private async void ConnectPeer()
-            {
-                var channel = new RpcChannel(services, action => action());
-                await channel.Connect("127.0.0.1", port);
-                channel.Listen();
-                await channel.InvokeAsync<object>("P2P", "RegisterP2PClient", Info.ClientId);
-                peer.TrySetResult(channel);
+                return registration.RegisterAsync("127.0.0.1", port, null);
             }
 
             public void Dispose()
             {
-                if (peer.Task.IsCompleted)
-                {
-                    peer.Task.Result.Close();
-                }
-                main.Close();
-            }
-
-            internal sealed class Pairing : RpcService
-            {
-                private readonly App app;
-
-                public Pairing(App app)
-                    : base("P2P")
-                {
-                    this.app = app;
-                }
-
-                public void UpdateClientInfo(Guid clientId)
-                {
-                    app.ConnectPeer();
-                }
-
-                public void RegisterP2PComplete(ClientInfo clientInfo, string error)
-                {
-                }
+                registration.Close();
             }
         }
     }

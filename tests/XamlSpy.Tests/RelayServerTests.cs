@@ -130,28 +130,31 @@ namespace FirstFloor.XamlSpy.Tests
         }
 
         /// <summary>
-        /// An RPC server set up as XamlSpyServer sets it up, with a test service beside P2P.
+        /// An RPC server set up as XamlSpyServer sets it up, with a test service beside P2P. A test
+        /// can register another service as "P2P" around the P2PServerService.
         /// </summary>
-        private class Relay : IDisposable
+        internal class Relay : IDisposable
         {
             private readonly RpcServer server;
-            private readonly int port = FreePort();
 
-            public Relay()
+            public Relay(Func<P2PServerService, RpcService> p2pService = null)
             {
+                Port = FreePort();
                 var provider = new RpcServiceProvider();
-                server = new RpcServer("127.0.0.1", port, false, provider);
+                server = new RpcServer("127.0.0.1", Port, false, provider);
                 P2P = new P2PServerService(server, "secret");
-                provider.RegisterService(P2P);
+                provider.RegisterService(p2pService == null ? P2P : p2pService(P2P));
                 provider.RegisterService(new EchoService());
                 server.Start();
             }
+
+            public int Port { get; private set; }
 
             public P2PServerService P2P { get; private set; }
 
             public WireClient Connect()
             {
-                var client = new WireClient(port);
+                var client = new WireClient(Port);
                 // a first answer shows that the server holds the connection
                 client.Call("echo", "Echo", "ping");
                 return client;
@@ -163,7 +166,7 @@ namespace FirstFloor.XamlSpy.Tests
             }
         }
 
-        private class WireClient : IDisposable
+        internal class WireClient : IDisposable
         {
             private readonly TcpClient client;
             private readonly RpcSerializer serializer = new RpcSerializer();
