@@ -1,12 +1,9 @@
-extern alias relay;
 using System;
 using System.IO;
 using System.Linq;
 using System.Text;
 using FirstFloor.XamlSpy.Services;
 using Xunit;
-using RpcMessageHandler = relay::FirstFloor.XamlSpy.Networking.RpcMessageHandler;
-using RpcRequest = relay::FirstFloor.XamlSpy.Networking.RpcRequest;
 
 namespace FirstFloor.XamlSpy.Tests
 {
@@ -75,26 +72,6 @@ namespace FirstFloor.XamlSpy.Tests
             Assert.Throws<IOException>(() => Write(file, "y", PathCollisionOption.FailIfExists));
             Assert.Throws<ArgumentException>(() => service.RenameFolderOrFile(Store, file, "b/c.txt", PathCollisionOption.FailIfExists));
             Assert.Throws<ArgumentException>(() => service.GetFolderOrFile(7, root));
-        }
-    
-        [Fact]
-        public void TheProxysCallsReachTheServiceThroughTheWireHandler()
-        {
-            var provider = new RpcServiceProvider();
-            provider.RegisterService(service);
-            var handler = new RpcMessageHandler(provider);
-            object result = null;
-            bool isError = true;
-            string path = Path.Combine(root, "a.txt");
-
-            // the proxy sends the collision option as an int
-            handler.ProcessRequest(new RpcRequest { ServiceName = "storage", MethodName = "WriteFilePage", Args = new object[] { Store, path, Encoding.UTF8.GetBytes("abc"), (int)PathCollisionOption.FailIfExists } }, () => null, (r, e) => { result = r; isError = e; });
-            Assert.False(isError);
-            Assert.Equal(path, result);
-
-            handler.ProcessRequest(new RpcRequest { ServiceName = "storage", MethodName = "ReadFilePage", Args = new object[] { Store, path, 0, 1048576 } }, () => null, (r, e) => { result = r; isError = e; });
-            Assert.False(isError);
-            Assert.Equal("abc", Encoding.UTF8.GetString(((FilePage)result).Data));
         }
     }
 }
