@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using FirstFloor.XamlSpy;
 
 internal static partial class TypeMemberCollector
 {
@@ -23,21 +23,12 @@ internal static partial class TypeMemberCollector
     }
 
     /// <summary>
-    /// The name as C# writes it, without namespace: "List&lt;String&gt;" for a generic type.
+    /// The name as C# writes it, without namespace: "List&lt;String&gt;" for a generic type
+    /// (TypeClassExtensions.GetDisplayName, which 005 builds).
     /// </summary>
     public static string bfs(Type type)
     {
-        if (!type.IsGenericType)
-        {
-            return type.Name;
-        }
-        string name = type.Name;
-        int tick = name.IndexOf('`');
-        if (tick != -1)
-        {
-            name = name.Substring(0, tick);
-        }
-        return name + "<" + string.Join(",", type.GetGenericArguments().Select(bfs)) + ">";
+        return type.GetDisplayName(false);
     }
 
     /// <summary>
