@@ -37,7 +37,7 @@ internal static partial class TypeMemberCollector
     /// </summary>
     public static bool bfu(Type type)
     {
-        return type.IsVisible && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructor(Type.EmptyTypes) != null;
+        return type.IsVisible && type.CanInstantiate();
     }
 
     /// <summary>
