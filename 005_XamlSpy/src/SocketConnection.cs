@@ -47,7 +47,6 @@ internal sealed class SocketConnection
 		this._sendArgs = new SocketAsyncEventArgs();
 		this._sendArgs.SetBuffer(this._sendBuffer, 0, this._sendBuffer.Length);
 		this._sendArgs.Completed += this.OnSendCompleted;
-		this.StartReceive();
 	}
 
 	public string RemoteAddress()
@@ -80,7 +79,7 @@ internal sealed class SocketConnection
 		this._receiveArgs.Dispose();
 	}
 
-	private void StartReceive()
+	internal void StartReceive()
 	{
 		if (this._socket.Connected)
 		{

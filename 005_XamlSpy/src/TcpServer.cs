@@ -283,6 +283,8 @@ internal abstract class TcpServer {
                     Log.Info (CultureInfo.InvariantCulture, "Client connected: {0}", address);
 
                     OnClientAccepted (address);
+                    // Receiving starts only now, so the answer to a first request finds the connection.
+                    connection.StartReceive();
                 }
                 else{
                     Log.Warn (CultureInfo.InvariantCulture, "Remote connection refused: {0}", address);
