@@ -10,7 +10,7 @@ namespace FirstFloor.XamlSpy.Services
 {
     /// <summary>
     /// RPC service "storage": the app's data folders as file systems, named by their root index
-    /// (GetFileSystems). Paths are relative to the root. The methods are those the desktop's
+    /// (GetStorageFileSystems). Paths are relative to the root. The methods are those the desktop's
     /// storage proxy calls; a collision option comes as the number of a PathCollisionOption, which
     /// has the values of CreationCollisionOption. Files changed through the service are reported
     /// by FileCreated, FileModified and FileDeleted, with their full path.
@@ -31,18 +31,18 @@ namespace FirstFloor.XamlSpy.Services
             return FileEntryLoaders.GetRootFolder(storeType);
         }
 
-        public VirtualFileSystemInfo[] GetFileSystems()
+        public VirtualFileSystemInfo[] GetStorageFileSystems()
         {
             return GetRoots().ToArray();
         }
 
-        public async Task<object> GetFolderOrFileAsync(int rootIndex, string path)
+        public async Task<object> GetFolderOrFile(int rootIndex, string path)
         {
             var root = GetFolder(rootIndex);
             return await FileEntryLoaders.GetEntry(root, await FileEntryLoaders.GetItemAsync(root, path));
         }
 
-        public async Task<object> GetFoldersAndFilesAsync(int rootIndex, string path)
+        public async Task<object> GetFoldersAndFiles(int rootIndex, string path)
         {
             var root = GetFolder(rootIndex);
             var folder = await FileEntryLoaders.GetFolderAsync(root, path);
@@ -55,7 +55,7 @@ namespace FirstFloor.XamlSpy.Services
         /// <summary>
         /// The folder and everything below it, breadth first.
         /// </summary>
-        public async Task<object> GetAllFoldersAndFilesAsync(int rootIndex, string path)
+        public async Task<object> GetAllFoldersAndFiles(int rootIndex, string path)
         {
             var root = GetFolder(rootIndex);
             var entries = await IOUtility.GetAllEntriesAsync(await FileEntryLoaders.GetFolderAsync(root, path));
@@ -68,7 +68,7 @@ namespace FirstFloor.XamlSpy.Services
         /// Files and folders below the query's path whose name holds the search term, ignoring
         /// case; at most MaxResults when it is set.
         /// </summary>
-        public async Task<object> SearchAsync(int rootIndex, SearchQuery query)
+        public async Task<object> Search(int rootIndex, SearchQuery query)
         {
             var root = GetFolder(rootIndex);
             var folder = await FileEntryLoaders.GetFolderAsync(root, query.Path);
@@ -87,7 +87,7 @@ namespace FirstFloor.XamlSpy.Services
         /// <summary>
         /// One page of a file; a page shorter than pageSize is the last one.
         /// </summary>
-        public async Task<object> ReadFileAsync(int rootIndex, string path, int pageIndex, int pageSize)
+        public async Task<object> ReadFilePage(int rootIndex, string path, int pageIndex, int pageSize)
         {
             var file = (StorageFile)await FileEntryLoaders.GetItemAsync(GetFolder(rootIndex), path);
             return await FileEntryLoaders.GetPage(file, pageIndex, pageSize);
@@ -97,12 +97,12 @@ namespace FirstFloor.XamlSpy.Services
         /// Writes one page to the file and answers with the file's path; the pages after the first
         /// come with OpenIfExists and are appended.
         /// </summary>
-        public async Task<object> WriteFileAsync(int rootIndex, string path, byte[] data, CreationCollisionOption option)
+        public async Task<object> WriteFilePage(int rootIndex, string path, byte[] data, CreationCollisionOption option)
         {
             return await CopyFrom(rootIndex, path, data, option);
         }
 
-        public async Task<object> CreateFolderAsync(int rootIndex, string path, CreationCollisionOption option)
+        public async Task<object> CreateFolder(int rootIndex, string path, CreationCollisionOption option)
         {
             var root = GetFolder(rootIndex);
             var parent = await FileEntryLoaders.GetFolderAsync(root, Path.GetDirectoryName(path));
@@ -110,7 +110,7 @@ namespace FirstFloor.XamlSpy.Services
             return await FileEntryLoaders.GetEntry(root, folder);
         }
 
-        public async Task<object> RenameFolderOrFileAsync(int rootIndex, string path, string newFileName, NameCollisionOption option)
+        public async Task<object> RenameFolderOrFile(int rootIndex, string path, string newFileName, NameCollisionOption option)
         {
             var root = GetFolder(rootIndex);
             var item = await FileEntryLoaders.GetItemAsync(root, path);
@@ -124,7 +124,7 @@ namespace FirstFloor.XamlSpy.Services
             return await FileEntryLoaders.GetEntry(root, item);
         }
 
-        public async Task<object> DeleteFoldersAndFilesAsync(int rootIndex, string[] paths)
+        public async Task<object> DeleteFoldersAndFiles(int rootIndex, string[] paths)
         {
             var root = GetFolder(rootIndex);
             foreach (var path in paths)
