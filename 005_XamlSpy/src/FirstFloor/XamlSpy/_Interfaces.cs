@@ -137,6 +137,50 @@ namespace FirstFloor.XamlSpy {
 		Task<string> GetXamlAsync();
 	}
 }
+namespace FirstFloor.XamlSpy {
+	/// <summary>
+	/// Specifies which object values are matched by a search.
+	/// </summary>
+	[Flags]
+	public enum SearchTargets {
+		None = 0,
+		DisplayName = 1,
+		Name = 2,
+		All = DisplayName | Name
+	}
+	/// <summary>
+	/// Specifies how a selected object is highlighted.
+	/// </summary>
+	[Flags]
+	public enum SelectionOptions {
+		None = 0,
+		Browsing = 1,
+		Animate = 2,
+		Stroke = 4,
+		Fill = 8,
+		Inverted = 16,
+		Tooltip = 32,
+		Default = Stroke | Inverted
+	}
+	/// <summary>
+	/// Specifies the kind of a change in an object tree.
+	/// </summary>
+	public enum TreeChangeType {
+		Add,
+		Remove
+	}
+	/// <summary>
+	/// Describes features of a remote type.
+	/// </summary>
+	[Flags]
+	public enum TypeDefinitionFeatures {
+		None = 0,
+		IsNullable = 1,
+		IsDynamic = 2,
+		IsPrimitive = 4,
+		IsVisual = 8
+	}
+}
 namespace FirstFloor.XamlSpy.Automation {
 	/// <summary>
 	/// Provides access to controls that expand to show and collapse to hide their content.
@@ -252,6 +296,20 @@ namespace FirstFloor.XamlSpy.Services {
 		/// Gets or sets the associated application model.
 		/// </summary>
 		RemoteApp App {
+			get;
+			set;
+		}
+	}
+}
+namespace FirstFloor.XamlSpy.Services {
+	/// <summary>
+	/// Represents an object with a unique name that can be used from XamlSpy.
+	/// </summary>
+	public interface INamedService : IService {
+		/// <summary>
+		/// Gets or sets the service name.
+		/// </summary>
+		string Name {
 			get;
 			set;
 		}

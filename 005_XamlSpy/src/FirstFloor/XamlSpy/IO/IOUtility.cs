@@ -33,6 +33,16 @@ namespace FirstFloor.XamlSpy.IO {
 			throw new IOException(ErrorMessages.nb());
 		}
 
+		public static void EnsureParentFolderExists(string filePath) {
+			EnsureFolderExists(Path.GetDirectoryName(filePath));
+		}
+
+		public static void EnsureFolderExists(string folderPath) {
+			if (!Directory.Exists(folderPath)) {
+				Directory.CreateDirectory(folderPath);
+			}
+		}
+
 		public static string GetRelativePath(string basePath, string fullPath) {
 			if (IsBasePathOf(basePath, fullPath)) {
 				// Equal strings map to an empty relative path.
