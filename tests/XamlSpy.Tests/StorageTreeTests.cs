@@ -1,14 +1,15 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using FirstFloor.XamlSpy.Services;
+using FirstFloor.XamlSpy.Services.Tree;
 using Xunit;
 
 namespace FirstFloor.XamlSpy.Tests
 {
     /// <summary>
-    /// A file of an app's storage tree, read by the desktop through the app's "storage-rpc" (the
+    /// A file of an app's storage tree, read by the desktop through the agent's "storage-rpc" (the
     /// explorer opens storage files this way), over the registration server of the tests beside.
     /// </summary>
     public partial class AppRegistrationTests
@@ -16,7 +17,13 @@ namespace FirstFloor.XamlSpy.Tests
         [Fact]
         public async Task TheDesktopReadsAStorageFilePageByPage()
         {
-            ServiceProvider.RegisterService<FileRpcService>("storage-rpc");
+            // the agent's storage services, under the names AgentServices gives them; its "package"
+            // storage is the app's folder, here the tests'
+            ServiceProvider.RegisterService<StorageTreeService>("storage");
+            ServiceProvider.RegisterService<StorageRpcService>("storage-rpc");
+            var content = Enumerable.Range(0, 64 * 1024 * 2 + 1000).Select(i => (byte)i).ToArray();
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data.bin");
+            File.WriteAllBytes(path, content);
             var client = server.Connect();
             try
             {
@@ -28,28 +35,12 @@ namespace FirstFloor.XamlSpy.Tests
                     IsLeaf = true,
                 });
 
-                Assert.Equal(FileRpcService.Content, await file.ReadAllBytesAsync());
-                Assert.Equal(new[] { "package?Data.bin|0", "package?Data.bin|1", "package?Data.bin|2" }, FileRpcService.Reads);
+                Assert.Equal(content, await file.ReadAllBytesAsync());
             }
             finally
             {
                 client.Close();
-            }
-        }
-
-        /// <summary>
-        /// The app's side of the storage service, with one file of two full pages and a short one.
-        /// </summary>
-        internal class FileRpcService : NamedService, IRpcService
-        {
-            public static readonly byte[] Content = Enumerable.Range(0, 64 * 1024 * 2 + 1000).Select(i => (byte)i).ToArray();
-            public static readonly List<string> Reads = new List<string>();
-
-            public _FilePage ReadFilePage(string key, int pageIndex, int pageSize)
-            {
-                Reads.Add(key + "|" + pageIndex);
-                var data = Content.Skip(pageIndex * pageSize).Take(pageSize).ToArray();
-                return new _FilePage { Data = data, TotalFileSize = Content.Length };
+                File.Delete(path);
             }
         }
     }
