@@ -1,0 +1,10 @@
+namespace FirstFloor.XamlSpy {
+	public enum Platform {
+		Silverlight,
+		Windows,
+		WindowsPhone,
+		Wpf,
+		Android,
+		iOS
+	}
+}
