@@ -27,6 +27,9 @@ namespace FirstFloor.XamlSpy
     [InstalledProductRegistration("#110", "#112", "3.0.2", IconResourceID = 400)]
     [ProvideMenuResource("Menus.ctmenu", 1)]
     [ProvideOptionPage(typeof(GeneralSettingsPage), "XAML Spy", "General", 1000, 1001, false)]
+    [ProvideToolWindow(typeof(ExplorerToolWindow))]
+    [ProvideToolWindow(typeof(PropertiesToolWindow))]
+    [ProvideToolWindow(typeof(VisualizerToolWindow))]
     [Guid("09eec458-5a5f-40d7-b199-ac512d4a6646")]
     public sealed class XamlSpyPackage : Package, IDisposable
     {
