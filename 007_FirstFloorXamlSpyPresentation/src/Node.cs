@@ -142,7 +142,7 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
-        /// Gets or sets what the node provides beside its children (properties, content, statistics).
+        /// Gets or sets what the node provides (children, properties, content, statistics).
         /// </summary>
         public NodeCapabilities Capabilities
         {
@@ -152,6 +152,11 @@ namespace FirstFloor.XamlSpy.Presentation
                 if (this.capabilities != value)
                 {
                     this.capabilities = value;
+                    // a node that doesn't provide child nodes has none: no expander, no loading
+                    if ((value & NodeCapabilities.Nodes) == 0)
+                    {
+                        HasNodes = false;
+                    }
                     OnPropertyChanged("Capabilities");
                 }
             }

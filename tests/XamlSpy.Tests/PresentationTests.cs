@@ -1,12 +1,14 @@
 using System.Linq;
 using FirstFloor.XamlSpy.Presentation;
+using FirstFloor.XamlSpy.Presentation.Sensors;
 using Xunit;
 
 namespace FirstFloor.XamlSpy.Tests
 {
     /// <summary>
-    /// The explorer's tree rules (007) that run without WPF: children loaded on expand, the back and
-    /// forward history of the scope, the members of the selected node and their edits.
+    /// The explorer's tree rules (007) that run without WPF: children loaded on expand (none for a node
+    /// without the Nodes capability), the back and forward history of the scope, the members of the
+    /// selected node and their edits.
     /// </summary>
     public class PresentationTests
     {
@@ -78,6 +80,15 @@ namespace FirstFloor.XamlSpy.Tests
             var failing = new FailingNode { IsExpanded = true };
             Assert.Equal(new[] { "app closed" }, failing.GetNodes().Select(n => n.DisplayName));
             Assert.False(failing.GetNodes().Single().HasNodes);
+        }
+
+        [Fact]
+        public void ANodeWithoutTheNodesCapabilityHasNoChildren()
+        {
+            // a sensor is a leaf: its capabilities leave Nodes out
+            var sensor = new SensorNode(null, new AccelerometerReadingInfo());
+            Assert.False(sensor.HasNodes);
+            Assert.Empty(sensor.Nodes);
         }
 
         [Fact]
