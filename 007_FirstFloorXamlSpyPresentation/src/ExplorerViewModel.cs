@@ -277,6 +277,7 @@ namespace FirstFloor.XamlSpy.Presentation
             this.service = ServiceProvider.GetService<ClientService>();
             this.service.AppConnected += OnAppConnected;
             this.service.AppDisconnected += OnAppDisconnected;
+            this.service.Closed += OnServiceClosed;
             foreach (var app in this.service.Apps)
             {
                 AddApp(app);
@@ -340,12 +341,29 @@ namespace FirstFloor.XamlSpy.Presentation
 
         private void OnAppDisconnected(object sender, AppDisconnectedEventArgs e)
         {
-            foreach (var node in this.RootNodes.OfType<RemoteAppNode>().Where(n => n.App == e.App).ToArray())
+            RemoveApp(e.App);
+        }
+
+        /// <summary>
+        /// Closing the client (the options page restarts the service) empties its apps without a
+        /// disconnect for each: the nodes of the apps it no longer holds go.
+        /// </summary>
+        private void OnServiceClosed(object sender, EventArgs e)
+        {
+            foreach (var node in this.RootNodes.OfType<RemoteAppNode>().Where(n => !this.service.Apps.Contains(n.App)).ToArray())
+            {
+                RemoveApp(node.App);
+            }
+        }
+
+        private void RemoveApp(RemoteApp app)
+        {
+            foreach (var node in this.RootNodes.OfType<RemoteAppNode>().Where(n => n.App == app).ToArray())
             {
                 OnBeforeRemoveNode(node);
                 this.RootNodes.Remove(node);
             }
-            OnAppClosed(e.App.AppId);
+            OnAppClosed(app.AppId);
             UpdateNoAppsNotification();
         }
 
