@@ -13,6 +13,9 @@ using Xunit;
 
 namespace FirstFloor.XamlSpy.Tests
 {
+    // the options page's own YesNo (009), not 005's of the enclosing namespace
+    using YesNo = FirstFloor.XamlSpy.VisualStudio.Settings.YesNo;
+
     /// <summary>
     /// The Visual Studio package's rules that run without Visual Studio and WPF: the options page
     /// over config.xml (which these tests write and put back) and its address lists.
