@@ -25,7 +25,7 @@ namespace FirstFloor.XamlSpy.Services
     public const string OnSensorReading = "OnSensorReading";
 
     /// <summary>
-    /// Takes the agent's client id and the ids of the path from a root object to the element picked.
+    /// Takes the agent's client id and the ids of the path from the element picked up to its root object.
     /// </summary>
     public const string OnElementSelected = "OnElementSelected";
   }

@@ -57,7 +57,7 @@ namespace FirstFloor.XamlSpy.Services {
         }
 
         private void RaiseElementSelected(DependencyObject element) {
-            var path = new[] { element }.Concat(ElementHelper.bck(element)).Reverse().Select(ElementHelper.vr).ToArray();
+            var path = new[] { element }.Concat(ElementHelper.bck(element)).Select(ElementHelper.vr).ToArray();
             RegistrationClient client = ClientRegistration.GetInstance().GetClient();
             client.InvokeCallbacks(client.GetClientIds(), ServiceNames.UICallback, RpcNames.OnElementSelected, new object[] { client.GetClientId(), path });
         }
