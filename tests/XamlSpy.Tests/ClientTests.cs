@@ -43,7 +43,7 @@ namespace FirstFloor.XamlSpy.Tests
                     Assert.Equal(app.Info.ClientId, client.ClientId);
                     Assert.Equal(Platform.Wpf, client.SubPlatform);
                     Assert.Equal(new Version(2, 0, 0, 0), client.XamlSpyVersion);
-                    Assert.Equal(ClientCapabilities.Storage | ClientCapabilities.Performance | ClientCapabilities.Sensors | ClientCapabilities.UserInterface, client.GetCapabilities());
+                    Assert.Equal(ClientCapabilities.Storage | ClientCapabilities.Performance | ClientCapabilities.UserInterface, client.GetCapabilities());
 
                     var storage = client.GetStorageServiceProxiesAsync().Result.Single(p => p.FileSystemInfo.Identifier == StorageService.UserStoreForDomain);
                     string root = "t" + Guid.NewGuid().ToString("N");

@@ -77,7 +77,7 @@ namespace FirstFloor.XamlSpy
 
         /// <summary>
         /// The sections the app serves: its agent's services (the WPF agent: storage, performance,
-        /// sensors, user interface; a Windows Store app's: storage, user interface), and the UI
+        /// user interface; a Windows Store app's: storage, user interface), and the UI
         /// automation of its window where that window is on this machine.
         /// </summary>
         public ClientCapabilities GetCapabilities()
@@ -85,7 +85,7 @@ namespace FirstFloor.XamlSpy
             var capabilities = ClientCapabilities.None;
             if (this.Platform == Platform.Wpf)
             {
-                capabilities = ClientCapabilities.Storage | ClientCapabilities.Performance | ClientCapabilities.Sensors | ClientCapabilities.UserInterface;
+                capabilities = ClientCapabilities.Storage | ClientCapabilities.Performance | ClientCapabilities.UserInterface;
             }
             else if (this.Platform == Platform.WinRt)
             {
