@@ -44,7 +44,9 @@ namespace FirstFloor.XamlSpy.Converters.Windows
                     if (idx != -1 && idx != item.Length - 1) break;
 
                     // separator missing or space after separator
-                    item += split[++i];
+                    string next = split[++i];
+                    if (idx == -1 && next.IndexOfAny(separators) != 0) item += Separator;
+                    item += next;
                 }
                 result.Add(converter.ConvertFromString(item, settings));
             }
