@@ -87,8 +87,7 @@ namespace FirstFloor.XamlSpy
                     if (RepresentsContentProperty(setter.Key))
                     {
                         // Content is written as element text. XmlWriter accepts no attribute after
-                        // text, so the content setter has to be enumerated after the named ones.
-                        xw.WriteString(setter.Value);
+                        // text, so the content is written once the named ones are done.
                         continue;
                     }
                     var prefixedxmlns = GetXmlns(setter.Key);
@@ -101,6 +100,9 @@ namespace FirstFloor.XamlSpy
                     // generates for that namespace.
                     xw.WriteAttributeString(setter.Key, prefixedxmlns, value);
                 }
+                string content;
+                if (setters.TryGetValue(String.Empty, out content))
+                    xw.WriteString(content);
                 xw.WriteEndElement();
             }
             xaml = sb.ToString();
