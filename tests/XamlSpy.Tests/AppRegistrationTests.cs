@@ -137,6 +137,8 @@ namespace FirstFloor.XamlSpy.Tests
             try
             {
                 var app = new RemoteApp(DefineApp("App"), client);
+                // an app that names no platform version has version 0.0
+                Assert.Equal(new Version(0, 0), app.PlatformVersion);
 
                 var trees = await app.GetTreesAsync();
                 Assert.Equal(new[] { "visual", "logical" }, trees.Select(t => t.Name));

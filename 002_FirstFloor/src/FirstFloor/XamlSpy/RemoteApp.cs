@@ -96,7 +96,7 @@ namespace FirstFloor.XamlSpy
         {
             Version value;
             if (version == null || !Version.TryParse(version, out value))
-                value = new Version("0");
+                value = new Version(0, 0);
             return value;
         }
 
