@@ -172,9 +172,9 @@ namespace FirstFloor.XamlSpy.Services
       }
       if (te != null)
       {
-        // If the due time has already passed, the interval becomes negative; DispatcherTimer then
-        // throws ArgumentOutOfRangeException.
-        this.timer.Interval = te.Time.Subtract(DateTime.Now);
+        // If the due time has already passed, the interval is clamped to zero so the timer fires
+        // right away.
+        this.timer.Interval = TimeSpan.FromTicks(Math.Max(0L, te.Time.Subtract(DateTime.Now).Ticks));
         this.timer.Start();
       }
     }
