@@ -144,13 +144,16 @@ namespace FirstFloor.XamlSpy.Services.Tree
 				if (elementSize.Width > maxWidth || elementSize.Height > maxHeight)
 				{
 					// Ratios use the smaller of the two, e.g. 400x200 capped at 200x200 gives 0.5.
-					double ratioX = maxWidth / e.ActualWidth;
-					double ratioY = maxHeight / e.ActualHeight;
+					double ratioX = maxWidth != 0 ? maxWidth / e.ActualWidth : 1;
+					double ratioY = maxHeight != 0 ? maxHeight / e.ActualHeight : 1;
 					scaleFactor = Math.Min(ratioX, ratioY);
 				}
 			}
 
-			var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+			width = Math.Max(1, (int)(elementSize.Width * scaleFactor));
+			height = Math.Max(1, (int)(elementSize.Height * scaleFactor));
+
+			var bitmap = new RenderTargetBitmap(width, height, 96 * scaleFactor, 96 * scaleFactor, PixelFormats.Pbgra32);
 			bitmap.Render(e);
 
 			// Pbgra32 takes four bytes per pixel, so each row is PixelWidth * 4 bytes.
