@@ -96,7 +96,7 @@ namespace FirstFloor.XamlSpy.Services.Tree {
 		public _TreeObject GetAutomationObject(string key) {
 			var visual = service.GetRequiredObject<DependencyObject>(key);
 			// Elements that produce no automation peer return null.
-			var p = UIElementAutomationPeer.CreatePeerForElement(visual as UIElement);
+			var p = visual is UIElement ? UIElementAutomationPeer.CreatePeerForElement((UIElement)visual) : null;
 			if (p != null) {
 				return ServiceProvider.GetService<AutomationTreeService>().Serialize(p);
 			}
