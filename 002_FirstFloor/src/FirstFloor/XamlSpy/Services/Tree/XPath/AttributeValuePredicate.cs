@@ -71,7 +71,7 @@ namespace FirstFloor.XamlSpy.Services.Tree.XPath
 
             if (value is Enum)
             {
-                result = (int)value;
+                result = Convert.ToDouble(value);
                 return true;
             }
 
