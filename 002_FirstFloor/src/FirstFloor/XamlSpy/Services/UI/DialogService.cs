@@ -12,7 +12,7 @@ namespace FirstFloor.XamlSpy.Services.UI {
 			// With no application or main window the box is shown unowned.
 			if(Application.Current != null && Application.Current.MainWindow != null)
 				owner = Application.Current.MainWindow;
-			var result = MessageBox.Show(owner, message, title, Translate(buttons));
+			var result = owner != null ? MessageBox.Show(owner, message, title, Translate(buttons)) : MessageBox.Show(message, title, Translate(buttons));
 			var dialogResult = Translate(result);
 			var source = new TaskCompletionSource<DialogResult>();
 			source.SetResult(dialogResult);
