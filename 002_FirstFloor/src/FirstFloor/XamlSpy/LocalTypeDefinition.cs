@@ -355,9 +355,9 @@ namespace FirstFloor.XamlSpy
             {
                 throw new ArgumentNullException("memberDef");
             }
-            // This is a reference comparison. A member inherited from a base type's definition is
-            // rejected here even though it appears in MemberDefinitions.
-            if (memberDef.DeclaringTypeDefinition != this)
+            // This is a reference comparison against MemberDefinitions, so inherited members are
+            // accepted. Attached members are always accepted.
+            if (!memberDef.IsAttached && this.GetMemberDefinition(memberDef.MemberName) != memberDef)
             {
                 throw new System.InvalidOperationException();
             }
