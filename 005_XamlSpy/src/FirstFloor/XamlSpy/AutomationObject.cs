@@ -76,7 +76,7 @@ namespace FirstFloor.XamlSpy
 		}
 
 		/// <summary>
-		/// All three text provider members send the same "GetSelection" call.
+		/// Each text provider member sends the remote pattern call named after it.
 		/// </summary>
 		Task<Value> ITextProvider.GetSelectionAsync()
 		{
@@ -85,12 +85,12 @@ namespace FirstFloor.XamlSpy
 
 		Task<Value> ITextProvider.GetVisibleRangesAsync()
 		{
-			return this.InvokePatternAsync("GetSelection", new object[0]);
+			return this.InvokePatternAsync("GetVisibleRanges", new object[0]);
 		}
 
 		Task<Value> ITextProvider.RangeFromPointAsync(Point screenLocation)
 		{
-			return this.InvokePatternAsync("GetSelection", new object[0]);
+			return this.InvokePatternAsync("RangeFromPoint", new object[] { screenLocation });
 		}
 
 		async Task IValueProvider.SetValueAsync(string value)
