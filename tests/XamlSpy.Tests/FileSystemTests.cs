@@ -124,6 +124,11 @@ namespace FirstFloor.XamlSpy.Tests
             Assert.Equal("found", ReadText(fs, Path.Combine("docs", "deep", "needle.txt")));
             Assert.Contains("Creating archive...", monitor.Messages);
 
+            // the monitor is optional
+            WriteText(fs, "hay.txt", "changed again", PathCollisionOption.OpenIfExists);
+            fs.RestoreArchiveAsync(archive, null).Wait();
+            Assert.Equal("hay", ReadText(fs, "hay.txt"));
+
             // a file system not on local disk is copied to local disk first, a step per entry
             var zip = IOUtility.CreateFileSystem(archive, true, LogicalFileSystemType.ApplicationPackage);
             var copy = zip.GetOrCreateLocalFolderPathAsync(null, "copy", LocalFileOptions.CreateLocalCopy, monitor).Result;
