@@ -58,6 +58,8 @@ namespace FirstFloor.XamlSpy.IO {
 					idx++;
 				// This assumes the full path starts with the base text exactly; the segment check
 				// above does not guarantee that when separators differ.
+				if (idx >= fullPath.Length)
+					return string.Empty;
 				return fullPath.Substring(idx);
 			} else {
 				throw new ArgumentException(TextFormatter.Format(ErrorMessages.nj(), basePath, fullPath));
