@@ -66,8 +66,8 @@ namespace FirstFloor.XamlSpy {
         /// A <see cref="System.String"/> that represents this instance.
         /// </returns>
         public override string ToString() {
-            // The placeholders are returned unformatted; the values are not substituted.
-            return "Pitch, Roll, Yaw: {0}, {1}, {2} °";
+            // The placeholders are substituted with the pitch, roll and yaw values.
+            return string.Format("Pitch, Roll, Yaw: {0}, {1}, {2} °", this.PitchDegrees, this.RollDegrees, this.YawDegrees);
         }
     }
 }

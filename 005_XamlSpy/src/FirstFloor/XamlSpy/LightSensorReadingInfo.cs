@@ -44,8 +44,8 @@ namespace FirstFloor.XamlSpy {
         /// A <see cref="System.String"/> that represents this instance.
         /// </returns>
         public override string ToString() {
-            // The placeholder is returned as is, without the illuminance value filled in.
-            return "Illuminance: {0} Lux";
+            // The placeholder is substituted with the illuminance value.
+            return string.Format("Illuminance: {0} Lux", this.IlluminanceInLux);
         }
     }
 }
