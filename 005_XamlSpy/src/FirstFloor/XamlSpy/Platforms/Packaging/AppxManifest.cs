@@ -40,7 +40,8 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
             this.rootFolder = rootFolder;
             var props = Document.Root.Element(PropertiesNode);
             if(props != null) {
-                packageName = (string)props.Attribute(XName.Get("PublisherDisplayName"));
+                var identity = Document.Root.Element(XName.Get("Identity", "http://schemas.microsoft.com/appx/2010/manifest"));
+                packageName = identity != null ? (string)identity.Attribute("Name") : null;
                 architecture = (string)props.Attribute(XName.Get("ProcessorArchitecture"));
             }
         }
@@ -57,9 +58,9 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
                 if(!value.StartsWith("Resources"))
                     value = string.Format(CultureInfo.InvariantCulture, "Resources/{0}", value);
                 string expanded;
-                // Builds "@{packageId? packageName/Resources/...}". When the lookup fails, the
+                // Builds "@{packageId? ms-resource://packageName/Resources/...}". When the lookup fails, the
                 // original ms-resource text is returned unchanged.
-                if(ShellApi.TryLoadIndirectString(string.Format(CultureInfo.InvariantCulture, "@{{{0}? {1}/{2}}}", packageId, packageName, value), out expanded))
+                if(ShellApi.TryLoadIndirectString(string.Format(CultureInfo.InvariantCulture, "@{{{0}? ms-resource://{1}/{2}}}", packageId, packageName, value), out expanded))
                     text = expanded;
             }
             return text;
@@ -167,8 +168,8 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
                     if(count > 1 || appName == null) {
                         appName = ExpandString((string)visual.Attribute("ShortName")) ?? appName;
                     }
-                    // The icon lookup uses appName as its file path, so it only finds data when
-                    // that name is a relative file under the root.
+                    // The icon lookup uses the logo named in the visual elements as its file path,
+                    // relative to the root.
                     yield return new AppInfo {
                         Name = ExpandString((string)visual.Attribute("DisplayName")),
                         Description = ExpandString((string)visual.Attribute("Description")),
@@ -180,7 +181,7 @@ namespace FirstFloor.XamlSpy.Platforms.Packaging {
                         PlatformVersion = platformVersion,
                         Architecture = architecture,
                         Icon = new AppIcon {
-                            IconData = GetIconData(appName),
+                            IconData = GetIconData((string)visual.Attribute("Logo") ?? (string)visual.Attribute("Square150x150Logo")),
                             IconBackground = GetIconBackground(color)
                         }
                     };
