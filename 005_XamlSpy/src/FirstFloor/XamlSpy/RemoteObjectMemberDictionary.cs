@@ -180,7 +180,14 @@ namespace FirstFloor.XamlSpy
             // The flag is set before awaiting, so IsRefreshing reports true while the reload is in
             // progress.
             this.SetRefreshing(true);
-            await this.Owner.App.GetAppService<ObjectServiceProxy>().LoadMembers(this);
+            try
+            {
+                await this.Owner.App.GetAppService<ObjectServiceProxy>().LoadMembers(this);
+            }
+            finally
+            {
+                this.SetRefreshing(false);
+            }
         }
 
         private void ThrowIfMemberReadOnly(string memberName)
