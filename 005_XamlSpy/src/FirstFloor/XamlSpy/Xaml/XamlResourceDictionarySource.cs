@@ -24,7 +24,7 @@ namespace FirstFloor.XamlSpy.Xaml {
 				source = source.Substring(0, source.Length - 5) + ".xaml";
 			}
 			else if (source.EndsWith("themes/generic.bamls", StringComparison.OrdinalIgnoreCase)) {
-				source = source.Substring(0, source.Length - 4) + ".xaml";
+				source = source.Substring(0, source.Length - 6) + ".xaml";
 			}
 
 			this.Source = source;
