@@ -17,6 +17,7 @@ namespace FirstFloor.XamlSpy.Xaml {
             var themeDictionaries = service.GetThemeDictionaries().ToArray();
 
             var toObserve = new Stack<XamlResource>();
+            var visited = new HashSet<XamlResource>();
 
             // initial item is the resource itself
             XamlResource current = resource;
@@ -49,9 +50,12 @@ namespace FirstFloor.XamlSpy.Xaml {
             // check if resource has extensions in it
             while (toObserve.Count > 0) {
                 // The stack makes the walk depth-first. A resource that two others depend on is
-                // pushed once per reference, and there is no visited set, so a reference cycle
-                // would never end.
+                // pushed once per reference, but each resource is expanded only once, so a
+                // reference cycle ends.
                 var r = toObserve.Pop();
+                if (!visited.Add(r)) {
+                    continue;
+                }
                 foreach (var extension in r.DependentResourceExtensions) {
                     // try to find resource assigned to the extension
                     var dependentResource = service.ResolveResource(extension.FirstArgument);
@@ -59,10 +63,9 @@ namespace FirstFloor.XamlSpy.Xaml {
                         toObserve.Push(dependentResource);
                         current = dependentResource;
                         yield return current;
-                        // Only the first extension that resolves is followed. The remaining
-                        // extensions of this resource are not examined, and neither is the BasedOn
-                        // theme search for it.
-                        break;
+                        // Every extension that resolves is followed; the BasedOn theme search is
+                        // skipped for this extension.
+                        continue;
                     }
 
                     // base style? derived style? follow only if resource is theme asset
