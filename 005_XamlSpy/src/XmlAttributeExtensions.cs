@@ -79,7 +79,7 @@ internal static class XmlAttributeExtensions
         if (attribute != null)
         {
             // Round-trips with ToXmlString's "u" format, for example "2000-01-02 03:04:05Z".
-            return DateTime.Parse(attribute.Value, CultureInfo.InvariantCulture);
+            return DateTime.Parse(attribute.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
 
         return defaultValue;
