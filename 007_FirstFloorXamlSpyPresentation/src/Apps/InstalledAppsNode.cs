@@ -158,8 +158,8 @@ namespace FirstFloor.XamlSpy.Presentation.Apps {
       if( e.PropertyName == FilterFrameworkProperty.Name || e.PropertyName == FilterProperty.Name ) {
         appFilter = propertyCollection.GetPropertyValue( FilterProperty ).Value as string;
         var filterFrameworkValue = propertyCollection.GetPropertyValue( FilterFrameworkProperty );
-        // A missing framework row, as on non-Silverlight platforms, reads as false here.
-        filterSideloadedApps = filterFrameworkValue != null && ( string )filterFrameworkValue.Value == CoreLanguage.Common.FilterSideloadedApps;
+        // A missing framework row, as on non-Silverlight platforms, reads as true here.
+        filterSideloadedApps = filterFrameworkValue == null || ( string )filterFrameworkValue.Value == CoreLanguage.Common.FilterSideloadedApps;
         IsAppListFiltered = !filterSideloadedApps || !String.IsNullOrWhiteSpace( appFilter );
         // Reloads only the child nodes; the count properties stay as they are.
         Refresh( NodeCapabilities.Nodes );
