@@ -8,13 +8,13 @@ namespace FirstFloor.XamlSpy.Tests
 {
     /// <summary>
     /// A property collection as the property grid reads it: through TypeDescriptor, with the
-    /// attributes the grid asks for (CustomPropertyGrid's Browsable(false) and its search text).
+    /// attributes the grid asks for (CustomPropertyGrid's Browsable(true) and its search text).
     /// </summary>
     public class PropertyGridTests
     {
         private static PropertyDescriptorCollection Read(PropertyCollection collection, string filter)
         {
-            return TypeDescriptor.GetProperties(collection, new Attribute[] { new BrowsableAttribute(false), new PropertyFilterAttribute(filter) });
+            return TypeDescriptor.GetProperties(collection, new Attribute[] { new BrowsableAttribute(true), new PropertyFilterAttribute(filter) });
         }
 
         private static string[] DisplayNames(PropertyDescriptorCollection rows)

@@ -40,7 +40,7 @@ namespace FirstFloor.XamlSpy.Windows.Forms
 
 			Type viewType = _canvas.GetType();
 			_canvasInfo = viewType.GetField("dropDownHolder", BindingFlags.NonPublic | BindingFlags.Instance);
-			_rescanMethodInfo = viewType.GetMethod("UpdateLayout", BindingFlags.NonPublic | BindingFlags.Instance);
+			_rescanMethodInfo = viewType.GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance);
 
 			PropertyInfo scrollBarInfo = viewType.GetProperty("VScrollBar", BindingFlags.NonPublic | BindingFlags.Instance);
 			_scrollBar = (ScrollBar)scrollBarInfo.GetValue(_canvas, null);
@@ -74,8 +74,8 @@ namespace FirstFloor.XamlSpy.Windows.Forms
 		{
 			_filter = new PropertyFilterAttribute(filter);
 			// BrowsableAttributes requires properties to match every attribute given, so the grid
-			// shows only those matching both Browsable(false) and the filter.
-			this.BrowsableAttributes = new AttributeCollection(new BrowsableAttribute(false), _filter);
+			// shows only those matching both Browsable(true) and the filter.
+			this.BrowsableAttributes = new AttributeCollection(new BrowsableAttribute(true), _filter);
 		}
 
 		protected override void OnResize(EventArgs e)
