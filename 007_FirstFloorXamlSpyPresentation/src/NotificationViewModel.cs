@@ -100,12 +100,12 @@ namespace FirstFloor.XamlSpy.Presentation
         }
 
         /// <summary>
-        /// Drops the current notification and the whole queue, not only the one in view.
+        /// Drops the current notification and shows the next queued one, if any.
         /// </summary>
         public void ClearNotification()
         {
             Notification = null;
-            _notifations.Clear();
+            RemoveHighestPriorityNotification();
         }
 
         /// <summary>

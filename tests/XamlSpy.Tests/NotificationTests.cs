@@ -41,6 +41,10 @@ namespace FirstFloor.XamlSpy.Tests
             bar.ClearNotification(NotificationIds.ConnectionError);
             Assert.Equal(NotificationIds.ExpressEdition, bar.Notification.Id);
 
+            // dismissing the one in view shows the next queued one
+            bar.AddNotification(NotificationIds.AppError, NotificationStatus.Warning, "The app failed.");
+            bar.ClearNotification();
+            Assert.Equal(NotificationIds.ExpressEdition, bar.Notification.Id);
             bar.ClearNotification();
             Assert.False(bar.IsVisible);
         }
