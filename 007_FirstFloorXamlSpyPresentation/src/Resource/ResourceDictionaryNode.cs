@@ -74,7 +74,7 @@ namespace FirstFloor.XamlSpy.Presentation.Resource {
             // The same collection is reused so the change subscription made in the constructor
             // stays attached.
             _Properties.ClearProperties();
-            _Properties.AddProperty(KeyProperty, DisplayNames.GetDisplayName(_Dictionary.Source, true));
+            _Properties.AddProperty(KeyProperty, _Dictionary.Key);
             _Properties.AddProperty(FilterProperty, Filter);
             return _Properties;
         }
