@@ -374,8 +374,8 @@ namespace FirstFloor.XamlSpy.Presentation
                 }
                 else
                 {
-                    // The scope node is selected only when it falls outside the view.
-                    if (!this.IsNodeInView(node))
+                    // The scope node is selected only when the current selection falls outside the view.
+                    if (this.SelectedNode == null || !this.IsNodeInView(this.SelectedNode))
                     {
                         this.SelectedNode = node;
                     }
