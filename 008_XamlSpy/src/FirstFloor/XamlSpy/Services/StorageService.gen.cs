@@ -26,7 +26,7 @@ namespace FirstFloor.XamlSpy.Services
                                     }
                 // Every name enqueued here is visited later with searchPattern. The walk ends once
                 // the queue is empty.
-                foreach (var s in this.amp(id, item, "*"))
+                foreach (var s in this.amq(id, item, "*"))
                 {
                     queue.Enqueue(s);
                                     }}}
@@ -47,10 +47,10 @@ namespace FirstFloor.XamlSpy.Services
     {
         IEnumerable<string> GetFileNames(IsolatedStorageFile store, string directory, string pattern)
         {
-            // Prefixes the pattern with the directory and "*". For example, "logs" and "*.txt"
-            // give "logs**.txt".
+            // Prefixes the pattern with the directory as a path. For example, "logs" and "*.txt"
+            // give "logs\*.txt".
             if (!String.IsNullOrEmpty(directory))
-                pattern = String.Format(CultureInfo.InvariantCulture, "{0}*{1}", directory, pattern);
+                pattern = Path.Combine(directory, pattern);
             foreach (var info in store.GetFileNames(pattern))
             {
                 var s = info;
@@ -63,7 +63,7 @@ namespace FirstFloor.XamlSpy.Services
         IEnumerable<string> GetDirectoryNames(IsolatedStorageFile store, string directory, string pattern)
         {
             if (!String.IsNullOrEmpty(directory))
-                pattern = String.Format(CultureInfo.InvariantCulture, "{0}*{1}", directory, pattern);
+                pattern = Path.Combine(directory, pattern);
             foreach (var info in store.GetDirectoryNames(pattern))
             {
                 var s = info;
