@@ -102,6 +102,8 @@ namespace FirstFloor.XamlSpy.ComponentModel {
                             string localName = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", name, setter.Name);
                             if (isAttached)
                                 localName = setter.Name;
+                            else
+                                nsPrefix = xmlns;
 
                             w.WriteStartElement(localName, nsPrefix);
                             w.WriteRaw(setter.Value);
