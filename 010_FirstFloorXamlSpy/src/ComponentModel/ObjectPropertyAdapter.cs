@@ -46,7 +46,13 @@ namespace FirstFloor.XamlSpy.ComponentModel {
                     // Strips the extension, e.g. "Foo.dll" becomes "Foo", to load by simple
                     // assembly name.
                     string name = file.Name.Substring(0, file.Name.Length - file.FileType.Length);
-                    var assembly = Assembly.Load(new AssemblyName { Name = name });
+                    Assembly assembly;
+                    try {
+                        assembly = Assembly.Load(new AssemblyName { Name = name });
+                    } catch (Exception) {
+                        // Files that are not managed assemblies, such as native libraries, are skipped.
+                        continue;
+                    }
                     // The tool's own assembly is skipped so its types are not offered as attached
                     // property owners.
                     if (assembly == typeof(XamlSpyClient).GetTypeInfo().Assembly)
