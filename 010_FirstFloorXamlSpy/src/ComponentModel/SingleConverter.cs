@@ -20,8 +20,8 @@ namespace FirstFloor.XamlSpy.ComponentModel
 
 		protected override float FromString(string value, NumberFormatInfo format)
 		{
-			// NumberStyles.Integer allows no decimal point, so text such as "1.5" fails here.
-			return float.Parse(value, NumberStyles.Integer, format);
+			// NumberStyles.Float accepts a decimal point and an exponent, so text such as "1.5" parses.
+			return float.Parse(value, NumberStyles.Float, format);
 		}
 
 		protected override string ToString(float value, NumberFormatInfo format)
