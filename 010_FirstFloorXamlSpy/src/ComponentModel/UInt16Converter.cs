@@ -14,8 +14,8 @@ namespace FirstFloor.XamlSpy.ComponentModel
 
 		protected override ushort FromString(string value, int radix)
 		{
-			// Ignores the radix; parsing is always decimal and invariant.
-			return Convert.ToUInt16(value, CultureInfo.InvariantCulture);
+			// Parses the digits in the given radix.
+			return Convert.ToUInt16(value, radix);
 		}
 
 		protected override ushort FromString(string value, NumberFormatInfo format)
