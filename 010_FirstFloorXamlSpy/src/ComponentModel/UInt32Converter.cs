@@ -14,8 +14,8 @@ namespace FirstFloor.XamlSpy.ComponentModel
 
 		protected override uint FromString(string value, int radix)
 		{
-			// Ignores the radix; parsing is always decimal and invariant.
-			return Convert.ToUInt32(value, CultureInfo.InvariantCulture);
+			// Parses the value in the given radix.
+			return Convert.ToUInt32(value, radix);
 		}
 
 		protected override uint FromString(string value, NumberFormatInfo format)
