@@ -14,8 +14,8 @@ namespace FirstFloor.XamlSpy.ComponentModel
 
 		protected override ulong FromString(string value, int radix)
 		{
-			// Ignores the radix; parsing is always decimal and invariant.
-			return Convert.ToUInt64(value, CultureInfo.InvariantCulture);
+			// Parses the value in the given radix.
+			return Convert.ToUInt64(value, radix);
 		}
 
 		protected override ulong FromString(string value, NumberFormatInfo format)
