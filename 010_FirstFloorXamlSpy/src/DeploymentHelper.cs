@@ -12,7 +12,7 @@ namespace FirstFloor.XamlSpy {
                 while (reader.Read()) {
                     // Every element named exactly "Capability" is matched regardless of namespace
                     // prefix handling, and ones without a Name attribute are skipped.
-                    if (reader.NodeType == System.Xml.XmlNodeType.Element && reader.Name == "Capability") {
+                    if (reader.NodeType == System.Xml.XmlNodeType.Element && reader.LocalName == "Capability") {
                         if (reader.MoveToAttribute("Name")) {
                             yield return reader.Value;
                         }
