@@ -34,6 +34,7 @@ namespace FirstFloor.XamlSpy {
         private static Dictionary<Guid, object> eventListeners = new Dictionary<Guid, object>();
         private UIService service;
         private UIElement element;
+        private KeyEventHandler keyDownHandler;
         private bool disposed;
 
         // Constructors
@@ -141,7 +142,8 @@ namespace FirstFloor.XamlSpy {
             this.element.LostFocus += OnLostFocus;
             // handledEventsToo is true so key presses already marked handled by a control still
             // reach the service.
-            this.element.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(OnKeyDown), true);
+            this.keyDownHandler = new KeyEventHandler(OnKeyDown);
+            this.element.AddHandler(UIElement.KeyDownEvent, this.keyDownHandler, true);
 
             // Attach also passes handledEventsToo, so events marked handled still reach OnEvent
             // and are reported with their handled state.
@@ -256,6 +258,9 @@ namespace FirstFloor.XamlSpy {
 
                 // dispose events
                 element.PointerMoved -= OnPointerMoved;
+                element.GotFocus -= OnGotFocus;
+                element.LostFocus -= OnLostFocus;
+                element.RemoveHandler(UIElement.KeyDownEvent, keyDownHandler);
 
                 // RemoveHandler needs the same delegate instance given to AddHandler, which is why
                 // each EventHandler keeps its Handler.
