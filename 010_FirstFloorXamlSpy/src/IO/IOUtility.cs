@@ -36,9 +36,9 @@ namespace FirstFloor.XamlSpy.IO
                 {
                     return "";
                 }
-                // The result is cut out by character count of basePath. For example, base "C:\a"
-                // and full "C:\a\b.txt" give length 4, plus 1 for the separator, so the result is
-                // "b.txt".
+                // The result is cut out of fullPath after as many segments as basePath has. For
+                // example, base "C:\a" and full "C:\a\b.txt" give offset 4, plus 1 for the
+                // separator, so the result is "b.txt".
                 int length = basePath.Length;
                 // An empty base has no segments, so IsBasePathOf accepts every path. The full path
                 // comes back unchanged.
@@ -46,15 +46,28 @@ namespace FirstFloor.XamlSpy.IO
                 {
                     return fullPath;
                 }
-                // A base that already ends in a separator has that separator counted in its
-                // length. Only a base without one needs the extra character skipped.
-                if (!basePath.EndsWith("/") && !basePath.EndsWith("\\"))
+                length = SkipSegments(fullPath, basePath.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries).Length);
+                // Separators after the last base segment are skipped, however many there are.
+                while (length < fullPath.Length && (fullPath[length] == '\\' || fullPath[length] == '/'))
                 {
                     length++;
                 }
                 return fullPath.Substring(length);
             }
             throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Path '{0}' is not a base path for '{1}'", basePath, fullPath));
+        }
+
+        private static int SkipSegments(string path, int count)
+        {
+            int index = 0;
+            for (int i = 0; i < count; i++)
+            {
+                while (index < path.Length && (path[index] == '\\' || path[index] == '/'))
+                    index++;
+                while (index < path.Length && path[index] != '\\' && path[index] != '/')
+                    index++;
+            }
+            return index;
         }
 
         /// <summary>
