@@ -150,10 +150,10 @@ namespace FirstFloor.XamlSpy
 			var info = type.GetTypeInfo();
 			if (!info.IsAbstract)
 			{
-				// Takes the first declared parameterless constructor, which may be static. A type
+				// Takes the first declared parameterless instance constructor. A type
 				// with only a private default constructor returns false.
 				var constructor = info.DeclaredConstructors
-				                      .FirstOrDefault(c => !c.GetParameters().Any());
+				                      .FirstOrDefault(c => !c.IsStatic && !c.GetParameters().Any());
 				return constructor != null && constructor.IsPublic;
 			}
 
