@@ -212,27 +212,37 @@ namespace FirstFloor.XamlSpy
                         return;
                     }
  
-                    // Listening starts before registration so the reply and any peer connections
-                    // that follow can be received.
-                    this.rpcClient.Listen();
-
-                    lock (this.syncRoot)
-                        this.remoteClients.Clear();
- 
-                    var resultTask = this.rpcClient.InvokeAsync<object>("p2p", "RegisterClient2", this.me, password);
-                    resultTask.ContinueWith(t2 =>
+                    try
                     {
-                        if (t2.IsFaulted)
+                        // Listening starts before registration so the reply and any peer connections
+                        // that follow can be received.
+                        this.rpcClient.Listen();
+
+                        lock (this.syncRoot)
+                            this.remoteClients.Clear();
+ 
+                        var resultTask = this.rpcClient.InvokeAsync<object>("p2p", "RegisterClient2", this.me, password);
+                        resultTask.ContinueWith(t2 =>
                         {
-                            tcs.SetException(t2.Exception.GetRootCause());
+                            if (t2.IsFaulted)
+                            {
+                                tcs.SetException(t2.Exception.GetRootCause());
 
-                            // make sure rpc client is closed
-                            this.rpcClient.Close();
-                            return;
-                        }
+                                // make sure rpc client is closed
+                                this.rpcClient.Close();
+                                return;
+                            }
 
-                        tcs.SetResult(null);
-                    });
+                            tcs.SetResult(null);
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.TrySetException(ex);
+
+                        // make sure rpc client is closed
+                        this.rpcClient.Close();
+                    }
                 });
             }
             catch (Exception ex)
