@@ -51,7 +51,11 @@ internal static partial class FileEntryLoaders {
                 long size = Math.Min(pageSize, stream.Length - skip);
                 data = new byte[size];
                 stream.Seek(skip, SeekOrigin.Begin);
-                stream.Read(data, 0, data.Length);
+                int offset = 0;
+                int read;
+                while (offset < data.Length && (read = stream.Read(data, offset, data.Length - offset)) > 0) {
+                    offset += read;
+                }
             }
 
             return new FilePage {

@@ -248,8 +248,13 @@ namespace FirstFloor.XamlSpy.Services
             // for page 2.
             data = new byte[Math.Min(pageSize, file.Length - fileOffset)];
             file.Seek(fileOffset, SeekOrigin.Begin);
-            // A single Read call is relied on to fill the buffer.
-            file.Read(data, 0, data.Length);
+            // Read is called until the buffer is full, since one call may return fewer bytes.
+            int offset = 0;
+            int read;
+            while (offset < data.Length && (read = file.Read(data, offset, data.Length - offset)) > 0)
+            {
+              offset += read;
+            }
           }
 
           return new FilePage() { Data = data, TotalFileSize = file.Length };

@@ -21,7 +21,11 @@ namespace FirstFloor.XamlSpy.Services.Tree {
                     // 100 gives 50 for page 2.
                     data = new byte[Math.Min(pageSize, stream.Length - skip)];
                     stream.Seek(skip, SeekOrigin.Begin);
-                    stream.Read(data, 0, data.Length);
+                    int offset = 0;
+                    int read;
+                    while (offset < data.Length && (read = stream.Read(data, offset, data.Length - offset)) > 0) {
+                        offset += read;
+                    }
                 }
                 return new _FilePage {Data = data, TotalFileSize = stream.Length};
             }
