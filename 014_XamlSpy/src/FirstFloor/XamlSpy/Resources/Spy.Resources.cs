@@ -6,9 +6,9 @@ namespace Spy
   internal static class Resources
   {
     public const string Performance_PrivateBytes = "Private Bytes";
-    public const string Performance_PrivateBytesDesc = "Memory allocated in the managed heap.";
+    public const string Performance_PrivateBytesDesc = "Private memory of the process.";
     public const string Performance_GcMemory = "GC Memory";
-    public const string Performance_GcMemoryDesc = "Working set of the process.";
+    public const string Performance_GcMemoryDesc = "Memory allocated in the managed heap.";
     public const string Performance_Handles = "Handles";
     public const string Performance_HandlesDesc = "Number of handles the process has open.";
     public const string Performance_Threads = "Threads";

@@ -51,8 +51,8 @@ namespace FirstFloor.XamlSpy.Services
     {
       if (perfMonName == ServiceConstants.PrivateBytesPerfMonName)
       {
-        // The private bytes monitor reports managed heap size without forcing a collection.
-        return GC.GetTotalMemory(false);
+        // The private bytes monitor reports the process private memory size.
+        return Process.GetCurrentProcess().PrivateMemorySize64;
       }
       if (perfMonName == ServiceConstants.FramesPerSecondPerfMonName)
       {
@@ -72,8 +72,8 @@ namespace FirstFloor.XamlSpy.Services
       }
       else if (perfMonName == ServiceConstants.GcBytesPerfMonName)
       {
-        // The GC memory monitor reports the process working set.
-        return currentProcess.WorkingSet64;
+        // The GC memory monitor reports managed heap size without forcing a collection.
+        return GC.GetTotalMemory(false);
       }
       else
       {
