@@ -96,7 +96,7 @@ internal sealed class RegistrationClient
 
     /// <summary>
     /// Calls the method on the connected inspectors among the ids, without waiting for answers,
-    /// and returns the ids it was sent to.
+    /// and returns the ids of those it could not reach.
     /// </summary>
     public Guid[] InvokeCallbacks(Guid[] clientIds, string serviceName, string methodName, object[] args)
     {
@@ -105,7 +105,7 @@ internal sealed class RegistrationClient
         {
             target.Value.Send(serviceName, methodName, args);
         }
-        return targets.Select(t => t.Key).ToArray();
+        return clientIds.Except(targets.Select(t => t.Key)).ToArray();
     }
 
     /// <summary>

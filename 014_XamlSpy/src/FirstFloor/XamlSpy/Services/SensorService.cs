@@ -78,13 +78,13 @@ namespace FirstFloor.XamlSpy.Services
       }
 
       RegistrationClient client = ClientRegistration.GetInstance().GetClient();
-      // The returned identifiers become the new listener list, replacing the previous list.
+      // The returned identifiers are the listeners whose calls failed.
       Guid[] failedCallbacks = client.InvokeCallbacks(callbacks, ServiceNames.SensorService, RpcNames.OnSensorReading, new object[] { client.GetClientId(), reading });
 
       lock (this.m_syncRoot)
       {
-        // Listeners registered during the remote call are replaced here.
-        this.m_Callbacks = new List<Guid>(failedCallbacks);
+        // Listeners whose calls failed are removed; those registered during the remote call are kept.
+        this.m_Callbacks.RemoveAll(id => failedCallbacks.Contains(id));
         // Only readings that were actually sent become the baseline for later comparisons.
         this.m_currentReadings[readingType] = reading;
       }
