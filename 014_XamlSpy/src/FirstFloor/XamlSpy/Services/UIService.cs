@@ -15,8 +15,8 @@ namespace FirstFloor.XamlSpy.Services {
                         return ((r.GetType().FullName == req.TypeFilter) 
                                     || ((req.TypeFilter == null) 
                                     && ((AutomationProperties.GetName(r) == req.Title) 
-                                    || (object.Equals(r.GetValue(FrameworkElement.TagProperty), req.Tag) 
-                                    || object.Equals(r.GetValue(AutomationProperties.AutomationIdProperty), req.Tag)))));
+                                    || ((req.Tag != null) && (object.Equals(r.GetValue(FrameworkElement.TagProperty), req.Tag) 
+                                    || object.Equals(r.GetValue(AutomationProperties.AutomationIdProperty), req.Tag))))));
                     }).Take(req.MaxResults);
             foreach (DependencyObject d in matches) {
                 yield return XamlInfoExtensions.ToObjectInfo(d);
