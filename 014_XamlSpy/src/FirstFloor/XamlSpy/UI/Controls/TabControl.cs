@@ -151,9 +151,8 @@ namespace FirstFloor.XamlSpy.UI.Controls {
                 var distance = new Point(
                     currentPoint.X - mouseDownPosition.Value.X,
                     currentPoint.Y - mouseDownPosition.Value.Y);
-                // Only a positive offset on either axis counts as dragging; movement purely up or
-                // left raises no Dragging and can still end in a click.
-                if (distance.X > 0 || distance.Y > 0) {
+                // Any non-zero offset on either axis counts as dragging.
+                if (distance.X != 0 || distance.Y != 0) {
                     OnDragging(distance);
                 }
                 // Called after OnDragging has set the dragging flag, so the constant storyboard
