@@ -15,7 +15,7 @@ internal sealed class FloatValueConverter : NumberConverterBase<float>
 
 	protected override float ParseWithFormat(string value, NumberFormatInfo f)
 	{
-		return float.Parse(value, NumberStyles.Integer, f);
+		return float.Parse(value, NumberStyles.Float, f);
 	}
 
 	protected override string FormatWithFormat(float value, NumberFormatInfo num)
