@@ -533,7 +533,7 @@ sealed partial class PopupAdornerHost : IDisposable
             // root windows on the application dispatcher, plus the main window.
             return from e in PresentationSource.CurrentSources.OfType<PresentationSource>() select Window.GetWindow(e.RootVisual) != null ? Window.GetWindow(e.RootVisual) : e.RootVisual as Window into r where r != null select r;
         }
-        return from e in PresentationSource.CurrentSources.OfType<PresentationSource>() select e.RootVisual as Window into win where win != null && win.Dispatcher == Application.Current.Dispatcher || win == Application.Current.MainWindow select win;
+        return from e in PresentationSource.CurrentSources.OfType<PresentationSource>() select e.RootVisual as Window into win where win != null && (win.Dispatcher == Application.Current.Dispatcher || win == Application.Current.MainWindow) select win;
     }
 
     static System.Collections.Generic.IEnumerable<T> GetPresentationSourceRootVisuals<T>()
