@@ -112,7 +112,7 @@ internal static partial class XamlInfoExtensions
 			DescendantCount = ElementHelper.vw(element).Take(1001).Count(),
 			SourceInfo = XamlMetadata.GetSourceInfo(element),
 			HasNewDataContext = hasNewDataContext,
-			IsWindowWithOwnDispatcher = (element is Window && element.Dispatcher != Application.Current.Dispatcher)
+			IsWindowWithOwnDispatcher = (element is Window && Application.Current != null && element.Dispatcher != Application.Current.Dispatcher)
 		};
 	}
 
