@@ -131,7 +131,7 @@ namespace FirstFloor.XamlSpy
             // InvalidOperationException surfaces through the returned task rather than at the call
             // site.
             this.ThrowIfMemberReadOnly(name);
-            await this.Owner.App.GetAppService<ObjectServiceProxy>().LoadMembersInScope(this, name, value);
+            await this.Owner.App.GetAppService<ObjectServiceProxy>().SetMemberValue(this, name, value);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace FirstFloor.XamlSpy
         {
             // A read-only member is rejected here before its value is cleared.
             this.ThrowIfMemberReadOnly(name);
-            await this.Owner.App.GetAppService<ObjectServiceProxy>().LoadMembersByFilter(this, name);
+            await this.Owner.App.GetAppService<ObjectServiceProxy>().ClearMemberValue(this, name);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace FirstFloor.XamlSpy
             // Removal is allowed only when the owner's type is dynamic, and this check runs before
             // the remote call.
             this.EnsureDynamicType();
-            await this.Owner.App.GetAppService<ObjectServiceProxy>().LoadMembersNamed(this, name);
+            await this.Owner.App.GetAppService<ObjectServiceProxy>().RemoveMember(this, name);
         }
 
         /// <summary>

@@ -172,17 +172,17 @@ namespace FirstFloor.XamlSpy.Services {
             await AddMembersAsync(members, result);
         }
 
-        internal async Task LoadMembersInScope(RemoteObjectMemberDictionary members, string scope, string filter) {
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504672), new object[] { members.Owner.Id.Serialize(), scope, filter, members.IncludeAttachedProperties });
+        internal async Task SetMemberValue(RemoteObjectMemberDictionary members, string name, string value) {
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504672), new object[] { members.Owner.Id.Serialize(), name, value, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
-        internal async Task LoadMembersByFilter(RemoteObjectMemberDictionary members, string filter) {
-            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775506954), new object[] { members.Owner.Id.Serialize(), filter, members.IncludeAttachedProperties });
+        internal async Task ClearMemberValue(RemoteObjectMemberDictionary members, string name) {
+            var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775506954), new object[] { members.Owner.Id.Serialize(), name, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
 
-        internal async Task LoadMembersNamed(RemoteObjectMemberDictionary members, string name) {
+        internal async Task RemoveMember(RemoteObjectMemberDictionary members, string name) {
             var result = await InvokeAsync<_Member[]>(ResourceStrings.aci(-775504704), new object[] { members.Owner.Id.Serialize(), name, members.IncludeAttachedProperties });
             await AddMembersAsync(members, result);
         }
