@@ -6,7 +6,7 @@ internal static partial class XamlInfoExtensions
 	{
 		internal int ru(TypeMetadata type)
 		{
-			return type.zr();
+			return type.GetId();
 		}
 	}
 }

@@ -38,7 +38,7 @@ internal sealed partial class PropertyProvider
 			}
 			object localValue = null;
 			DependencyObject dependencyObject = target as DependencyObject;
-			if (dependencyObject != null && member.bcv() != null && !(member.IsAttached() && member.bcw().bde() == typeof(Storyboard) && !(target is Timeline)))
+			if (dependencyObject != null && member.bcv() != null && !(member.IsAttached() && member.bcw().GetClrType() == typeof(Storyboard) && !(target is Timeline)))
 			{
 				localValue = dependencyObject.ReadLocalValue(member.bcv());
 			}
@@ -111,7 +111,7 @@ internal sealed partial class PropertyProvider
 		/// </summary>
 		internal bool qq(MemberInfoEntry member)
 		{
-			var attribute = member.bcw().bde().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
+			var attribute = member.bcw().GetClrType().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
 			return attribute != null && attribute.Name == member.ym();
 		}
 

@@ -28,7 +28,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 
 	public override string GetValueText(object dependencyObject)
 	{
-		MemberInfoEntry property = TypeMetadata.zr(dependencyObject.GetType()).zs().FirstOrDefault(PredicateCache.PropertyFilter ?? (PredicateCache.PropertyFilter = new Func<MemberInfoEntry, bool>(PredicateCache.Instance.qq)));
+		MemberInfoEntry property = TypeMetadata.GetOrCreate(dependencyObject.GetType()).zs().FirstOrDefault(PredicateCache.PropertyFilter ?? (PredicateCache.PropertyFilter = new Func<MemberInfoEntry, bool>(PredicateCache.Instance.qq)));
 		if (property != null)
 		{
 			return property.ym();
@@ -46,7 +46,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		MemberInfoEntry propertyMetadata = FindProperty(element, member);
 		// Values for this string, or values listed in the type's standard set, are converted and
 		// assigned directly. Any other value goes to PropertyValueWriter.
-		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.aqd(propertyMetadata.bcr().bde(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
+		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.aqd(propertyMetadata.bcr().GetClrType(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
 		{
 			object value = ValueSerializerBase.ConvertValue(propertyMetadata.bcr(), valueString);
 			propertyMetadata.ym(element, value);

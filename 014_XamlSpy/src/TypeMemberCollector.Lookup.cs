@@ -19,7 +19,7 @@ internal static partial class TypeMemberCollector
     /// </summary>
     public static bool alb(Type baseType, TypeMetadata type)
     {
-        return baseType.IsAssignableFrom(type.bde());
+        return baseType.IsAssignableFrom(type.GetClrType());
     }
 
     /// <summary>

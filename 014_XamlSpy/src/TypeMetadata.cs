@@ -30,7 +30,7 @@ internal sealed class TypeMetadata
         this.id = id;
     }
 
-    public static TypeMetadata zr(Type type)
+    public static TypeMetadata GetOrCreate(Type type)
     {
         return FromType(type);
     }
@@ -68,12 +68,12 @@ internal sealed class TypeMetadata
         }
     }
 
-    public int zr()
+    public int GetId()
     {
         return id;
     }
 
-    public Type bde()
+    public Type GetClrType()
     {
         return type;
     }
@@ -82,7 +82,7 @@ internal sealed class TypeMetadata
     /// The name as XAML writes it: the plain name for types of the presentation namespace, a
     /// clr-namespace name for other public types, and "UnknownObject" for the rest.
     /// </summary>
-    public string bdf()
+    public string GetXamlTypeName()
     {
         if (!type.IsVisible)
         {
@@ -98,17 +98,17 @@ internal sealed class TypeMetadata
         return string.Format("clr-namespace:{0};assembly={1}:{2}", type.Namespace, type.Assembly.GetName().Name, TypeMemberCollector.bfs(type));
     }
 
-    public bool zt()
+    public bool IsNullable()
     {
         return Nullable.GetUnderlyingType(type) != null;
     }
 
-    public Type bdq()
+    public Type GetNullableUnderlyingType()
     {
         return Nullable.GetUnderlyingType(type);
     }
 
-    public bool zu()
+    public bool IsDependencyObject()
     {
         return typeof(DependencyObject).IsAssignableFrom(type);
     }
@@ -118,7 +118,7 @@ internal sealed class TypeMetadata
         return GetProperties();
     }
 
-    public CollectionType bdo()
+    public CollectionType GetCollectionType()
     {
         if (type == typeof(string) || !typeof(IEnumerable).IsAssignableFrom(type))
         {
@@ -134,28 +134,28 @@ internal sealed class TypeMetadata
     /// <summary>
     /// The values a property of this type offers to pick from; null when there is no list.
     /// </summary>
-    public IEnumerable<string> bdm()
+    public IEnumerable<string> GetStandardValues()
     {
         StandardValueSet values;
-        if (CollectionValueLookup.aqd(zt() ? bdq() : type, out values))
+        if (CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out values))
         {
             return values.HandledTypeNames;
         }
         return null;
     }
 
-    public bool bdn()
+    public bool GetStandardValuesExclusive()
     {
         StandardValueSet values;
-        return CollectionValueLookup.aqd(zt() ? bdq() : type, out values) && values.SupportsStandardValuesSet;
+        return CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out values) && values.SupportsStandardValuesSet;
     }
 
     /// <summary>
     /// The item type of a collection, from its IEnumerable&lt;T&gt; interface; null for other types.
     /// </summary>
-    public TypeMetadata bdr()
+    public TypeMetadata GetItemType()
     {
-        if (bdo() == CollectionType.None)
+        if (GetCollectionType() == CollectionType.None)
         {
             return null;
         }
@@ -168,7 +168,7 @@ internal sealed class TypeMetadata
     /// <summary>
     /// The base types, nearest first, ending with object.
     /// </summary>
-    public IEnumerable<TypeMetadata> bdh()
+    public IEnumerable<TypeMetadata> GetBaseTypes()
     {
         for (Type baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
         {
@@ -179,10 +179,10 @@ internal sealed class TypeMetadata
     /// <summary>
     /// True when a value of this type can't be written as text.
     /// </summary>
-    public bool bdp()
+    public bool HasNoTextForm()
     {
         StandardValueSet converter;
-        return type != typeof(object) && !CollectionValueLookup.aqd(zt() ? bdq() : type, out converter);
+        return type != typeof(object) && !CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out converter);
     }
 
     /// <summary>

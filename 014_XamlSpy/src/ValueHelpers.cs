@@ -17,7 +17,7 @@ internal static class PropertyValueWriter
         {
             throw new ArgumentException(string.Format("Property {0} not found.", propertyName));
         }
-        TypeConverter converter = TypeDescriptor.GetConverter(property.bcr().bde());
+        TypeConverter converter = TypeDescriptor.GetConverter(property.bcr().GetClrType());
         property.ym(target, invariant ? converter.ConvertFromInvariantString(text) : converter.ConvertFromString(text));
     }
 }

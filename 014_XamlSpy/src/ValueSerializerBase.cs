@@ -115,8 +115,8 @@ abstract class ValueSerializerBase : IPropertyValueReader
             // as navigable objects.
             if (dependencyObject is UIElement && ElementHelper.bcm(dependencyObject))
             {
-                TypeMetadata typeMetadata = TypeMetadata.zr(value.GetType());
-                result.Value = typeMetadata.bdf();
+                TypeMetadata typeMetadata = TypeMetadata.GetOrCreate(value.GetType());
+                result.Value = typeMetadata.GetXamlTypeName();
             }
             else
             {
@@ -158,38 +158,38 @@ abstract class ValueSerializerBase : IPropertyValueReader
 
     protected static ObjectInfo BuildObjectInfo(Type type, ObjectIdentifier id, string path)
     {
-        var typeMetadata = TypeMetadata.zr(type);
-        var typeName = typeMetadata.bdf();
+        var typeMetadata = TypeMetadata.GetOrCreate(type);
+        var typeName = typeMetadata.GetXamlTypeName();
         // Type names that are namespace-qualified or unknown are replaced with a name built from
         // the CLR type.
-        if (typeMetadata.zu() || typeName.StartsWith("clr-namespace:") || typeName.StartsWith("UnknownObject "))
+        if (typeMetadata.IsDependencyObject() || typeName.StartsWith("clr-namespace:") || typeName.StartsWith("UnknownObject "))
         {
-            typeName = TypeMemberCollector.bfs(typeMetadata.bde());
+            typeName = TypeMemberCollector.bfs(typeMetadata.GetClrType());
         }
         return new ObjectInfo()
         {
             Id = BuildChildIdentifier(id, path),
-            TypeId = typeMetadata.zr(),
+            TypeId = typeMetadata.GetId(),
             TypeName = typeName,
         };
     }
 
     /// <summary>
-    /// "(null)" always yields null, and for types where zt() holds an empty string does too; those
-    /// types convert against bdq() rather than bde().
+    /// "(null)" always yields null, and for types where IsNullable() holds an empty string does too; those
+    /// types convert against GetNullableUnderlyingType() rather than GetClrType().
     /// </summary>
     protected static object ConvertValue(TypeMetadata typeMetadata, string text)
     {
-        if (text == "(null)" || typeMetadata.zt() && string.IsNullOrEmpty(text))
+        if (text == "(null)" || typeMetadata.IsNullable() && string.IsNullOrEmpty(text))
         {
             return null;
         }
         object res;
 
-        var targetType = typeMetadata.bde();
-        if (typeMetadata.zt())
+        var targetType = typeMetadata.GetClrType();
+        if (typeMetadata.IsNullable())
         {
-            targetType = typeMetadata.bdq();
+            targetType = typeMetadata.GetNullableUnderlyingType();
         }
         // Properties of type object take the raw text without any conversion.
         if (targetType == typeof(object))
@@ -199,11 +199,11 @@ abstract class ValueSerializerBase : IPropertyValueReader
         StandardValueSet converter;
         if (!CollectionValueLookup.aqd(targetType, out converter))
         {
-            throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "No type converter available for {0}.", typeMetadata.bdf()));
+            throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "No type converter available for {0}.", typeMetadata.GetXamlTypeName()));
         }
         if (!converter.TryConvertFromString(text, out res))
         {
-            throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Failed to convert value '{0}', type '{1}'.", text, typeMetadata.bdf()));
+            throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Failed to convert value '{0}', type '{1}'.", text, typeMetadata.GetXamlTypeName()));
         }
         return res;
     }

@@ -13,32 +13,32 @@ internal static partial class XamlInfoExtensions
 		}
 		TypeDefinitionInfo typeDefinitionInfo = new TypeDefinitionInfo
 		{
-			TypeId = typeMetadata.zr(),
-			TypeName = TypeMemberCollector.bfs(typeMetadata.bde()),
-			CollectionType = typeMetadata.bdo(),
-			IsDependencyObject = typeMetadata.zu(),
-			IsNullable = typeMetadata.zt(),
-			Namespace = typeMetadata.bde().Namespace,
-			AssemblyFullName = typeMetadata.bde().Assembly.FullName
+			TypeId = typeMetadata.GetId(),
+			TypeName = TypeMemberCollector.bfs(typeMetadata.GetClrType()),
+			CollectionType = typeMetadata.GetCollectionType(),
+			IsDependencyObject = typeMetadata.IsDependencyObject(),
+			IsNullable = typeMetadata.IsNullable(),
+			Namespace = typeMetadata.GetClrType().Namespace,
+			AssemblyFullName = typeMetadata.GetClrType().Assembly.FullName
 		};
-		if (typeMetadata.bdm() != null)
+		if (typeMetadata.GetStandardValues() != null)
 		{
-			typeDefinitionInfo.StandardValues = typeMetadata.bdm().ToArray();
-			typeDefinitionInfo.StandardValuesExclusive = typeMetadata.bdn();
+			typeDefinitionInfo.StandardValues = typeMetadata.GetStandardValues().ToArray();
+			typeDefinitionInfo.StandardValuesExclusive = typeMetadata.GetStandardValuesExclusive();
 		}
-		TypeMetadata itemType = typeMetadata.bdr();
+		TypeMetadata itemType = typeMetadata.GetItemType();
 		if (itemType != null)
 		{
-			if (CollectionValueLookup.aqd(itemType.bde(), out StandardValueSet collectionValues))
+			if (CollectionValueLookup.aqd(itemType.GetClrType(), out StandardValueSet collectionValues))
 			{
 				typeDefinitionInfo.CollectionMemberValues = collectionValues.HandledTypeNames;
 			}
-			if (typeDefinitionInfo.CollectionMemberValues == null && TypeMemberCollector.bfu(itemType.bde()))
+			if (typeDefinitionInfo.CollectionMemberValues == null && TypeMemberCollector.bfu(itemType.GetClrType()))
 			{
 				// For dependency-object item types this uses the formatted type name. Other item
-				// types use bdf.
+				// types use GetXamlTypeName.
 				bool isNotDependencyObject = !TypeMemberCollector.alb(typeof(DependencyObject), itemType);
-				typeDefinitionInfo.CollectionMemberValues = new string[1] { isNotDependencyObject ? itemType.bdf() : TypeMemberCollector.bfs(itemType.bde()) };
+				typeDefinitionInfo.CollectionMemberValues = new string[1] { isNotDependencyObject ? itemType.GetXamlTypeName() : TypeMemberCollector.bfs(itemType.GetClrType()) };
 			}
 		}
 		return typeDefinitionInfo;
@@ -52,8 +52,8 @@ internal static partial class XamlInfoExtensions
 		}
 		return new BaseTypeDefinitionInfo
 		{
-			TypeId = typeMetadata.zr(),
-			BaseTypeIds = typeMetadata.bdh().Select(DelegateCache.SelectTypeId ?? (DelegateCache.SelectTypeId = new Func<TypeMetadata, int>(DelegateCache.Instance.ru))).ToArray()
+			TypeId = typeMetadata.GetId(),
+			BaseTypeIds = typeMetadata.GetBaseTypes().Select(DelegateCache.SelectTypeId ?? (DelegateCache.SelectTypeId = new Func<TypeMetadata, int>(DelegateCache.Instance.ru))).ToArray()
 		};
 	}
 
@@ -70,9 +70,9 @@ internal static partial class XamlInfoExtensions
 			PropertyName = property.ym(),
 			PropertyCategory = property.yn(),
 			PropertyDescription = property.yo(),
-			PropertyTypeId = propertyType.zr(),
-			OwnerTypeId = ownerType.zr(),
-			IsReadOnly = (property.bcx() || propertyType.bdp()),
+			PropertyTypeId = propertyType.GetId(),
+			OwnerTypeId = ownerType.GetId(),
+			IsReadOnly = (property.bcx() || propertyType.HasNoTextForm()),
 			DefaultValueString = property.bda()
 		};
 	}
@@ -83,7 +83,7 @@ internal static partial class XamlInfoExtensions
 		{
 			throw new ArgumentNullException(ResourceStringDecoder.GetString(-1878151434));
 		}
-		TypeMetadata typeMetadata = TypeMetadata.zr(element.GetType());
+		TypeMetadata typeMetadata = TypeMetadata.GetOrCreate(element.GetType());
 		FrameworkElement frameworkElement = element as FrameworkElement;
 		bool hasNewDataContext = false;
 		if (frameworkElement != null)
@@ -107,8 +107,8 @@ internal static partial class XamlInfoExtensions
 				PropertyPath = null
 			},
 			Name = ElementHelper.bci(element),
-			TypeId = typeMetadata.zr(),
-			TypeName = TypeMemberCollector.bfs(typeMetadata.bde()),
+			TypeId = typeMetadata.GetId(),
+			TypeName = TypeMemberCollector.bfs(typeMetadata.GetClrType()),
 			DescendantCount = ElementHelper.vw(element).Take(1001).Count(),
 			SourceInfo = XamlMetadata.GetSourceInfo(element),
 			HasNewDataContext = hasNewDataContext,
