@@ -73,14 +73,14 @@ internal sealed class MemberInfoEntry
         return property != null || getter.GetParameters()[0].ParameterType.IsInstanceOfType(target);
     }
 
-    public string ym()
+    public string GetName()
     {
         return name;
     }
 
-    public void ym(object target, object value)
+    public void SetValue(object target, object value)
     {
-        if (bcx())
+        if (IsReadOnly())
         {
             throw new InvalidOperationException(string.Format("Property {0} is read-only.", name));
         }
@@ -94,22 +94,22 @@ internal sealed class MemberInfoEntry
         }
     }
 
-    public object bdb(object target)
+    public object GetValue(object target)
     {
         return property != null ? property.GetValue(target, null) : getter.Invoke(null, new[] { target });
     }
 
-    public TypeMetadata bcr()
+    public TypeMetadata GetPropertyType()
     {
         return TypeMetadata.FromType(propertyType);
     }
 
-    public DependencyProperty bcv()
+    public DependencyProperty GetDependencyProperty()
     {
         return dependencyProperty;
     }
 
-    public TypeMetadata bcw()
+    public TypeMetadata GetOwnerType()
     {
         return TypeMetadata.FromType(ownerType);
     }
@@ -117,19 +117,19 @@ internal sealed class MemberInfoEntry
     /// <summary>
     /// The category of the property's CategoryAttribute; null when it has none.
     /// </summary>
-    public string yn()
+    public string GetCategory()
     {
         var attribute = GetAttribute<CategoryAttribute>();
         return attribute == null ? null : attribute.Category;
     }
 
-    public string yo()
+    public string GetDescription()
     {
         var attribute = GetAttribute<DescriptionAttribute>();
         return attribute == null ? null : attribute.Description;
     }
 
-    public bool bcx()
+    public bool IsReadOnly()
     {
         if (dependencyProperty != null && dependencyProperty.ReadOnly)
         {
@@ -142,7 +142,7 @@ internal sealed class MemberInfoEntry
     /// The default value of a dependency property as text; null for other properties or a default
     /// without a text form.
     /// </summary>
-    public string bda()
+    public string GetDefaultValueText()
     {
         if (dependencyProperty == null)
         {

@@ -40,12 +40,12 @@ internal sealed partial class ValueSourceHost
 	{
 		foreach (MemberInfoEntry member in TypeMemberCollector.alb(e.GetType(), true))
 		{
-			if (member.bcv() == null || member.bcx())
+			if (member.GetDependencyProperty() == null || member.IsReadOnly())
 			{
 				continue;
 			}
 			System.Windows.DependencyProperty property = GetOrRegisterProperty(member);
-			SetValue(property, e.GetValue(member.bcv()));
+			SetValue(property, e.GetValue(member.GetDependencyProperty()));
 			yield return property;
 		}
 	}

@@ -22,7 +22,7 @@ internal sealed partial class PropertyProvider
 		{
 			members = members.Concat(GetProperties());
 		}
-		foreach (MemberInfoEntry member in DistinctByBase.DistinctBy(members, m => m.ym()))
+		foreach (MemberInfoEntry member in DistinctByBase.DistinctBy(members, m => m.GetName()))
 		{
 			if (!member.AppliesTo(target))
 			{
@@ -31,24 +31,24 @@ internal sealed partial class PropertyProvider
 			object value = null;
 			try
 			{
-				value = member.bdb(target);
+				value = member.GetValue(target);
 			}
 			catch (Exception)
 			{
 			}
 			object localValue = null;
 			DependencyObject dependencyObject = target as DependencyObject;
-			if (dependencyObject != null && member.bcv() != null && !(member.IsAttached() && member.bcw().GetClrType() == typeof(Storyboard) && !(target is Timeline)))
+			if (dependencyObject != null && member.GetDependencyProperty() != null && !(member.IsAttached() && member.GetOwnerType().GetClrType() == typeof(Storyboard) && !(target is Timeline)))
 			{
-				localValue = dependencyObject.ReadLocalValue(member.bcv());
+				localValue = dependencyObject.ReadLocalValue(member.GetDependencyProperty());
 			}
 			bool hasLocalValue = localValue != null && localValue != DependencyProperty.UnsetValue;
 			PropertyValue result;
-			if (!TryBuildPropertyValue(id, member.ym(), value, member.bda(), hasLocalValue, out result))
+			if (!TryBuildPropertyValue(id, member.GetName(), value, member.GetDefaultValueText(), hasLocalValue, out result))
 			{
 				continue;
 			}
-			if (member.bcv() != null)
+			if (member.GetDependencyProperty() != null)
 			{
 				var expression = localValue as BindingExpression;
 				if (expression != null)
@@ -58,7 +58,7 @@ internal sealed partial class PropertyProvider
 				}
 				else if (localValue == DependencyProperty.UnsetValue)
 				{
-					object defaultValue = member.bcv().GetMetadata(dependencyObject).DefaultValue;
+					object defaultValue = member.GetDependencyProperty().GetMetadata(dependencyObject).DefaultValue;
 					if (value != null && !value.Equals(defaultValue))
 					{
 						result.Source = PropertyValueSource.Inherited;
@@ -111,8 +111,8 @@ internal sealed partial class PropertyProvider
 		/// </summary>
 		internal bool qq(MemberInfoEntry member)
 		{
-			var attribute = member.bcw().GetClrType().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
-			return attribute != null && attribute.Name == member.ym();
+			var attribute = member.GetOwnerType().GetClrType().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
+			return attribute != null && attribute.Name == member.GetName();
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ internal sealed partial class PropertyProvider
 	{
 		internal bool qs(MemberInfoEntry member)
 		{
-			return member.ym() == PropertyName;
+			return member.GetName() == PropertyName;
 		}
 	}
 }

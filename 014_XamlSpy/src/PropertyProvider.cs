@@ -31,14 +31,14 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		MemberInfoEntry property = TypeMetadata.GetOrCreate(dependencyObject.GetType()).zs().FirstOrDefault(PredicateCache.PropertyFilter ?? (PredicateCache.PropertyFilter = new Func<MemberInfoEntry, bool>(PredicateCache.Instance.qq)));
 		if (property != null)
 		{
-			return property.ym();
+			return property.GetName();
 		}
 		return null;
 	}
 
 	public override object GetMemberValue(object obj, string member)
 	{
-		return FindProperty(obj, member).bdb(obj);
+		return FindProperty(obj, member).GetValue(obj);
 	}
 
 	public override void SetPropertyValue(object element, string member, string valueString)
@@ -46,10 +46,10 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		MemberInfoEntry propertyMetadata = FindProperty(element, member);
 		// Values for this string, or values listed in the type's standard set, are converted and
 		// assigned directly. Any other value goes to PropertyValueWriter.
-		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.aqd(propertyMetadata.bcr().GetClrType(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
+		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.aqd(propertyMetadata.GetPropertyType().GetClrType(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
 		{
-			object value = ValueSerializerBase.ConvertValue(propertyMetadata.bcr(), valueString);
-			propertyMetadata.ym(element, value);
+			object value = ValueSerializerBase.ConvertValue(propertyMetadata.GetPropertyType(), valueString);
+			propertyMetadata.SetValue(element, value);
 		}
 		else
 		{
@@ -69,11 +69,11 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 			throw new NotSupportedException(ResourceStringDecoder.GetString(-1878152665));
 		}
 		MemberInfoEntry property = FindProperty(element, member);
-		if (property.bcv() == null)
+		if (property.GetDependencyProperty() == null)
 		{
 			throw new NotSupportedException(ResourceStringDecoder.GetString(-1878152232));
 		}
-		dependencyObject.ClearValue(property.bcv());
+		dependencyObject.ClearValue(property.GetDependencyProperty());
 	}
 
 	public MemberInfoEntry FindProperty(object element, string member)

@@ -12,13 +12,13 @@ internal static class PropertyValueWriter
 {
     public static void lc(object target, string propertyName, string text, bool invariant)
     {
-        MemberInfoEntry property = TypeMemberCollector.alb(target.GetType(), true).FirstOrDefault(p => p.ym() == propertyName);
+        MemberInfoEntry property = TypeMemberCollector.alb(target.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
         if (property == null)
         {
             throw new ArgumentException(string.Format("Property {0} not found.", propertyName));
         }
-        TypeConverter converter = TypeDescriptor.GetConverter(property.bcr().GetClrType());
-        property.ym(target, invariant ? converter.ConvertFromInvariantString(text) : converter.ConvertFromString(text));
+        TypeConverter converter = TypeDescriptor.GetConverter(property.GetPropertyType().GetClrType());
+        property.SetValue(target, invariant ? converter.ConvertFromInvariantString(text) : converter.ConvertFromString(text));
     }
 }
 

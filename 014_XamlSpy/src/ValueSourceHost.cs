@@ -17,11 +17,11 @@ internal sealed partial class ValueSourceHost : DependencyObject
 		// Properties are keyed by owner name and property name, so each pair is registered only
 		// once. The registered name gets a new Guid, because dependency-property names must be
 		// unique per owner type.
-		string text = string.Format(CultureInfo.InvariantCulture, ResourceStringDecoder.GetString(-1878153557), p.bcw().GetXamlTypeName(), p.ym());
+		string text = string.Format(CultureInfo.InvariantCulture, ResourceStringDecoder.GetString(-1878153557), p.GetOwnerType().GetXamlTypeName(), p.GetName());
 		if (!registeredProperties.TryGetValue(text, out var value))
 		{
-			string name = string.Format(CultureInfo.InvariantCulture, ResourceStringDecoder.GetString(-1878153557), Guid.NewGuid(), p.ym());
-			Type type = p.bcr().GetClrType();
+			string name = string.Format(CultureInfo.InvariantCulture, ResourceStringDecoder.GetString(-1878153557), Guid.NewGuid(), p.GetName());
+			Type type = p.GetPropertyType().GetClrType();
 			value = DependencyProperty.Register(name, type, typeof(ValueSourceHost), new PropertyMetadata(OnValueChanged));
 			registeredProperties[text] = value;
 		}

@@ -63,17 +63,17 @@ internal static partial class XamlInfoExtensions
 		{
 			throw new ArgumentNullException(ResourceStringDecoder.GetString(-1878151447));
 		}
-		TypeMetadata ownerType = property.bcw();
-		TypeMetadata propertyType = property.bcr();
+		TypeMetadata ownerType = property.GetOwnerType();
+		TypeMetadata propertyType = property.GetPropertyType();
 		return new PropertyDefinitionInfo
 		{
-			PropertyName = property.ym(),
-			PropertyCategory = property.yn(),
-			PropertyDescription = property.yo(),
+			PropertyName = property.GetName(),
+			PropertyCategory = property.GetCategory(),
+			PropertyDescription = property.GetDescription(),
 			PropertyTypeId = propertyType.GetId(),
 			OwnerTypeId = ownerType.GetId(),
-			IsReadOnly = (property.bcx() || propertyType.HasNoTextForm()),
-			DefaultValueString = property.bda()
+			IsReadOnly = (property.IsReadOnly() || propertyType.HasNoTextForm()),
+			DefaultValueString = property.GetDefaultValueText()
 		};
 	}
 

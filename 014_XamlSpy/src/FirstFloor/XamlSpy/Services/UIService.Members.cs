@@ -144,7 +144,7 @@ namespace FirstFloor.XamlSpy.Services {
         /// </summary>
         public PropertyDefinitionInfo[] GetPropertyDefinitions(int[] typeIds) {
             return typeIds.Select(FindType)
-                .SelectMany(type => type.GetProperties().Where(p => p.bcw() == type))
+                .SelectMany(type => type.GetProperties().Where(p => p.GetOwnerType() == type))
                 .Select(XamlInfoExtensions.ToPropertyInfo).ToArray();
         }
 
@@ -159,18 +159,18 @@ namespace FirstFloor.XamlSpy.Services {
 
         public PropertyValueSource[] GetPropertyValueSources(ObjectIdentifier id, string propertyName) {
             var element = FindValue(id) as DependencyObject;
-            MemberInfoEntry property = element == null ? null : TypeMemberCollector.alb(element.GetType(), true).FirstOrDefault(p => p.ym() == propertyName);
-            if (property == null || property.bcv() == null) {
+            MemberInfoEntry property = element == null ? null : TypeMemberCollector.alb(element.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
+            if (property == null || property.GetDependencyProperty() == null) {
                 return new[] { PropertyValueSource.Unknown };
             }
-            object localValue = element.ReadLocalValue(property.bcv());
+            object localValue = element.ReadLocalValue(property.GetDependencyProperty());
             if (localValue is BindingExpressionBase) {
                 return new[] { PropertyValueSource.LocalBinding };
             }
             if (localValue != DependencyProperty.UnsetValue) {
                 return new[] { PropertyValueSource.Local };
             }
-            return new[] { DependencyPropertyHelper.GetValueSource(element, property.bcv()).BaseValueSource == BaseValueSource.Inherited ? PropertyValueSource.Inherited : PropertyValueSource.Unknown };
+            return new[] { DependencyPropertyHelper.GetValueSource(element, property.GetDependencyProperty()).BaseValueSource == BaseValueSource.Inherited ? PropertyValueSource.Inherited : PropertyValueSource.Unknown };
         }
 
         public PropertyValue[] SetPropertyValue(ObjectIdentifier id, string propertyName, string value, bool includeAttached) {
