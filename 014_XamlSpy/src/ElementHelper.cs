@@ -21,7 +21,7 @@ internal static class ElementHelper
     /// <summary>
     /// The children: a popup's child, or the visual children.
     /// </summary>
-    public static IEnumerable<DependencyObject> vt(DependencyObject element)
+    public static IEnumerable<DependencyObject> GetTreeChildren(DependencyObject element)
     {
         var popup = element as Popup;
         if (popup != null)
@@ -59,14 +59,14 @@ internal static class ElementHelper
     /// <summary>
     /// The descendants, depth first, each before its children; the element itself is left out.
     /// </summary>
-    public static IEnumerable<DependencyObject> vw(DependencyObject element)
+    public static IEnumerable<DependencyObject> GetDescendants(DependencyObject element)
     {
-        var pending = new Stack<DependencyObject>(vt(element).Reverse());
+        var pending = new Stack<DependencyObject>(GetTreeChildren(element).Reverse());
         while (pending.Count > 0)
         {
             DependencyObject current = pending.Pop();
             yield return current;
-            foreach (DependencyObject child in vt(current).Reverse())
+            foreach (DependencyObject child in GetTreeChildren(current).Reverse())
             {
                 pending.Push(child);
             }
@@ -76,7 +76,7 @@ internal static class ElementHelper
     /// <summary>
     /// The ancestors, nearest first; the element itself is left out.
     /// </summary>
-    public static IEnumerable<DependencyObject> bck(DependencyObject element)
+    public static IEnumerable<DependencyObject> GetAncestors(DependencyObject element)
     {
         DependencyObject current = GetParent(element);
         while (current != null)
@@ -97,13 +97,13 @@ internal static class ElementHelper
     /// </summary>
     public static IEnumerable<DependencyObject> GetAllLoadedRoots(DependencyObject root)
     {
-        return new[] { root }.Concat(vw(root));
+        return new[] { root }.Concat(GetDescendants(root));
     }
 
     /// <summary>
     /// The object's id; the same object always gets the same id.
     /// </summary>
-    public static Guid vr(DependencyObject element)
+    public static Guid GetId(DependencyObject element)
     {
         lock (objects)
         {
@@ -130,7 +130,7 @@ internal static class ElementHelper
         }
     }
 
-    public static string bci(DependencyObject element)
+    public static string GetName(DependencyObject element)
     {
         var frameworkElement = element as FrameworkElement;
         if (frameworkElement != null)
@@ -144,7 +144,7 @@ internal static class ElementHelper
     /// <summary>
     /// True for a visual that is shown in a window or popup of the app.
     /// </summary>
-    public static bool bcm(DependencyObject element)
+    public static bool HasPresentationSource(DependencyObject element)
     {
         var visual = element as Visual;
         return visual != null && PresentationSource.FromVisual(visual) != null;

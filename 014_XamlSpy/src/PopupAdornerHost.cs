@@ -201,7 +201,7 @@ sealed partial class PopupAdornerHost : IDisposable
         Window owner = GetWindow();
         if (null != owner)
         {
-            return ElementHelper.vt(owner).OfType<FrameworkElement>().FirstOrDefault();
+            return ElementHelper.GetTreeChildren(owner).OfType<FrameworkElement>().FirstOrDefault();
         }
         return PresentationSource.CurrentSources.OfType<PresentationSource>().Where(e => e.RootVisual is FrameworkElement).Select(e => (FrameworkElement)e.RootVisual).FirstOrDefault();
     }
@@ -289,17 +289,17 @@ sealed partial class PopupAdornerHost : IDisposable
                 AdornerLayer adorningLayer = AdornerLayer.GetAdornerLayer(value);
                 if (null == adorningLayer)
                 {
-                    AdornerDecorator decorator = ElementHelper.vw(value).OfType<AdornerDecorator>().FirstOrDefault();
+                    AdornerDecorator decorator = ElementHelper.GetDescendants(value).OfType<AdornerDecorator>().FirstOrDefault();
                     if (null != decorator)
                     {
-                        adornedElement = ElementHelper.vw(decorator).OfType<FrameworkElement>().FirstOrDefault();
+                        adornedElement = ElementHelper.GetDescendants(decorator).OfType<FrameworkElement>().FirstOrDefault();
                         adorningLayer = decorator.AdornerLayer;
                     }
                 }
                 if (null != adorningLayer)
                 {
                     frameworkAdorner = new FrameworkElementAdorner(cueGrid, adornedElement);
-                    adornerDecorator = ElementHelper.bck(adorningLayer).OfType<AdornerDecorator>().FirstOrDefault();
+                    adornerDecorator = ElementHelper.GetAncestors(adorningLayer).OfType<AdornerDecorator>().FirstOrDefault();
                     adorningLayer.Add(frameworkAdorner);
                     AutomationProperties.SetAutomationId(frameworkAdorner, hostId);
                 }

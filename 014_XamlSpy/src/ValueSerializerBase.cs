@@ -113,7 +113,7 @@ abstract class ValueSerializerBase : IPropertyValueReader
         {
             // UI elements that pass this check show only their type name, so they are not exposed
             // as navigable objects.
-            if (dependencyObject is UIElement && ElementHelper.bcm(dependencyObject))
+            if (dependencyObject is UIElement && ElementHelper.HasPresentationSource(dependencyObject))
             {
                 TypeMetadata typeMetadata = TypeMetadata.GetOrCreate(value.GetType());
                 result.Value = typeMetadata.GetXamlTypeName();

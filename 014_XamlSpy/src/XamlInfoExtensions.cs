@@ -90,7 +90,7 @@ internal static partial class XamlInfoExtensions
 		{
 			object dataContext = frameworkElement.DataContext;
 			object parentDataContext = null;
-			FrameworkElement parent = ElementHelper.bck(element).OfType<FrameworkElement>().FirstOrDefault();
+			FrameworkElement parent = ElementHelper.GetAncestors(element).OfType<FrameworkElement>().FirstOrDefault();
 			if (parent != null)
 			{
 				parentDataContext = parent.DataContext;
@@ -103,13 +103,13 @@ internal static partial class XamlInfoExtensions
 		{
 			Id = new ObjectIdentifier
 			{
-				DependencyId = ElementHelper.vr(element),
+				DependencyId = ElementHelper.GetId(element),
 				PropertyPath = null
 			},
-			Name = ElementHelper.bci(element),
+			Name = ElementHelper.GetName(element),
 			TypeId = typeMetadata.GetId(),
 			TypeName = TypeMemberCollector.bfs(typeMetadata.GetClrType()),
-			DescendantCount = ElementHelper.vw(element).Take(1001).Count(),
+			DescendantCount = ElementHelper.GetDescendants(element).Take(1001).Count(),
 			SourceInfo = XamlMetadata.GetSourceInfo(element),
 			HasNewDataContext = hasNewDataContext,
 			IsWindowWithOwnDispatcher = (element is Window && Application.Current != null && element.Dispatcher != Application.Current.Dispatcher)

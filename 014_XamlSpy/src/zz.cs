@@ -277,7 +277,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         var element = this.GetTarget();
         // The polygon is only redrawn when the transformed corner points differ from the drawn
         // ones, because LayoutUpdated fires often and redrawing rebuilds every canvas child.
-        if (element != null && ElementHelper.bcm(element) && this.selectionPolygon != null) {
+        if (element != null && ElementHelper.HasPresentationSource(element) && this.selectionPolygon != null) {
             Rect bounds;
             var points = this.GetTargetPoints(element, out bounds);
             // Points are compared exactly, so any sub-pixel movement also triggers a redraw.
@@ -378,7 +378,7 @@ internal sealed class SelectionOverlay : AdornerBase {
             if (selectionSettings.ShowTooltip) {
                 var filePath = XamlMetadata.GetSourceInfo(element);
                 text = element.GetType().Name;
-                var name = ElementHelper.bci(element);
+                var name = ElementHelper.GetName(element);
                 if (!string.IsNullOrEmpty(name)) {
                     text = $"{text}, {name}";
                 }
@@ -519,7 +519,7 @@ internal sealed class SelectionOverlay : AdornerBase {
 
         // An empty point list and empty bounds are returned when the element or the host root is
         // unusable; ShowSelection then draws an empty polygon.
-        if (!ElementHelper.bcm(element) || this.ob().GetElement() == null) {
+        if (!ElementHelper.HasPresentationSource(element) || this.ob().GetElement() == null) {
             bounds = new Rect();
             return q;
         }

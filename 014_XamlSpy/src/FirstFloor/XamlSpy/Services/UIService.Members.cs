@@ -57,7 +57,7 @@ namespace FirstFloor.XamlSpy.Services {
         }
 
         private void RaiseElementSelected(DependencyObject element) {
-            var path = new[] { element }.Concat(ElementHelper.bck(element)).Select(ElementHelper.vr).ToArray();
+            var path = new[] { element }.Concat(ElementHelper.GetAncestors(element)).Select(ElementHelper.GetId).ToArray();
             RegistrationClient client = ClientRegistration.GetInstance().GetClient();
             client.InvokeCallbacks(client.GetClientIds(), ServiceNames.UICallback, RpcNames.OnElementSelected, new object[] { client.GetClientId(), path });
         }
@@ -77,7 +77,7 @@ namespace FirstFloor.XamlSpy.Services {
         }
 
         public ObjectInfo[] GetChildren(Guid id) {
-            return ElementHelper.vt(FindObject(id)).Select(XamlInfoExtensions.ToObjectInfo).ToArray();
+            return ElementHelper.GetTreeChildren(FindObject(id)).Select(XamlInfoExtensions.ToObjectInfo).ToArray();
         }
 
         /// <summary>
