@@ -38,7 +38,7 @@ internal sealed partial class ValueSourceHost
 	/// </summary>
 	private System.Collections.Generic.IEnumerable<System.Windows.DependencyProperty> bca(System.Windows.FrameworkElement e)
 	{
-		foreach (MemberInfoEntry member in TypeMemberCollector.alb(e.GetType(), true))
+		foreach (MemberInfoEntry member in TypeMemberCollector.GetMembers(e.GetType(), true))
 		{
 			if (member.GetDependencyProperty() == null || member.IsReadOnly())
 			{

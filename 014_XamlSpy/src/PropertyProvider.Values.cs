@@ -17,7 +17,7 @@ internal sealed partial class PropertyProvider
 	/// </summary>
 	public override IEnumerable<PropertyValue> GetPropertyValues(ObjectIdentifier id, object target, bool includeAttached)
 	{
-		IEnumerable<MemberInfoEntry> members = TypeMemberCollector.alb(target.GetType(), false);
+		IEnumerable<MemberInfoEntry> members = TypeMemberCollector.GetMembers(target.GetType(), false);
 		if (includeAttached && target is UIElement)
 		{
 			members = members.Concat(GetProperties());

@@ -19,7 +19,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 			List<MemberInfoEntry> metadataList = new List<MemberInfoEntry>();
 			foreach (Type type in bbv())
 			{
-				metadataList.AddRange(TypeMemberCollector.alb(type));
+				metadataList.AddRange(TypeMemberCollector.GetAttachedMembers(type));
 			}
 			allProperties = metadataList.ToArray();
 		}
@@ -82,7 +82,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		filter.PropertyName = member;
 		// Names containing this text are looked up across all collected properties, for example
 		// attached ones. Other names are looked up only on the element's own type.
-		IEnumerable<MemberInfoEntry> enumerable = ((!filter.PropertyName.Contains(ResourceStringDecoder.GetString(-1878152299))) ? TypeMemberCollector.alb(element.GetType(), true) : GetProperties());
+		IEnumerable<MemberInfoEntry> enumerable = ((!filter.PropertyName.Contains(ResourceStringDecoder.GetString(-1878152299))) ? TypeMemberCollector.GetMembers(element.GetType(), true) : GetProperties());
 		MemberInfoEntry property = enumerable.FirstOrDefault(new Func<MemberInfoEntry, bool>(filter.qs));
 		if (property == null)
 		{

@@ -4,12 +4,12 @@ using FirstFloor.XamlSpy;
 
 internal static partial class TypeMemberCollector
 {
-    public static IEnumerable<MemberInfoEntry> alb(Type type)
+    public static IEnumerable<MemberInfoEntry> GetAttachedMembers(Type type)
     {
         return GetAssemblyMembers(type);
     }
 
-    public static IEnumerable<MemberInfoEntry> alb(Type type, bool propertiesOnly)
+    public static IEnumerable<MemberInfoEntry> GetMembers(Type type, bool propertiesOnly)
     {
         return GetHierarchyMembers(type, propertiesOnly);
     }
@@ -17,7 +17,7 @@ internal static partial class TypeMemberCollector
     /// <summary>
     /// True when values of the given type are also of baseType.
     /// </summary>
-    public static bool alb(Type baseType, TypeMetadata type)
+    public static bool IsAssignableFrom(Type baseType, TypeMetadata type)
     {
         return baseType.IsAssignableFrom(type.GetClrType());
     }
@@ -26,7 +26,7 @@ internal static partial class TypeMemberCollector
     /// The name as C# writes it, without namespace: "List&lt;String&gt;" for a generic type
     /// (TypeClassExtensions.GetDisplayName, which 005 builds).
     /// </summary>
-    public static string bfs(Type type)
+    public static string GetCSharpName(Type type)
     {
         return type.GetDisplayName(false);
     }
@@ -35,7 +35,7 @@ internal static partial class TypeMemberCollector
     /// True when an item of the type can be created: a public class with a public parameterless
     /// constructor.
     /// </summary>
-    public static bool bfu(Type type)
+    public static bool IsCreatable(Type type)
     {
         return type.IsVisible && type.CanInstantiate();
     }

@@ -93,9 +93,9 @@ internal sealed class TypeMetadata
             .Any(a => a.XmlNamespace == PresentationXmlns && a.ClrNamespace == type.Namespace);
         if (isPresentationType)
         {
-            return TypeMemberCollector.bfs(type);
+            return TypeMemberCollector.GetCSharpName(type);
         }
-        return string.Format("clr-namespace:{0};assembly={1}:{2}", type.Namespace, type.Assembly.GetName().Name, TypeMemberCollector.bfs(type));
+        return string.Format("clr-namespace:{0};assembly={1}:{2}", type.Namespace, type.Assembly.GetName().Name, TypeMemberCollector.GetCSharpName(type));
     }
 
     public bool IsNullable()

@@ -12,7 +12,7 @@ internal static class PropertyValueWriter
 {
     public static void lc(object target, string propertyName, string text, bool invariant)
     {
-        MemberInfoEntry property = TypeMemberCollector.alb(target.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
+        MemberInfoEntry property = TypeMemberCollector.GetMembers(target.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
         if (property == null)
         {
             throw new ArgumentException(string.Format("Property {0} not found.", propertyName));

@@ -164,7 +164,7 @@ abstract class ValueSerializerBase : IPropertyValueReader
         // the CLR type.
         if (typeMetadata.IsDependencyObject() || typeName.StartsWith("clr-namespace:") || typeName.StartsWith("UnknownObject "))
         {
-            typeName = TypeMemberCollector.bfs(typeMetadata.GetClrType());
+            typeName = TypeMemberCollector.GetCSharpName(typeMetadata.GetClrType());
         }
         return new ObjectInfo()
         {

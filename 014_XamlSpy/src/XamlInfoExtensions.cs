@@ -14,7 +14,7 @@ internal static partial class XamlInfoExtensions
 		TypeDefinitionInfo typeDefinitionInfo = new TypeDefinitionInfo
 		{
 			TypeId = typeMetadata.GetId(),
-			TypeName = TypeMemberCollector.bfs(typeMetadata.GetClrType()),
+			TypeName = TypeMemberCollector.GetCSharpName(typeMetadata.GetClrType()),
 			CollectionType = typeMetadata.GetCollectionType(),
 			IsDependencyObject = typeMetadata.IsDependencyObject(),
 			IsNullable = typeMetadata.IsNullable(),
@@ -33,12 +33,12 @@ internal static partial class XamlInfoExtensions
 			{
 				typeDefinitionInfo.CollectionMemberValues = collectionValues.HandledTypeNames;
 			}
-			if (typeDefinitionInfo.CollectionMemberValues == null && TypeMemberCollector.bfu(itemType.GetClrType()))
+			if (typeDefinitionInfo.CollectionMemberValues == null && TypeMemberCollector.IsCreatable(itemType.GetClrType()))
 			{
 				// For dependency-object item types this uses the formatted type name. Other item
 				// types use GetXamlTypeName.
-				bool isNotDependencyObject = !TypeMemberCollector.alb(typeof(DependencyObject), itemType);
-				typeDefinitionInfo.CollectionMemberValues = new string[1] { isNotDependencyObject ? itemType.GetXamlTypeName() : TypeMemberCollector.bfs(itemType.GetClrType()) };
+				bool isNotDependencyObject = !TypeMemberCollector.IsAssignableFrom(typeof(DependencyObject), itemType);
+				typeDefinitionInfo.CollectionMemberValues = new string[1] { isNotDependencyObject ? itemType.GetXamlTypeName() : TypeMemberCollector.GetCSharpName(itemType.GetClrType()) };
 			}
 		}
 		return typeDefinitionInfo;
@@ -108,7 +108,7 @@ internal static partial class XamlInfoExtensions
 			},
 			Name = ElementHelper.GetName(element),
 			TypeId = typeMetadata.GetId(),
-			TypeName = TypeMemberCollector.bfs(typeMetadata.GetClrType()),
+			TypeName = TypeMemberCollector.GetCSharpName(typeMetadata.GetClrType()),
 			DescendantCount = ElementHelper.GetDescendants(element).Take(1001).Count(),
 			SourceInfo = XamlMetadata.GetSourceInfo(element),
 			HasNewDataContext = hasNewDataContext,

@@ -159,7 +159,7 @@ namespace FirstFloor.XamlSpy.Services {
 
         public PropertyValueSource[] GetPropertyValueSources(ObjectIdentifier id, string propertyName) {
             var element = FindValue(id) as DependencyObject;
-            MemberInfoEntry property = element == null ? null : TypeMemberCollector.alb(element.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
+            MemberInfoEntry property = element == null ? null : TypeMemberCollector.GetMembers(element.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
             if (property == null || property.GetDependencyProperty() == null) {
                 return new[] { PropertyValueSource.Unknown };
             }
