@@ -21,7 +21,7 @@ internal static class CollectionValueLookup
         { typeof(Guid), new GuidConverter() },
     };
 
-    public static bool aqd(Type type, out StandardValueSet converter)
+    public static bool TryGetConverter(Type type, out StandardValueSet converter)
     {
         lock (converters)
         {
@@ -38,11 +38,11 @@ internal static class CollectionValueLookup
     /// <summary>
     /// The text of a value whose type has a converter; false for other values.
     /// </summary>
-    public static bool aqd(object value, out string text)
+    public static bool TryConvertToString(object value, out string text)
     {
         StandardValueSet converter;
         text = null;
-        return value != null && aqd(value.GetType(), out converter) && converter.TryConvertToString(value, out text);
+        return value != null && TryGetConverter(value.GetType(), out converter) && converter.TryConvertToString(value, out text);
     }
 }
 

@@ -150,7 +150,7 @@ internal sealed class MemberInfoEntry
         }
         string text;
         object value = dependencyProperty.GetMetadata(ownerType).DefaultValue;
-        return value != null && CollectionValueLookup.aqd(value, out text) ? text : null;
+        return value != null && CollectionValueLookup.TryConvertToString(value, out text) ? text : null;
     }
 
     private T GetAttribute<T>() where T : Attribute

@@ -46,7 +46,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		MemberInfoEntry propertyMetadata = FindProperty(element, member);
 		// Values for this string, or values listed in the type's standard set, are converted and
 		// assigned directly. Any other value goes to PropertyValueWriter.
-		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.aqd(propertyMetadata.GetPropertyType().GetClrType(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
+		if (valueString == ResourceStringDecoder.GetString(-1878153516) || (CollectionValueLookup.TryGetConverter(propertyMetadata.GetPropertyType().GetClrType(), out StandardValueSet collection) && collection.HandledTypeNames != null && collection.HandledTypeNames.Contains(valueString)))
 		{
 			object value = ValueSerializerBase.ConvertValue(propertyMetadata.GetPropertyType(), valueString);
 			propertyMetadata.SetValue(element, value);

@@ -137,7 +137,7 @@ internal sealed class TypeMetadata
     public IEnumerable<string> GetStandardValues()
     {
         StandardValueSet values;
-        if (CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out values))
+        if (CollectionValueLookup.TryGetConverter(IsNullable() ? GetNullableUnderlyingType() : type, out values))
         {
             return values.HandledTypeNames;
         }
@@ -147,7 +147,7 @@ internal sealed class TypeMetadata
     public bool GetStandardValuesExclusive()
     {
         StandardValueSet values;
-        return CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out values) && values.SupportsStandardValuesSet;
+        return CollectionValueLookup.TryGetConverter(IsNullable() ? GetNullableUnderlyingType() : type, out values) && values.SupportsStandardValuesSet;
     }
 
     /// <summary>
@@ -182,7 +182,7 @@ internal sealed class TypeMetadata
     public bool HasNoTextForm()
     {
         StandardValueSet converter;
-        return type != typeof(object) && !CollectionValueLookup.aqd(IsNullable() ? GetNullableUnderlyingType() : type, out converter);
+        return type != typeof(object) && !CollectionValueLookup.TryGetConverter(IsNullable() ? GetNullableUnderlyingType() : type, out converter);
     }
 
     /// <summary>

@@ -96,7 +96,7 @@ abstract class ValueSerializerBase : IPropertyValueReader
 
         // Values that have a text form become plain strings; everything else becomes an object
         // description under a child identifier.
-        if (CollectionValueLookup.aqd(value, out simpleText))
+        if (CollectionValueLookup.TryConvertToString(value, out simpleText))
         {
             if (!showComplex && simpleText == compareValue)
             {
@@ -197,7 +197,7 @@ abstract class ValueSerializerBase : IPropertyValueReader
             return text;
         }
         StandardValueSet converter;
-        if (!CollectionValueLookup.aqd(targetType, out converter))
+        if (!CollectionValueLookup.TryGetConverter(targetType, out converter))
         {
             throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "No type converter available for {0}.", typeMetadata.GetXamlTypeName()));
         }

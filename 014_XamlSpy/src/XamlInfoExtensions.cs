@@ -29,7 +29,7 @@ internal static partial class XamlInfoExtensions
 		TypeMetadata itemType = typeMetadata.GetItemType();
 		if (itemType != null)
 		{
-			if (CollectionValueLookup.aqd(itemType.GetClrType(), out StandardValueSet collectionValues))
+			if (CollectionValueLookup.TryGetConverter(itemType.GetClrType(), out StandardValueSet collectionValues))
 			{
 				typeDefinitionInfo.CollectionMemberValues = collectionValues.HandledTypeNames;
 			}
