@@ -27,22 +27,22 @@ internal abstract class AdornerBase
         container.SizeChanged += (sender, e) => OnRefresh();
     }
 
-    public Grid bbe()
+    public Grid GetContainer()
     {
         return container;
     }
 
-    public Size bbf()
+    public Size GetHostSize()
     {
         return host.GetSize();
     }
 
-    public bool bbg()
+    public bool IsShown()
     {
         return container.Visibility == Visibility.Visible;
     }
 
-    public PopupAdornerHost ob()
+    public PopupAdornerHost GetHost()
     {
         return host;
     }
@@ -50,7 +50,7 @@ internal abstract class AdornerBase
     /// <summary>
     /// Hides the layer, or shows it again.
     /// </summary>
-    public void ob(bool hidden)
+    public void SetHidden(bool hidden)
     {
         container.Visibility = hidden ? Visibility.Collapsed : Visibility.Visible;
         OnRefresh();
@@ -73,19 +73,19 @@ internal sealed class bs : AdornerBase
     {
         tab = new TabControl { VerticalAlignment = VerticalAlignment.Top, Width = 24, Height = 24 };
         tab.Click += OnTabClick;
-        bbe().Children.Add(tab);
+        GetContainer().Children.Add(tab);
         // Only the default host, the one of the main window, has a tab.
-        ob(!isDefaultHost);
+        SetHidden(!isDefaultHost);
     }
 
     private void OnTabClick(object sender, EventArgs e)
     {
         if (!ClientRegistration.GetInstance().IsRegistered())
         {
-            ob().GetHoverLayer().AddMessage("No connection with XAML Spy.", true, new RelayCommand[0]);
+            GetHost().GetHoverLayer().AddMessage("No connection with XAML Spy.", true, new RelayCommand[0]);
             return;
         }
-        ob().GetHoverLayer().AddMessage(null, false, ob().GetEventRouter().GetCommands());
+        GetHost().GetHoverLayer().AddMessage(null, false, GetHost().GetEventRouter().GetCommands());
     }
 }
 
@@ -117,11 +117,11 @@ internal sealed class Palette : AdornerBase
         elementBottom = new RulerMarker(elementTop, false, false);
         pointerX.Background = pointerY.Background = Colors.Red;
         var background = new SolidColorBrush(Color.FromArgb(0xff, 0xf7, 0xff, 0xa8));
-        bbe().IsHitTestVisible = false;
-        bbe().Children.Add(new Rectangle { Fill = background, HorizontalAlignment = HorizontalAlignment.Left, Width = RulerWidth });
-        bbe().Children.Add(new Rectangle { Fill = background, VerticalAlignment = VerticalAlignment.Top, Height = RulerWidth });
-        bbe().Children.Add(left);
-        bbe().Children.Add(top);
+        GetContainer().IsHitTestVisible = false;
+        GetContainer().Children.Add(new Rectangle { Fill = background, HorizontalAlignment = HorizontalAlignment.Left, Width = RulerWidth });
+        GetContainer().Children.Add(new Rectangle { Fill = background, VerticalAlignment = VerticalAlignment.Top, Height = RulerWidth });
+        GetContainer().Children.Add(left);
+        GetContainer().Children.Add(top);
         top.Markers.Add(pointerX);
         top.Markers.Add(elementLeft);
         top.Markers.Add(elementRight);
@@ -129,21 +129,21 @@ internal sealed class Palette : AdornerBase
         left.Markers.Add(elementTop);
         left.Markers.Add(elementBottom);
         // The rulers are shown by command.
-        ob(true);
+        SetHidden(true);
     }
 
     protected override void OnRefresh()
     {
-        left.Height = Math.Max(0, bbf().Height);
-        top.Width = Math.Max(0, bbf().Width);
+        left.Height = Math.Max(0, GetHostSize().Height);
+        top.Width = Math.Max(0, GetHostSize().Width);
     }
 
     /// <summary>
     /// Moves the markers to the pointer and to the bounds of the element under it.
     /// </summary>
-    public void kn(Point position, FrameworkElement element)
+    public void MoveMarkers(Point position, FrameworkElement element)
     {
-        if (!bbg())
+        if (!IsShown())
         {
             return;
         }
@@ -152,7 +152,7 @@ internal sealed class Palette : AdornerBase
         if (element != null)
         {
             Rect bounds;
-            ob().GetSelectionLayer().GetTargetPoints(element, out bounds);
+            GetHost().GetSelectionLayer().GetTargetPoints(element, out bounds);
             SetMarker(elementLeft, bounds.Left);
             SetMarker(elementRight, bounds.Right);
             SetMarker(elementTop, bounds.Top);
@@ -183,7 +183,7 @@ internal sealed class cf : AdornerBase
     {
         label = new Border { Background = new SolidColorBrush(Color.FromArgb(0xcc, 0x33, 0x99, 0xff)), Child = text, Visibility = Visibility.Collapsed };
         canvas.Children.Add(label);
-        bbe().Children.Add(canvas);
+        GetContainer().Children.Add(canvas);
     }
 
     /// <summary>
@@ -195,31 +195,31 @@ internal sealed class cf : AdornerBase
         label.Visibility = Visibility.Collapsed;
     }
 
-    public void vf(Point position, FrameworkElement element)
+    public void MoveTo(Point position, FrameworkElement element)
     {
         lastPosition = position;
         Place();
     }
 
-    public void vf(bool visible)
+    public void SetVisible(bool visible)
     {
         label.Visibility = visible && !string.IsNullOrEmpty(text.Text) ? Visibility.Visible : Visibility.Collapsed;
     }
 
-    public void vf(string hint)
+    public void ShowHint(string hint)
     {
         text.Text = hint;
-        vf(true);
+        SetVisible(true);
         Place();
     }
 
     /// <summary>
     /// Shows the label where the pointer was last seen, without its hint.
     /// </summary>
-    public void vh()
+    public void ShowPosition()
     {
         text.Text = string.Format(CultureInfo.InvariantCulture, "{0}, {1}", Math.Round(lastPosition.X), Math.Round(lastPosition.Y));
-        vf(true);
+        SetVisible(true);
         Place();
     }
 
@@ -243,7 +243,7 @@ internal sealed class hk : AdornerBase
     public hk(PopupAdornerHost host)
         : base(host)
     {
-        bbe().Children.Add(messages);
+        GetContainer().Children.Add(messages);
     }
 
     public void ClearMessages()
@@ -273,7 +273,7 @@ internal sealed class hk : AdornerBase
     /// <summary>
     /// Adds the message of a notice by its name.
     /// </summary>
-    public void aqf(string notice, bool isError, RelayCommand[] commands)
+    public void AddNotice(string notice, bool isError, RelayCommand[] commands)
     {
         AddMessage(Messages.GetNotice(notice), isError, commands);
     }
@@ -300,10 +300,10 @@ internal sealed class hf
 
     private static void Toggle(AdornerBase layer)
     {
-        layer.ob(layer.bbg());
+        layer.SetHidden(layer.IsShown());
     }
 
-    public RelayCommand apo()
+    public RelayCommand GetSelectElementCommand()
     {
         return selectElement;
     }
@@ -316,7 +316,7 @@ internal sealed class hf
     /// <summary>
     /// True when the key ran a command.
     /// </summary>
-    public bool apf(Key key)
+    public bool TryExecuteKey(Key key)
     {
         if (Keyboard.Modifiers != (ModifierKeys.Control | ModifierKeys.Shift))
         {

@@ -94,11 +94,11 @@ sealed partial class PopupAdornerHost : IDisposable
         {
             type.InvokeMember("FreezeFrameworkTemplates", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.InvokeMethod, null, null, new object[] { grid, true });
         }
-        grid.Children.Add(cueLayer.bbe());
-        grid.Children.Add(pointerLayer.bbe());
-        grid.Children.Add(selectionLayer.bbe());
-        grid.Children.Add(hoverLayer.bbe());
-        grid.Children.Add(keyLayer.bbe());
+        grid.Children.Add(cueLayer.GetContainer());
+        grid.Children.Add(pointerLayer.GetContainer());
+        grid.Children.Add(selectionLayer.GetContainer());
+        grid.Children.Add(hoverLayer.GetContainer());
+        grid.Children.Add(keyLayer.GetContainer());
         return grid;
     }
 
@@ -437,8 +437,8 @@ sealed partial class PopupAdornerHost : IDisposable
         {
             return;
         }
-        pointerLayer.kn(windowPoint, root);
-        hoverLayer.vf(windowPoint, root);
+        pointerLayer.MoveMarkers(windowPoint, root);
+        hoverLayer.MoveTo(windowPoint, root);
         selectionLayer.SelectIfEnabled(windowPoint, root);
     }
 
@@ -448,7 +448,7 @@ sealed partial class PopupAdornerHost : IDisposable
         {
             return false;
         }
-        return FeatureGate.aax() && eventRouter.apf(key);
+        return FeatureGate.aax() && eventRouter.TryExecuteKey(key);
     }
 
     #endregion Methods.

@@ -49,10 +49,10 @@ internal sealed class SelectionOverlay : AdornerBase {
         this.canvas.MouseLeftButtonDown += this.OnCanvasMouseLeftButtonDown;
         this.canvas.MouseMove += this.OnCanvasMouseMove;
 
-        this.bbe().Children.Add(this.canvas);
+        this.GetContainer().Children.Add(this.canvas);
 
         // be sure we are hidden in the beginning
-        this.ob(true);
+        this.SetHidden(true);
     }
 
     /// <summary>
@@ -110,7 +110,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         // for a Popup the hit test runs on its Child, because the Popup itself has no visual
         // content in the host tree. The roots are the host's element and its popups.
         return (
-            from e in this.ob().GetElements(true)
+            from e in this.GetHost().GetElements(true)
             select new { E = e, Popup = e as Popup }).Reverse().Select(e => e.Popup == null ? e.E : e.Popup.Child);
     }
 
@@ -206,12 +206,12 @@ internal sealed class SelectionOverlay : AdornerBase {
             this.canvas.Background = new SolidColorBrush(Colors.Transparent);
 
             // show the indicator at last position
-            this.ob().GetKeyLayer().vh();
+            this.GetHost().GetKeyLayer().ShowPosition();
         }
         else {
-            this.ob().GetKeyLayer().vf(false);
+            this.GetHost().GetKeyLayer().SetVisible(false);
             // The key layer is cleared first and then given the picking hint text.
-            this.ob().GetKeyLayer().vf(ResourceStringDecoder.GetString(-1878163109));
+            this.GetHost().GetKeyLayer().ShowHint(ResourceStringDecoder.GetString(-1878163109));
             this.canvas.IsHitTestVisible = true;
             // An alpha of 1 keeps the canvas visually clear but gives it a non-null brush, which
             // WPF needs before the canvas receives mouse events; a Transparent brush here would
@@ -228,7 +228,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         var element = this.HitTestAt(position);
         if (element != null) {
             // Elements that are not hit leave the current selection unchanged.
-            this.GetUIService().avm(this.ob(), element, true);
+            this.GetUIService().avm(this.GetHost(), element, true);
         }
     }
 
@@ -270,7 +270,7 @@ internal sealed class SelectionOverlay : AdornerBase {
     /// Called when the target element is layouted.
     /// </summary>
     private void OnTargetLayoutUpdated(object sender, EventArgs e) {
-        if (!this.bbg()) {
+        if (!this.IsShown()) {
             return;
         }
 
@@ -315,7 +315,7 @@ internal sealed class SelectionOverlay : AdornerBase {
 
             // defocus others
             foreach (var service in PopupAdornerHost.EnumerateAll()) {
-                if (service != this.ob()) {
+                if (service != this.GetHost()) {
                     service.GetSelectionLayer().SetTarget(null);
                 }
             }
@@ -363,7 +363,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         // never remain; with a null element the overlay ends up empty.
         this.canvas.Children.Clear();
 
-        if (this.bbg() && element != null) {
+        if (this.IsShown() && element != null) {
             var selectionSettings = this.GetUIService().avm();
             String text;
             double textWidth, textHeight;
@@ -422,13 +422,13 @@ internal sealed class SelectionOverlay : AdornerBase {
                 arrowStartY = noMercyBounds.Bottom;
 
                 // hit bottom?
-                if (y + textHeight > this.bbf().Height) {
+                if (y + textHeight > this.GetHostSize().Height) {
                     arrowStartY = noMercyBounds.Top;
                     y = Math.Max(0, noMercyBounds.Top - 25 - textHeight);
                 }
 
                 // hit right?
-                if (x + textWidth > this.bbf().Width) {
+                if (x + textWidth > this.GetHostSize().Width) {
                     // If it would pass the right edge, it moves to the element's left; the arrow
                     // starts at the left edge only when the label's centre lies left of the
                     // element.
@@ -519,7 +519,7 @@ internal sealed class SelectionOverlay : AdornerBase {
 
         // An empty point list and empty bounds are returned when the element or the host root is
         // unusable; ShowSelection then draws an empty polygon.
-        if (!ElementHelper.HasPresentationSource(element) || this.ob().GetElement() == null) {
+        if (!ElementHelper.HasPresentationSource(element) || this.GetHost().GetElement() == null) {
             bounds = new Rect();
             return q;
         }
@@ -531,10 +531,10 @@ internal sealed class SelectionOverlay : AdornerBase {
 
         try {
             // convert the points to the top level
-            var root = this.ob().GetElement();
+            var root = this.GetHost().GetElement();
             // The adorner decorator is preferred as the coordinate root when present, so points
             // match the layer the canvas lives in.
-            root = this.ob().GetAdornerDecorator() ?? root;
+            root = this.GetHost().GetAdornerDecorator() ?? root;
             // TransformToVisual throws when the element and root share no common ancestor; the
             // catch below turns that into empty bounds while keeping any points already added.
             var transform = element.TransformToVisual(root);
@@ -862,7 +862,7 @@ internal sealed partial class ClientRegistration {
             url = "premium-downgraded";
         }
 
-        PopupAdornerHost.GetDefault().GetHoverLayer().aqf(url, true, new RelayCommand[] { PopupAdornerHost.GetDefault().GetEventRouter().apo() });
+        PopupAdornerHost.GetDefault().GetHoverLayer().AddNotice(url, true, new RelayCommand[] { PopupAdornerHost.GetDefault().GetEventRouter().GetSelectElementCommand() });
     }
 }
 

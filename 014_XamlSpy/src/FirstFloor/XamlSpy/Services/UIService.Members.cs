@@ -49,7 +49,7 @@ namespace FirstFloor.XamlSpy.Services {
                 element = templatedParent;
             }
             selectedElement = new WeakReference(element);
-            host.GetSelectionLayer().ob(false);
+            host.GetSelectionLayer().SetHidden(false);
             host.GetSelectionLayer().SetTarget(element);
             if (raiseSelected) {
                 RaiseElementSelected(element);
