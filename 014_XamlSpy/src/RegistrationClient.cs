@@ -39,7 +39,7 @@ internal sealed class RegistrationClient
     /// <summary>
     /// Adds a handler that runs, on the UI thread, each time an inspector is connected.
     /// </summary>
-    public void lp(EventHandler handler)
+    public void AddReadyHandler(EventHandler handler)
     {
         ready += handler;
     }
@@ -62,24 +62,24 @@ internal sealed class RegistrationClient
         var info = await registration.RegisterAsync(address, port, password);
         if (info != null && info.SelectionSettings != null)
         {
-            UiDispatcher.BeginInvoke(() => bba().GetService<UIService>().SetSelectionSettings(info.SelectionSettings));
+            UiDispatcher.BeginInvoke(() => GetServices().GetService<UIService>().SetSelectionSettings(info.SelectionSettings));
         }
     }
 
     /// <summary>
     /// Closes the peer connections, then the connection to the service.
     /// </summary>
-    public void lq()
+    public void Close()
     {
         registration.Close();
     }
 
-    public bool bay()
+    public bool IsServiceConnected()
     {
         return registration.Channel.Connected;
     }
 
-    public IRpcServiceProvider bba()
+    public IRpcServiceProvider GetServices()
     {
         return UiDispatcher.Services;
     }

@@ -60,7 +60,7 @@ internal sealed class SelectionOverlay : AdornerBase {
     /// </summary>
     private UIService GetUIService() {
         if (this.uiService == null) {
-            this.uiService = ClientRegistration.GetInstance().GetClient().bba().GetService<UIService>();
+            this.uiService = ClientRegistration.GetInstance().GetClient().GetServices().GetService<UIService>();
         }
 
         return this.uiService;
@@ -793,7 +793,7 @@ internal sealed partial class ClientRegistration {
     /// </summary>
     private ClientRegistration() {
         this.client = new RegistrationClient();
-        this.client.lp(new EventHandler(this.OnClientReady));
+        this.client.AddReadyHandler(new EventHandler(this.OnClientReady));
     }
 
     /// <summary>
@@ -814,7 +814,7 @@ internal sealed partial class ClientRegistration {
     /// Returns true when the client is ready. 
     /// </summary>
     public bool IsRegistered() {
-        return this.client.bay();
+        return this.client.IsServiceConnected();
     }
 
     /// <summary>
@@ -849,7 +849,7 @@ internal sealed partial class ClientRegistration {
     /// </summary>
     public void Unregister() {
         eo.bea();
-        this.client.lq();
+        this.client.Close();
     }
 
     /// <summary>
