@@ -253,7 +253,7 @@ sealed partial class PopupAdornerHost : IDisposable
         Window owner = GetWindow();
         if (null != owner)
         {
-            SetSize(PopupEx.ayx(owner));
+            SetSize(PopupEx.GetContentSize(owner));
         }
         else
         {

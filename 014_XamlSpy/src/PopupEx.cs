@@ -48,7 +48,7 @@ internal sealed class PopupEx : Popup
     /// <summary>
     /// The size of the window's content, the area the popup covers.
     /// </summary>
-    public static Size ayx(Window window)
+    public static Size GetContentSize(Window window)
     {
         var content = window.Content as FrameworkElement;
         return content != null ? new Size(content.ActualWidth, content.ActualHeight) : new Size(window.ActualWidth, window.ActualHeight);

@@ -53,7 +53,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		}
 		else
 		{
-			PropertyValueWriter.lc(element, member, valueString, true);
+			PropertyValueWriter.SetPropertyFromText(element, member, valueString, true);
 		}
 	}
 

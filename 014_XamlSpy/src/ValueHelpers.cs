@@ -10,7 +10,7 @@ using System.Windows;
 /// </summary>
 internal static class PropertyValueWriter
 {
-    public static void lc(object target, string propertyName, string text, bool invariant)
+    public static void SetPropertyFromText(object target, string propertyName, string text, bool invariant)
     {
         MemberInfoEntry property = TypeMemberCollector.GetMembers(target.GetType(), true).FirstOrDefault(p => p.GetName() == propertyName);
         if (property == null)
