@@ -45,9 +45,9 @@ internal static class UiDispatcher
 /// <summary>
 /// Checks that a call runs on the UI thread.
 /// </summary>
-internal static class eo
+internal static class UiThread
 {
-    public static void bea()
+    public static void VerifyAccess()
     {
         if (!UiDispatcher.CheckAccess())
         {

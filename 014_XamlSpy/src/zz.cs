@@ -831,7 +831,7 @@ internal sealed partial class ClientRegistration {
     /// Registers the application.
     /// </summary>
     public void Register(string key, int level, string version) {
-        eo.bea();
+        UiThread.VerifyAccess();
 
         // remember for feedbacks
         this.lastKey = key;
@@ -848,7 +848,7 @@ internal sealed partial class ClientRegistration {
     /// Registeres the default free version.
     /// </summary>
     public void Unregister() {
-        eo.bea();
+        UiThread.VerifyAccess();
         this.client.Close();
     }
 
