@@ -508,7 +508,7 @@ internal sealed class SelectionOverlay : AdornerBase {
     /// <param name="bounds">The size bounds.</param>
     internal PointCollection GetTargetPoints(FrameworkElement element, out Rect bounds) {
         // point relative and transformed to the canvas
-        var q = new PointCollection();
+        var points = new PointCollection();
 
         var popup = element as Popup;
         if (popup?.Child != null) {
@@ -521,7 +521,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         // unusable; ShowSelection then draws an empty polygon.
         if (!ElementHelper.HasPresentationSource(element) || this.GetHost().GetElement() == null) {
             bounds = new Rect();
-            return q;
+            return points;
         }
 
         var minX = double.MaxValue;
@@ -541,21 +541,21 @@ internal sealed class SelectionOverlay : AdornerBase {
 
             // compute bb
             foreach (var point in SelectionOverlay.GetElementPoints(element)) {
-                var qq = transform.Transform(point);
+                var transformed = transform.Transform(point);
 
                 if (root.FlowDirection == FlowDirection.RightToLeft) {
                     // In right-to-left layout the X coordinate is mirrored against the root width,
                     // so the outline lands on the visible side.
-                    qq = new Point(root.ActualWidth - qq.X, qq.Y);
+                    transformed = new Point(root.ActualWidth - transformed.X, transformed.Y);
                 }
 
                 // compute bb
-                minX = Math.Min(qq.X, minX);
-                maxX = Math.Max(qq.X, maxX);
-                minY = Math.Min(qq.Y, minY);
-                maxY = Math.Max(qq.Y, maxY);
+                minX = Math.Min(transformed.X, minX);
+                maxX = Math.Max(transformed.X, maxX);
+                minY = Math.Min(transformed.Y, minY);
+                maxY = Math.Max(transformed.Y, maxY);
 
-                q.Add(qq);
+                points.Add(transformed);
             }
 
             // Bounds are truncated to whole units; for example minX 10.7 and maxX 50.2 give Left
@@ -564,10 +564,10 @@ internal sealed class SelectionOverlay : AdornerBase {
         }
         catch (Exception) {
             bounds = new Rect();
-            return q;
+            return points;
         }
 
-        return q;
+        return points;
     }
 
 /// <summary>
@@ -591,19 +591,19 @@ internal sealed class SelectionOverlay : AdornerBase {
             }
         }
 
-        var q = new PointCollection();
+        var points = new PointCollection();
         {
             var shape = element as Line;
             if (shape != null) {
-                q.Add(new Point(shape.X1, shape.Y1));
+                points.Add(new Point(shape.X1, shape.Y1));
                 // A line yields the four corners of the box spanned by its end points.
-                q.Add(new Point(shape.X2, shape.Y1));
-                q.Add(new Point(shape.X2, shape.Y2));
-                q.Add(new Point(shape.X1, shape.Y2));
+                points.Add(new Point(shape.X2, shape.Y1));
+                points.Add(new Point(shape.X2, shape.Y2));
+                points.Add(new Point(shape.X1, shape.Y2));
             }
         }
 
-        if (q.Count == 0) {
+        if (points.Count == 0) {
             Point origin = new Point();
 
             Size size = element.RenderSize;
@@ -626,13 +626,13 @@ internal sealed class SelectionOverlay : AdornerBase {
                 }
             }
 
-            q.Add(origin);
-            q.Add(new Point(origin.X + size.Width, origin.Y));
-            q.Add(new Point(origin.X + size.Width, origin.Y + size.Height));
-            q.Add(new Point(origin.X, origin.Y + size.Height));
+            points.Add(origin);
+            points.Add(new Point(origin.X + size.Width, origin.Y));
+            points.Add(new Point(origin.X + size.Width, origin.Y + size.Height));
+            points.Add(new Point(origin.X, origin.Y + size.Height));
         }
 
-        return q;
+        return points;
     }
 
 /// <summary>
