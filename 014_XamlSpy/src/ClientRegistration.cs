@@ -27,7 +27,7 @@ internal sealed partial class ClientRegistration
         }
         Exception error = task.Exception == null ? null : task.Exception.GetBaseException();
         string message = string.Format(CultureInfo.InvariantCulture, "Failed to connect to the XAML Spy service ({0}:{1}). {2}", address, port, error == null ? null : error.Message);
-        UiDispatcher.BeginInvoke(() => PopupAdornerHost.GetDefault().GetHoverLayer().AddMessage(message, true,
+        UiDispatcher.BeginInvoke(() => PopupAdornerHost.GetDefault().GetMessageBar().AddMessage(message, true,
             new[] { new RelayCommand(o => this.ReregisterLast()) { DisplayName = "reconnect" } }));
     }
 }

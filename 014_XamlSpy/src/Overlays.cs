@@ -64,11 +64,11 @@ internal abstract class AdornerBase
 /// <summary>
 /// The tab at the window's edge; a click shows the commands.
 /// </summary>
-internal sealed class bs : AdornerBase
+internal sealed class TabLayer : AdornerBase
 {
     private readonly TabControl tab;
 
-    public bs(PopupAdornerHost host, bool isDefaultHost)
+    public TabLayer(PopupAdornerHost host, bool isDefaultHost)
         : base(host)
     {
         tab = new TabControl { VerticalAlignment = VerticalAlignment.Top, Width = 24, Height = 24 };
@@ -82,10 +82,10 @@ internal sealed class bs : AdornerBase
     {
         if (!ClientRegistration.GetInstance().IsRegistered())
         {
-            GetHost().GetHoverLayer().AddMessage("No connection with XAML Spy.", true, new RelayCommand[0]);
+            GetHost().GetMessageBar().AddMessage("No connection with XAML Spy.", true, new RelayCommand[0]);
             return;
         }
-        GetHost().GetHoverLayer().AddMessage(null, false, GetHost().GetEventRouter().GetCommands());
+        GetHost().GetMessageBar().AddMessage(null, false, GetHost().GetEventRouter().GetCommands());
     }
 }
 
@@ -171,14 +171,14 @@ internal sealed class Palette : AdornerBase
 /// The pointer's hint: a label that follows the pointer, with a text such as how to pick an
 /// element.
 /// </summary>
-internal sealed class cf : AdornerBase
+internal sealed class PointerHint : AdornerBase
 {
     private readonly TextBlock text = new TextBlock { Foreground = Brushes.White, FontFamily = new FontFamily("Tahoma"), FontSize = 11, Margin = new Thickness(3) };
     private readonly Border label;
     private readonly Canvas canvas = new Canvas { IsHitTestVisible = false };
     private Point lastPosition;
 
-    public cf(PopupAdornerHost host)
+    public PointerHint(PopupAdornerHost host)
         : base(host)
     {
         label = new Border { Background = new SolidColorBrush(Color.FromArgb(0xcc, 0x33, 0x99, 0xff)), Child = text, Visibility = Visibility.Collapsed };
@@ -233,14 +233,14 @@ internal sealed class cf : AdornerBase
 /// <summary>
 /// The message bar at the top of the window: each message with its commands and a close button.
 /// </summary>
-internal sealed class hk : AdornerBase
+internal sealed class MessageBar : AdornerBase
 {
     private static readonly Brush DefaultBackground = new SolidColorBrush(Color.FromArgb(255, 51, 153, 255));
     private static readonly Brush ErrorBackground = new SolidColorBrush(Color.FromArgb(255, 229, 20, 0));
 
     private readonly StackPanel messages = new StackPanel { VerticalAlignment = VerticalAlignment.Top };
 
-    public hk(PopupAdornerHost host)
+    public MessageBar(PopupAdornerHost host)
         : base(host)
     {
         GetContainer().Children.Add(messages);
@@ -283,14 +283,14 @@ internal sealed class hk : AdornerBase
 /// The commands of the overlay, by click or by key: Ctrl+Shift+S picks an element, Ctrl+Shift+R
 /// shows or hides the rulers, Ctrl+Shift+H shows or hides the selection.
 /// </summary>
-internal sealed class hf
+internal sealed class OverlayCommands
 {
     private readonly PopupAdornerHost host;
     private readonly RelayCommand selectElement;
     private readonly RelayCommand toggleRuler;
     private readonly RelayCommand toggleSelection;
 
-    public hf(PopupAdornerHost host)
+    public OverlayCommands(PopupAdornerHost host)
     {
         this.host = host;
         selectElement = new RelayCommand(o => this.host.GetSelectionLayer().Activate()) { DisplayName = "select element" };
@@ -335,12 +335,12 @@ internal sealed class hf
 /// <summary>
 /// Passes the pointer moves and key presses of a host's element to the host, until disposed.
 /// </summary>
-internal sealed class f : IDisposable
+internal sealed class ElementEventForwarder : IDisposable
 {
     private readonly PopupAdornerHost host;
     private readonly FrameworkElement element;
 
-    public f(PopupAdornerHost host, FrameworkElement element)
+    public ElementEventForwarder(PopupAdornerHost host, FrameworkElement element)
     {
         this.host = host;
         this.element = element;

@@ -36,12 +36,12 @@ sealed partial class PopupAdornerHost : IDisposable
     private FrameworkElementAdorner frameworkAdorner;
     private AdornerDecorator adornerDecorator;
     private Grid cueGrid;
-    private hf eventRouter;
-    private bs cueLayer;
+    private OverlayCommands eventRouter;
+    private TabLayer cueLayer;
     private Palette pointerLayer;
     private SelectionOverlay selectionLayer;
-    private cf hoverLayer;
-    private hk keyLayer;
+    private PointerHint pointerHint;
+    private MessageBar messageBar;
 
     /// <summary>
     /// Setting this attached value on a window disposes any earlier host and registers Closed so
@@ -51,7 +51,7 @@ sealed partial class PopupAdornerHost : IDisposable
     /// <summary>
     /// Replacing or clearing this value disposes the previous f, and on a popup, closing clears it.
     /// </summary>
-    private readonly static DependencyProperty AdornedElementProperty = DependencyProperty.RegisterAttached("Owner", typeof(f), typeof(PopupAdornerHost), new PropertyMetadata(null, OnPopupChanged));
+    private readonly static DependencyProperty AdornedElementProperty = DependencyProperty.RegisterAttached("Owner", typeof(ElementEventForwarder), typeof(PopupAdornerHost), new PropertyMetadata(null, OnPopupChanged));
     private readonly static DependencyProperty IsCuePopupProperty = DependencyProperty.RegisterAttached("IsUiCuePopup", typeof(bool), typeof(PopupAdornerHost));
     private readonly static DependencyProperty IsDisposedProperty = DependencyProperty.RegisterAttached("Destroyed", typeof(bool), typeof(PopupAdornerHost));
 
@@ -62,7 +62,7 @@ sealed partial class PopupAdornerHost : IDisposable
         isWindowHost = runtime;
         cueGrid = CreateGrid();
         AttachWindow(owner);
-        eventRouter = new hf(this);
+        eventRouter = new OverlayCommands(this);
         // The timer is created before Refresh, which stops it first and then restarts it as
         // needed.
         refreshTimer = new DispatcherTimer();
@@ -79,13 +79,13 @@ sealed partial class PopupAdornerHost : IDisposable
         style.Setters.Add(new Setter(Grid.BackgroundProperty, null));
         grid.Resources.Add(typeof(Grid), style);
 
-        // Layers are added in this order, so later layers, ending with keyLayer, are drawn above
+        // Layers are added in this order, so later layers, ending with messageBar, are drawn above
         // earlier ones.
-        cueLayer = new bs(this, window == null);
+        cueLayer = new TabLayer(this, window == null);
         pointerLayer = new Palette(this);
         selectionLayer = new SelectionOverlay(this);
-        hoverLayer = new cf(this);
-        keyLayer = new hk(this);
+        pointerHint = new PointerHint(this);
+        messageBar = new MessageBar(this);
 
         // Done by reflection because the type is internal to WPF; when it cannot be found the step
         // is skipped.
@@ -97,8 +97,8 @@ sealed partial class PopupAdornerHost : IDisposable
         grid.Children.Add(cueLayer.GetContainer());
         grid.Children.Add(pointerLayer.GetContainer());
         grid.Children.Add(selectionLayer.GetContainer());
-        grid.Children.Add(hoverLayer.GetContainer());
-        grid.Children.Add(keyLayer.GetContainer());
+        grid.Children.Add(pointerHint.GetContainer());
+        grid.Children.Add(messageBar.GetContainer());
         return grid;
     }
 
@@ -139,12 +139,12 @@ sealed partial class PopupAdornerHost : IDisposable
 
     private static void OnPopupChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
     {
-        f oldValue = (f)e.OldValue;
+        ElementEventForwarder oldValue = (ElementEventForwarder)e.OldValue;
         if (null != oldValue)
         {
             oldValue.Dispose();
         }
-        f newValue = (f)e.NewValue;
+        ElementEventForwarder newValue = (ElementEventForwarder)e.NewValue;
         Popup popup = obj as Popup;
         if (null != popup)
         {
@@ -280,7 +280,7 @@ sealed partial class PopupAdornerHost : IDisposable
         }
         if (null != value)
         {
-            f owner = new f(this, value);
+            ElementEventForwarder owner = new ElementEventForwarder(this, value);
             value.SetValue(AdornedElementProperty, owner);
             if (!XamlSpyBootstrap.RenderCuesInPopup)
             {
@@ -398,11 +398,11 @@ sealed partial class PopupAdornerHost : IDisposable
         return window;
     }
 
-    public hf GetEventRouter()
+    public OverlayCommands GetEventRouter()
     {
         return eventRouter;
     }
-    public bs GetCueLayer()
+    public TabLayer GetCueLayer()
     {
         return cueLayer;
     }
@@ -417,18 +417,14 @@ sealed partial class PopupAdornerHost : IDisposable
     }
 
 
-    /// <summary>
-    /// This returns keyLayer, and GetKeyLayer returns hoverLayer; the names are reversed relative
-    /// to the fields.
-    /// </summary>
-    public hk GetHoverLayer()
+    public MessageBar GetMessageBar()
     {
-        return keyLayer;
+        return messageBar;
     }
 
-    public cf GetKeyLayer()
+    public PointerHint GetPointerHint()
     {
-        return hoverLayer;
+        return pointerHint;
     }
 
     internal void OnPointerMoved(Point windowPoint, FrameworkElement root)
@@ -438,7 +434,7 @@ sealed partial class PopupAdornerHost : IDisposable
             return;
         }
         pointerLayer.MoveMarkers(windowPoint, root);
-        hoverLayer.MoveTo(windowPoint, root);
+        pointerHint.MoveTo(windowPoint, root);
         selectionLayer.SelectIfEnabled(windowPoint, root);
     }
 

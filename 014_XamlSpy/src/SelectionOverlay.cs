@@ -206,12 +206,12 @@ internal sealed class SelectionOverlay : AdornerBase {
             this.canvas.Background = new SolidColorBrush(Colors.Transparent);
 
             // show the indicator at last position
-            this.GetHost().GetKeyLayer().ShowPosition();
+            this.GetHost().GetPointerHint().ShowPosition();
         }
         else {
-            this.GetHost().GetKeyLayer().SetVisible(false);
+            this.GetHost().GetPointerHint().SetVisible(false);
             // The key layer is cleared first and then given the picking hint text.
-            this.GetHost().GetKeyLayer().ShowHint(ResourceStringDecoder.GetString(-1878163109));
+            this.GetHost().GetPointerHint().ShowHint(ResourceStringDecoder.GetString(-1878163109));
             this.canvas.IsHitTestVisible = true;
             // An alpha of 1 keeps the canvas visually clear but gives it a non-null brush, which
             // WPF needs before the canvas receives mouse events; a Transparent brush here would
@@ -862,7 +862,7 @@ internal sealed partial class ClientRegistration {
             url = "premium-downgraded";
         }
 
-        PopupAdornerHost.GetDefault().GetHoverLayer().AddNotice(url, true, new RelayCommand[] { PopupAdornerHost.GetDefault().GetEventRouter().GetSelectElementCommand() });
+        PopupAdornerHost.GetDefault().GetMessageBar().AddNotice(url, true, new RelayCommand[] { PopupAdornerHost.GetDefault().GetEventRouter().GetSelectElementCommand() });
     }
 }
 

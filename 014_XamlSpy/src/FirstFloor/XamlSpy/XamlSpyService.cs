@@ -94,8 +94,8 @@ namespace FirstFloor.XamlSpy
 
             // Messages are cleared and the key layer is reset on every attempt, even when already
             // registered.
-            PopupAdornerHost.GetDefault().GetHoverLayer().ClearMessages();
-            PopupAdornerHost.GetDefault().GetKeyLayer().Reset();
+            PopupAdornerHost.GetDefault().GetMessageBar().ClearMessages();
+            PopupAdornerHost.GetDefault().GetPointerHint().Reset();
             
             // An existing registration is kept, so Register is never called twice.
             if (ClientRegistration.GetInstance().IsRegistered())
@@ -123,13 +123,13 @@ namespace FirstFloor.XamlSpy
                 if (address != null)
                     ClientRegistration.GetInstance().Register(address, port, password);
                 else
-                    PopupAdornerHost.GetDefault().GetHoverLayer().AddMessage(Messages.ServiceNoRemoteAddress, true, new RelayCommand[0]);
+                    PopupAdornerHost.GetDefault().GetMessageBar().AddMessage(Messages.ServiceNoRemoteAddress, true, new RelayCommand[0]);
             }
             catch (Exception ex)
             {
                 // Any failure is only shown as a message. StartService does not throw for
                 // connection errors.
-                PopupAdornerHost.GetDefault().GetHoverLayer().AddMessage(string.Format(CultureInfo.InvariantCulture, Messages.ServiceExceptionOnTcpClientInitialize, ex.Message), true, new RelayCommand[0]);
+                PopupAdornerHost.GetDefault().GetMessageBar().AddMessage(string.Format(CultureInfo.InvariantCulture, Messages.ServiceExceptionOnTcpClientInitialize, ex.Message), true, new RelayCommand[0]);
             }
         }
     }
