@@ -76,9 +76,9 @@ internal sealed partial class PropertyProvider
 	/// <summary>
 	/// The class types of the loaded assemblies that can declare attached properties.
 	/// </summary>
-	private static IEnumerable<Type> bbv()
+	private static IEnumerable<Type> GetAttachedPropertyOwnerTypes()
 	{
-		Func<AssemblyName, bool> filter = PredicateCache.AssemblyNameFilter ?? (PredicateCache.AssemblyNameFilter = new Func<AssemblyName, bool>(PredicateCache.Instance.qr));
+		Func<AssemblyName, bool> filter = PredicateCache.AssemblyNameFilter ?? (PredicateCache.AssemblyNameFilter = new Func<AssemblyName, bool>(PredicateCache.Instance.MayDeclareAttachedProperties));
 		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 		{
 			if (assembly.IsDynamic || !filter(assembly.GetName()))
@@ -109,7 +109,7 @@ internal sealed partial class PropertyProvider
 		/// <summary>
 		/// The content property, the one XAML fills with an element's content.
 		/// </summary>
-		internal bool qq(MemberInfoEntry member)
+		internal bool IsContentProperty(MemberInfoEntry member)
 		{
 			var attribute = member.GetOwnerType().GetClrType().GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
 			return attribute != null && attribute.Name == member.GetName();
@@ -118,7 +118,7 @@ internal sealed partial class PropertyProvider
 		/// <summary>
 		/// Leaves out the base class libraries, which declare no attached properties.
 		/// </summary>
-		internal bool qr(AssemblyName name)
+		internal bool MayDeclareAttachedProperties(AssemblyName name)
 		{
 			return name.Name != "mscorlib" && !name.Name.StartsWith("System", StringComparison.Ordinal) && !name.Name.StartsWith("Microsoft.", StringComparison.Ordinal);
 		}
@@ -126,7 +126,7 @@ internal sealed partial class PropertyProvider
 
 	private sealed partial class PropertyNameFilter
 	{
-		internal bool qs(MemberInfoEntry member)
+		internal bool HasPropertyName(MemberInfoEntry member)
 		{
 			return member.GetName() == PropertyName;
 		}

@@ -10,14 +10,14 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 	private MemberInfoEntry[] allProperties;
 
 	/// <summary>
-	/// Built once from every type that bbv returns. Later calls return the same array.
+	/// Built once from every type that GetAttachedPropertyOwnerTypes returns. Later calls return the same array.
 	/// </summary>
 	public MemberInfoEntry[] GetProperties()
 	{
 		if (allProperties == null)
 		{
 			List<MemberInfoEntry> metadataList = new List<MemberInfoEntry>();
-			foreach (Type type in bbv())
+			foreach (Type type in GetAttachedPropertyOwnerTypes())
 			{
 				metadataList.AddRange(TypeMemberCollector.GetAttachedMembers(type));
 			}
@@ -28,7 +28,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 
 	public override string GetValueText(object dependencyObject)
 	{
-		MemberInfoEntry property = TypeMetadata.GetOrCreate(dependencyObject.GetType()).zs().FirstOrDefault(PredicateCache.PropertyFilter ?? (PredicateCache.PropertyFilter = new Func<MemberInfoEntry, bool>(PredicateCache.Instance.qq)));
+		MemberInfoEntry property = TypeMetadata.GetOrCreate(dependencyObject.GetType()).zs().FirstOrDefault(PredicateCache.PropertyFilter ?? (PredicateCache.PropertyFilter = new Func<MemberInfoEntry, bool>(PredicateCache.Instance.IsContentProperty)));
 		if (property != null)
 		{
 			return property.GetName();
@@ -83,7 +83,7 @@ internal sealed partial class PropertyProvider : ValueSerializerBase
 		// Names containing this text are looked up across all collected properties, for example
 		// attached ones. Other names are looked up only on the element's own type.
 		IEnumerable<MemberInfoEntry> enumerable = ((!filter.PropertyName.Contains(ResourceStringDecoder.GetString(-1878152299))) ? TypeMemberCollector.GetMembers(element.GetType(), true) : GetProperties());
-		MemberInfoEntry property = enumerable.FirstOrDefault(new Func<MemberInfoEntry, bool>(filter.qs));
+		MemberInfoEntry property = enumerable.FirstOrDefault(new Func<MemberInfoEntry, bool>(filter.HasPropertyName));
 		if (property == null)
 		{
 			throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, ResourceStringDecoder.GetString(-1878152291), filter.PropertyName));

@@ -228,7 +228,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         var element = this.HitTestAt(position);
         if (element != null) {
             // Elements that are not hit leave the current selection unchanged.
-            this.GetUIService().avm(this.GetHost(), element, true);
+            this.GetUIService().SelectInHost(this.GetHost(), element, true);
         }
     }
 
@@ -364,7 +364,7 @@ internal sealed class SelectionOverlay : AdornerBase {
         this.canvas.Children.Clear();
 
         if (this.IsShown() && element != null) {
-            var selectionSettings = this.GetUIService().avm();
+            var selectionSettings = this.GetUIService().GetSelectionSettings();
             String text;
             double textWidth, textHeight;
             double x, y;

@@ -35,7 +35,7 @@ namespace FirstFloor.XamlSpy.Services {
         public UIService() : base(Name) {
         }
 
-        internal SelectionSettings avm() {
+        internal SelectionSettings GetSelectionSettings() {
             return selectionSettings;
         }
 
@@ -43,7 +43,7 @@ namespace FirstFloor.XamlSpy.Services {
         /// Selects the element in its host, or its templated parent when the settings ask for it,
         /// and tells the inspectors when raiseSelected is set.
         /// </summary>
-        internal void avm(PopupAdornerHost host, FrameworkElement element, bool raiseSelected) {
+        internal void SelectInHost(PopupAdornerHost host, FrameworkElement element, bool raiseSelected) {
             var templatedParent = element.TemplatedParent as FrameworkElement;
             if (selectionSettings.SelectTemplatedParent && templatedParent != null) {
                 element = templatedParent;
@@ -118,7 +118,7 @@ namespace FirstFloor.XamlSpy.Services {
             if (element == null) {
                 throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Object {0} is no framework element.", id));
             }
-            avm(PopupAdornerHost.GetUIDecorator(element) ?? PopupAdornerHost.GetDefault(), element, raiseSelected);
+            SelectInHost(PopupAdornerHost.GetUIDecorator(element) ?? PopupAdornerHost.GetDefault(), element, raiseSelected);
         }
 
         /// <summary>
