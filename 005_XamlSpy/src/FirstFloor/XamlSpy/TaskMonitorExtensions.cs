@@ -20,20 +20,21 @@ namespace FirstFloor.XamlSpy
         }
 
         /// <summary>
-        /// Step done of total steps ("Copying {0}" with its arguments).
+        /// Step done of total steps ("Copying {0}" with its arguments); no monitor, no report.
         /// </summary>
         public static void ReportProgress(this ITaskMonitor monitor, int done, int total, string message, params object[] args)
         {
-            monitor.ReportProgress(total > 0 ? (double)done / total : (double?)null, message, args);
+            if (monitor != null)
+                monitor.ReportProgress(total > 0 ? (double)done / total : (double?)null, message, args);
         }
 
         /// <summary>
         /// A monitor for step done of total steps: its progress from 0 to 1 is reported to this one
-        /// as the part from done to done + 1.
+        /// as the part from done to done + 1. No monitor gives no child.
         /// </summary>
         public static ITaskMonitor CreateChildMonitor(this ITaskMonitor monitor, int done, int total)
         {
-            return new ChildTaskMonitor(monitor, done, total);
+            return monitor == null ? null : new ChildTaskMonitor(monitor, done, total);
         }
 
         private sealed class ChildTaskMonitor : ITaskMonitor

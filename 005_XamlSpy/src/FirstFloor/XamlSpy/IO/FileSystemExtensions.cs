@@ -237,12 +237,11 @@ namespace FirstFloor.XamlSpy.IO
             int progress = 0;
             foreach (var child in entries)
             {
-                // monitor is documented as optional, so it is only used when it is not null.
-                if (monitor != null)
-                    monitor.ReportProgress(progress, entries.Length, "Copying {0}", child.Path);
+                // monitor is optional: TaskMonitorExtensions' forms take a null one.
+                monitor.ReportProgress(progress, entries.Length, "Copying {0}", child.Path);
                 if (child.IsFile)
                 {
-                    using (var childMonitor = monitor != null ? monitor.CreateChildMonitor(progress, entries.Length) : null)
+                    using (var childMonitor = monitor.CreateChildMonitor(progress, entries.Length))
                     using (var output = storage.CreateFile(child.Path))
                         await fs.ReadFileAsync(child.Path, output, childMonitor);
                     if (options != LocalFileOptions.CreateWritableLocalCopy && fs.FileSystemInfo.IsReadOnly)
@@ -335,8 +334,7 @@ namespace FirstFloor.XamlSpy.IO
                 var path = Path.Combine(entry.Path, relativePath);
                 if (Directory.Exists(info.LocalPath))
                 {
-                    if (monitor != null)
-                        monitor.ReportProgress(progress, count, "Creating folder {0}", path);
+                    monitor.ReportProgress(progress, count, "Creating folder {0}", path);
                     var folderResult = await fs.CreateFolderAsync(path, PathCollisionOption.OpenIfExists);
                     // Only items directly under the clipboard base path are returned. Nested items
                     // are still created but stay out of the result, so callers see one entry per
@@ -346,9 +344,8 @@ namespace FirstFloor.XamlSpy.IO
                 }
                 else if (File.Exists(info.LocalPath))
                 {
-                    if (monitor != null)
-                        monitor.ReportProgress(progress, count, "Copying {0}", path);
-                    using (var childMonitor = monitor != null ? monitor.CreateChildMonitor(progress, children.Length) : null)
+                    monitor.ReportProgress(progress, count, "Copying {0}", path);
+                    using (var childMonitor = monitor.CreateChildMonitor(progress, children.Length))
                     using (var stream = File.OpenRead(info.LocalPath))
                     {
                         // Files get a unique name on collision, so pasting never overwrites an
@@ -461,14 +458,13 @@ namespace FirstFloor.XamlSpy.IO
                     // "a/b/c". Leading and trailing slashes are dropped too, which turns a
                     // directory entry such as "docs/" into "docs".
                     path = string.Join("/", path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries));
-                    if (monitor != null)
-                        monitor.ReportProgress(progress, count, "Copying {0}", path);
+                    monitor.ReportProgress(progress, count, "Copying {0}", path);
 
                     if(entry.IsDirectory)
                         await fs.CreateFolderAsync(path, PathCollisionOption.OpenIfExists);
                     else
                     {
-                        using (var childMonitor = monitor != null ? monitor.CreateChildMonitor(progress, count) : null)
+                        using (var childMonitor = monitor.CreateChildMonitor(progress, count))
                         using (var stream = entry.OpenReader())
                             await fs.WriteFileAsync(stream, path, PathCollisionOption.OpenIfExists, childMonitor);
                     }
