@@ -134,8 +134,6 @@ namespace FirstFloor.XamlSpy.Services.Tree
 				return null;
 
 			var elementSize = e.GetActualSize();
-			var width = (int)elementSize.Width;
-			var height = (int)elementSize.Height;
 
 			double scaleFactor = 1;
 
@@ -150,8 +148,8 @@ namespace FirstFloor.XamlSpy.Services.Tree
 				}
 			}
 
-			width = Math.Max(1, (int)(elementSize.Width * scaleFactor));
-			height = Math.Max(1, (int)(elementSize.Height * scaleFactor));
+			var width = Math.Max(1, (int)(elementSize.Width * scaleFactor));
+			var height = Math.Max(1, (int)(elementSize.Height * scaleFactor));
 
 			var bitmap = new RenderTargetBitmap(width, height, 96 * scaleFactor, 96 * scaleFactor, PixelFormats.Pbgra32);
 			bitmap.Render(e);
