@@ -122,8 +122,7 @@ namespace FirstFloor.XamlSpy.Services.Proxy
                 // zero-length chunk.
                 for (int chunkIndex = 0; ; chunkIndex++)
                 {
-                    if (monitor != null)
-                        monitor.ThrowIfCancellationRequested();
+                    monitor.ThrowIfCancellationRequested();
                     FilePage page = await InvokeAsync<FilePage>("ReadFileChunk", path, chunkIndex, MaxChunkByteCount);
                     int byteCount = page.Data.Length;
                     target.Write(page.Data, 0, byteCount);
