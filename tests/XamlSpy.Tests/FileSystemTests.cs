@@ -65,8 +65,13 @@ namespace FirstFloor.XamlSpy.Tests
             Assert.Throws<AggregateException>(() => WriteText(fs, "hay.txt", "x", PathCollisionOption.FailIfExists));
             WriteText(fs, "hay.txt", "new hay", PathCollisionOption.OpenIfExists);
             Assert.Equal("new hay", ReadText(fs, "hay.txt"));
+            // a rename onto a name that exists replaces the file or folder there
+            fs.RenameFolderOrFileAsync("hay (2).txt", "hay.txt", PathCollisionOption.ReplaceExisting).Wait();
+            Assert.Equal("more hay", ReadText(fs, "hay.txt"));
 
             Assert.False(fs.CreateFolderAsync("empty", PathCollisionOption.FailIfExists).Result.IsFile);
+            fs.CreateFolderAsync("spare", PathCollisionOption.FailIfExists).Wait();
+            Assert.Equal("empty", fs.RenameFolderOrFileAsync("spare", "empty", PathCollisionOption.ReplaceExisting).Result.Path);
             var renamed = fs.RenameFolderOrFileAsync(Path.Combine("docs", "deep"), "shallow", PathCollisionOption.FailIfExists).Result;
             Assert.Equal(Path.Combine("docs", "shallow"), renamed.Path);
             Assert.True(fs.GetFolderOrFileAsync(Path.Combine("docs", "shallow", "needle.txt")).Result.IsFile);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using FirstFloor.XamlSpy.Services;
 using Xunit;
@@ -45,6 +47,18 @@ namespace FirstFloor.XamlSpy.Tests
             Assert.Empty(service.ReadFilePage(Store, file, 3, 5).Data);
 
             Assert.Contains(service.GetStorageFileSystems(), fs => fs.Identifier == Store && fs.LogicalType == LogicalFileSystemType.IsolatedStorageFile);
+
+            // a page that makes a new file tells of its creation, whatever the collision option
+            var created = new List<string>();
+            EventHandler<PathChangedEventArgs> handler = (sender, e) => created.Add(e.Path);
+            typeof(StorageService).GetMethod("AddCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { handler });
+            Write(Path.Combine(root, "b.txt"), "x", PathCollisionOption.OpenIfExists);
+            Write(file, "x", PathCollisionOption.GenerateUniqueName);
+            Assert.Equal(new[] { "b.txt", "a (2).txt" }, created.Select(p => p.Substring(root.Length + 1)));
+
+            // a rename onto a name that exists replaces the file there
+            service.RenameFolderOrFile(Store, Path.Combine(root, "b.txt"), "a.txt", PathCollisionOption.ReplaceExisting);
+            Assert.Equal(1, service.GetFolderOrFile(Store, file).Size);
         }
 
         [Fact]

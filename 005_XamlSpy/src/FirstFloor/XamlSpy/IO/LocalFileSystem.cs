@@ -334,6 +334,10 @@ namespace FirstFloor.XamlSpy.IO
                         {
                             fullPath2 = IOUtility.GetUniqueFilePath(fullPath2);
                         }
+                        if (option == PathCollisionOption.ReplaceExisting)
+                        {
+                            Directory.Delete(fullPath2, true);
+                        }
                     }
                     Directory.Move(fullPath1, fullPath2);
                     return CreateFolderInfo(new DirectoryInfo(fullPath2));
@@ -353,6 +357,10 @@ namespace FirstFloor.XamlSpy.IO
                         if (option == PathCollisionOption.GenerateUniqueName)
                         {
                             fullPath2 = IOUtility.GetUniqueFilePath(fullPath2);
+                        }
+                        if (option == PathCollisionOption.ReplaceExisting)
+                        {
+                            File.Delete(fullPath2);
                         }
                     }
                     File.Move(fullPath1, fullPath2);

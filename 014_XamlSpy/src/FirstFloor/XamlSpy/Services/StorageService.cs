@@ -291,6 +291,7 @@ namespace FirstFloor.XamlSpy.Services
           {
             // After renaming, the path no longer exists, so the write below creates a new file.
             path = GetUniqueFileName(fs, path);
+            fileExists = false;
           }
         }
 
@@ -311,9 +312,9 @@ namespace FirstFloor.XamlSpy.Services
           file.Write(page, 0, page.Length);
         }
 
-        // Only a file that did not exist before raises Created; an append or overwrite raises
-        // Changed.
-        if (mode == FileMode.Create && !fileExists)
+        // A file that did not exist before raises Created, whatever the mode; an append to or
+        // overwrite of an existing file raises Changed.
+        if (!fileExists)
         {
           OnFolderOrFileCreated(storeType, path);
         }
@@ -413,6 +414,10 @@ namespace FirstFloor.XamlSpy.Services
             {
               newPath = GetUniqueFileName(fs, newPath);
             }
+            else if (option == PathCollisionOption.ReplaceExisting)
+            {
+              DeleteFolderRecursively(fs, newPath);
+            }
           }
 
           // Folder renames raise no change notifications, unlike file renames.
@@ -436,6 +441,10 @@ namespace FirstFloor.XamlSpy.Services
             else if (option == PathCollisionOption.GenerateUniqueName)
             {
               newPath = GetUniqueFileName(fs, newPath);
+            }
+            else if (option == PathCollisionOption.ReplaceExisting)
+            {
+              fs.DeleteFile(newPath);
             }
           }
 
