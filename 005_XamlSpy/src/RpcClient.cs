@@ -266,15 +266,21 @@ internal sealed partial class RpcClient : TcpServer
     /// </summary>
     protected sealed override void OnDisconnected()
     {
-        // Base teardown runs first; afterwards every pending request callback is dropped, so their
-        // tasks never complete.
+        // Base teardown runs first; afterwards every pending request callback is taken out and
+        // run with no response, which cancels its task.
         base.OnDisconnected();
 
+        List<Action<_Response>> callbacks;
         lock (_lock)
         {
             _waves.Clear();
+            callbacks = new List<Action<_Response>>(_activeRequests.Values);
             _activeRequests.Clear();
             _waveHandlers.Clear();
+        }
+        foreach (var callback in callbacks)
+        {
+            callback(null);
         }
     }
 
@@ -326,14 +332,17 @@ internal sealed partial class RpcClient : TcpServer
 
     public void ReserveName(string endPoint)
     {
-        // Reads and writes _waves without taking _lock, unlike the other members that touch it.
-        if (!_waves.ContainsKey(endPoint))
+        // Reads and writes _waves under _lock, as the other members that touch it.
+        lock (_lock)
         {
-            _waves[endPoint] = null;
-        }
-        else
-        {
-            throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ErrorMessages.WaveAlreadyRegisteredExceptionMessage(), endPoint));
+            if (!_waves.ContainsKey(endPoint))
+            {
+                _waves[endPoint] = null;
+            }
+            else
+            {
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, ErrorMessages.WaveAlreadyRegisteredExceptionMessage(), endPoint));
+            }
         }
     }
 

@@ -115,11 +115,17 @@ namespace FirstFloor.XamlSpy.Tests
                 using (var agentMain = new WireClient(moved.Port))
                 using (var desktopMain = new WireClient(moved.Port))
                 {
-                    Assert.IsType<_AppRegistration>(agentMain.Call("server-rpc", "Register", agent, moved.Password).Result);
+                    var registration = Assert.IsType<_AppRegistration>(agentMain.Call("server-rpc", "Register", agent, moved.Password).Result);
                     Assert.IsType<_AppRegistration>(desktopMain.Call("server-rpc", "Register", desktop, moved.Password).Result);
 
                     agentMain.ReceiveRequest("client-rpc", "RequestConnect", desktop.AppId);
                     desktopMain.ReceiveRequest("client-rpc", "RequestConnect", agent.AppId);
+
+                    // a call that the app leaves unanswered is cancelled when the server stops
+                    var pending = ServiceProvider.GetService<ServerService>().CreateEndPoint().CallAsync<object>(registration.EndPoint, "client-rpc", "OnAppConnecting", new object[] { desktop });
+                    agentMain.ReceiveRequest("client-rpc", "OnAppConnecting");
+                    moved.Dispose();
+                    Assert.True(pending.ContinueWith(t => t.IsCanceled).Wait(5000) && pending.IsCanceled);
                 }
             }
             finally
