@@ -1,7 +1,7 @@
 namespace FirstFloor.XamlSpy
 {
     /// <summary>
-    /// A plain holder; XamlWriter reads only MemberName from it.
+    /// A plain holder; XamlWriter reads MemberName and Value from it.
     /// </summary>
     public class LocalMember
     {

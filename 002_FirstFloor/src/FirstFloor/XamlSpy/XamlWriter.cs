@@ -1,4 +1,5 @@
 using System;
+using FirstFloor.XamlSpy.Services;
 using FirstFloor.XamlSpy.Services.Tree;
 using System.Xml;
 
@@ -59,7 +60,10 @@ namespace FirstFloor.XamlSpy
                 var member = metadata.GetTypeDefinition();
                 if (member.IsReadOnly)
                     continue;
-                this.WriteAttributeString(metadata.MemberName, "");
+                // A value with no text form is written empty.
+                string value;
+                ServiceProvider.GetService<ConverterService>().TryConvertToString(metadata.Value, out value);
+                this.WriteAttributeString(metadata.MemberName, value);
             }
             foreach (var child in service.GetChildren(o))
             {

@@ -37,13 +37,13 @@ namespace FirstFloor.XamlSpy.Services.Members {
       if (!TryParseMemberKey(name, out key)) {
         return false;
       }
-      // Generic dictionaries are read through their indexer; a missing key throws from that
-      // indexer and is reported as not found.
+      // Generic dictionaries are read through their indexer with the key in their key type; a
+      // missing or unconvertible key throws and is reported as not found.
       var type = o.GetType().GetGenericInterfaceType(typeof(IDictionary<,>));
       if (type != null) {
         var item = type.GetPublicInstanceProperty("Item", true);
         try {
-          value = item.GetValue(o, new object[] { key });
+          value = item.GetValue(o, new object[] { ParseKey(o, key) });
           return true;
         }
         catch (Exception) {
@@ -120,9 +120,8 @@ namespace FirstFloor.XamlSpy.Services.Members {
         throw new ArgumentNullException("o");
       }
       var dictionary = o.Cast<IDictionary>();
-      // The key is set as the string inside the brackets, so dictionaries with non-string keys
-      // receive a string key.
-      var key = ParseMemberKey(name);
+      // The text inside the brackets is converted to a generic dictionary's key type.
+      var key = ParseKey(o, ParseMemberKey(name));
       dictionary[key] = value;
     }
 
@@ -131,8 +130,21 @@ namespace FirstFloor.XamlSpy.Services.Members {
         throw new ArgumentNullException("o");
       }
       var dictionary = o.Cast<IDictionary>();
-      var key = ParseMemberKey(name);
+      var key = ParseKey(o, ParseMemberKey(name));
       dictionary.Remove(key);
+    }
+
+    /// <summary>
+    /// Converts the key text of a member to the key type of a generic dictionary, as GetMembers
+    /// formatted it; a key that has no converter, or of another dictionary, stays text.
+    /// </summary>
+    private static object ParseKey(object o, string key) {
+      var type = o.GetType().GetGenericInterfaceType(typeof(IDictionary<,>));
+      object result;
+      if (type != null && ServiceProvider.GetService<ConverterService>().TryConvertFromString(key, type.GetGenericArguments()[0].GetTypeDefinition(), out result)) {
+        return result;
+      }
+      return key;
     }
   }
 }

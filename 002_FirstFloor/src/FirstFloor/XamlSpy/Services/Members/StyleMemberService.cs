@@ -61,9 +61,9 @@ namespace FirstFloor.XamlSpy.Services.Members {
 				return false;
 			}
 
-			LocalTypeDefinition typeDef = o.GetTypeDefinition();
-			// Looked up on the type of the given object; the matching setter is then found by its
-			// dependency property.
+			LocalTypeDefinition typeDef = style.TargetType.GetTypeDefinition();
+			// Looked up on the style's target type, as GetMembers lists the setters; the matching
+			// setter is then found by its dependency property.
 			LocalMemberDefinition property = typeDef.GetDefinedOrAttachedMemberDefinition(memberName, true);
 
 			Setter setter = (from s in style.Setters.OfType<Setter>()
