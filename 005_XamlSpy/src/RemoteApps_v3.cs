@@ -63,7 +63,7 @@ internal sealed class ResponseCompleter
       object[] arguments = this.BuildArguments(method, request.Args, context);
       if (method.ReturnType == typeof (Task<object>))
       {
-        (method.Invoke((object) service, arguments) as Task<object>).ContinueWith((Action<Task<object>>) (task => callback((object) task.Result)));
+        (method.Invoke((object) service, arguments) as Task<object>).ContinueWith((Action<Task<object>>) (task => callback(task.IsFaulted ? (object) task.Exception.GetRootCause().Serialize() : task.Result)));
       }
       else
       {

@@ -16,5 +16,10 @@ namespace FirstFloor.XamlSpy.Presentation.Resource
 		/// Retrieves display name of the parent <see cref="ResourceDictionaryNode"/> resource key.
 		/// </summary>
 		string ResourceKeyDisplayName { get; }
+
+		/// <summary>
+		/// Gets the file and line of the resource in the source code, if known.
+		/// </summary>
+		string SourceCodeDisplayName { get; }
 	}
 }

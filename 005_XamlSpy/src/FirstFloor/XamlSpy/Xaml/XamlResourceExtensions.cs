@@ -162,19 +162,18 @@ namespace FirstFloor.XamlSpy.Xaml {
         }
 
         /// <summary>
-        /// Compares XAttribute by its serialized name="value" form. The hash uses the same text, so
-        /// it stays consistent with Equals.
+        /// Compares XAttribute by its name. The hash uses the same name, so it stays consistent
+        /// with Equals.
         /// </summary>
         private sealed class AttributeComparer : IEqualityComparer<XAttribute> {
             public bool Equals(XAttribute x, XAttribute y) {
-                // Two declarations count as equal only when their whole text matches. The same
-                // prefix bound to different URIs is kept twice, which would give duplicate
-                // attributes on the root.
-                return x.ToString().Equals(y.ToString());
+                // Declarations of the same prefix are equal, so the first one is kept and the root
+                // gets no duplicate attributes; a node that uses the other URI keeps its own name.
+                return x.Name.Equals(y.Name);
             }
 
             public int GetHashCode(XAttribute obj) {
-                return obj.ToString().GetHashCode();
+                return obj.Name.GetHashCode();
             }
         }
     }

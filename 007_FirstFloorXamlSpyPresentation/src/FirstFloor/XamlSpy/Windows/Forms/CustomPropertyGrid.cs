@@ -100,9 +100,8 @@ namespace FirstFloor.XamlSpy.Windows.Forms
 			ScrollBarInfo info = new ScrollBarInfo();
 			info.Value = _scrollBar.Value;
 			info.MaxValue = _scrollBar.Maximum;
-			// ScrollPosition comes from the inner view's private field and must be an int, or the
-			// cast throws.
-			info.ScrollPosition = (int)_canvasInfo.GetValue(_canvas);
+			// The view scrolls by its scroll bar, so its position is the first row shown.
+			info.ScrollPosition = _scrollBar.Value;
 			return info;
 		}
 
